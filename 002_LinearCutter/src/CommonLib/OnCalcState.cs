@@ -1,0 +1,4 @@
+namespace CommonLib
+{
+    public delegate void OnCalcState(ref bool aStop);
+}

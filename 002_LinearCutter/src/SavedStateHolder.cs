@@ -1,0 +1,31 @@
+[System.Runtime.InteropServices.ComVisible(false)]
+public sealed class SavedStateHolder : PlotSettings
+{
+    private int savedIndex;
+
+    public SavedStateHolder()
+    {
+    }
+
+    protected override void __ncecefed9fce33a483a74839e()
+    {
+        base.__ncecefed9fce33a483a74839e();
+        savedIndex = ReadInt(StringResolver.Resolve(-605712520));
+    }
+
+    protected override void OnWriteStarted()
+    {
+        base.OnWriteStarted();
+        WriteInt(StringResolver.Resolve(-605712520), savedIndex);
+    }
+
+    public int GetSavedIndex()
+    {
+        return savedIndex;
+    }
+
+    public void SetSavedIndex(int value)
+    {
+        savedIndex = value;
+    }
+}

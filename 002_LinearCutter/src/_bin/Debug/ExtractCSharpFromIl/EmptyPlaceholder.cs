@@ -1,0 +1,6 @@
+using System.Runtime.InteropServices;
+
+[ComVisible(false)]
+public sealed class EmptyPlaceholder
+{
+}

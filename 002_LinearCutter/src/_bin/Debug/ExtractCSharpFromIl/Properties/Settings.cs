@@ -1,0 +1,14 @@
+using System.CodeDom.Compiler;
+using System.Configuration;
+namespace LinearCutter.Properties
+{
+	[GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "8.0.0.0")]
+	internal sealed class Settings : ApplicationSettingsBase
+	{
+		private static Settings defaultInstance = (Settings)SettingsBase.Synchronized(new Settings());
+		public static Settings GetInstance()
+		{
+			return defaultInstance;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+[System.Runtime.InteropServices.ComVisible(false)]
+public sealed class EmptyState
+{
+	public EmptyState()
+	{
+	}
+}
