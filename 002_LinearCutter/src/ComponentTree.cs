@@ -31,7 +31,7 @@ public class ComponentTree
         if (node.IsTerminal())
             return 0;
         int index = node.GetMagnitude();
-        if (node.age)
+        if (node.IsMarked)
         {
             if (!MathTools.IsNearZero(Nodes[index].ScaleY))
             {
@@ -57,7 +57,7 @@ public class ComponentTree
         if (node.IsTerminal())
             return 0;
         int index = node.GetMagnitude();
-        if (node.age)
+        if (node.IsMarked)
         {
             if (!MathTools.IsNearZero(Nodes[index].ScaleX))
             {
@@ -127,44 +127,44 @@ public class ComponentTree
     {
         if (chain == null)
             return 0;
-        if (chain.ccj)
-            return ComputeEndValue(chain.cck) + SumEndValuesChain(chain.cck.GetRight());
-        return SumEndValuesChain(chain.cck);
+        if (chain.IsHorizontal)
+            return ComputeEndValue(chain.Root) + SumEndValuesChain(chain.Root.GetRight());
+        return SumEndValuesChain(chain.Root);
     }
 
     public int GetEndTotalRecursive(NodeChain chain)
     {
         if (chain == null)
             return 0;
-        if (chain.ccj)
+        if (chain.IsHorizontal)
         {
-            if (chain.ccq() != null)
-                return GetEndTotalRecursive(chain.ccq());
-            return GetEndTotal(chain) + GetEndTotalRecursive(chain.cco());
+            if (chain.GetBranch() != null)
+                return GetEndTotalRecursive(chain.GetBranch());
+            return GetEndTotal(chain) + GetEndTotalRecursive(chain.GetNext());
         }
-        return GetEndTotal(chain) + GetEndTotalRecursive(chain.ccq());
+        return GetEndTotal(chain) + GetEndTotalRecursive(chain.GetBranch());
     }
 
     public int GetStartTotal(NodeChain chain)
     {
         if (chain == null)
             return 0;
-        if (!chain.ccj)
-            return ComputeStartValue(chain.cck) + SumStartValuesChain(chain.cck.GetRight());
-        return SumStartValuesChain(chain.cck);
+        if (!chain.IsHorizontal)
+            return ComputeStartValue(chain.Root) + SumStartValuesChain(chain.Root.GetRight());
+        return SumStartValuesChain(chain.Root);
     }
 
     public int GetStartTotalRecursive(NodeChain chain)
     {
         if (chain == null)
             return 0;
-        if (!chain.ccj)
+        if (!chain.IsHorizontal)
         {
-            if (chain.ccq() != null)
-                return GetStartTotalRecursive(chain.ccq());
-            return GetStartTotal(chain) + GetStartTotalRecursive(chain.cco());
+            if (chain.GetBranch() != null)
+                return GetStartTotalRecursive(chain.GetBranch());
+            return GetStartTotal(chain) + GetStartTotalRecursive(chain.GetNext());
         }
-        return GetStartTotal(chain) + GetStartTotalRecursive(chain.ccq());
+        return GetStartTotal(chain) + GetStartTotalRecursive(chain.GetBranch());
     }
 
     public bool HasFlaggedDescendant(TreeNode node)
@@ -259,11 +259,11 @@ public class ComponentTree
     public double SumWeightedTotals(NodeChain chain)
     {
         double total = 0;
-        for (; chain != null; chain = chain.cco())
+        for (; chain != null; chain = chain.GetNext())
         {
-            if (chain.cck != null)
-                total += SumWeightsChain(chain.cck);
-            total += SumWeightedTotals(chain.ccq());
+            if (chain.Root != null)
+                total += SumWeightsChain(chain.Root);
+            total += SumWeightedTotals(chain.GetBranch());
         }
         return total;
     }
@@ -271,11 +271,11 @@ public class ComponentTree
     public double SumAreaTotals(NodeChain chain)
     {
         double total = 0;
-        for (; chain != null; chain = chain.cco())
+        for (; chain != null; chain = chain.GetNext())
         {
-            if (chain.cck != null)
-                total += SumAreas(chain.cck);
-            total += SumAreaTotals(chain.ccq());
+            if (chain.Root != null)
+                total += SumAreas(chain.Root);
+            total += SumAreaTotals(chain.GetBranch());
         }
         return total;
     }
@@ -283,11 +283,11 @@ public class ComponentTree
     public int CountFlaggedTotals(NodeChain chain)
     {
         int count = 0;
-        for (; chain != null; chain = chain.cco())
+        for (; chain != null; chain = chain.GetNext())
         {
-            if (chain.cck != null)
-                count += CountFlaggedChain(chain.cck);
-            count += CountFlaggedTotals(chain.ccq());
+            if (chain.Root != null)
+                count += CountFlaggedChain(chain.Root);
+            count += CountFlaggedTotals(chain.GetBranch());
         }
         return count;
     }
@@ -304,15 +304,15 @@ public class ComponentTree
     {
         if (chain == null)
             return 0;
-        if (chain.ccj)
-            return ComputeEndValue(chain.cck) + SumEndValuesChain(chain.cck.GetRight());
-        return ComputeStartValue(chain.cck) + SumStartValuesChain(chain.cck.GetRight());
+        if (chain.IsHorizontal)
+            return ComputeEndValue(chain.Root) + SumEndValuesChain(chain.Root.GetRight());
+        return ComputeStartValue(chain.Root) + SumStartValuesChain(chain.Root.GetRight());
     }
 
     public int SumNodeTotals(NodeChain chain)
     {
         int total = 0;
-        for (; chain != null; chain = chain.cco())
+        for (; chain != null; chain = chain.GetNext())
             total += GetNodeTotal(chain);
         return total;
     }
@@ -321,14 +321,14 @@ public class ComponentTree
     {
         if (chain == null)
             return 0;
-        if (chain.ccj)
+        if (chain.IsHorizontal)
             return GetStartTotal(chain);
         return GetEndTotal(chain);
     }
 
     public int GetCountTotal(NodeChain chain)
     {
-        if (chain.ccj)
+        if (chain.IsHorizontal)
             return GetEndTotalRecursive(chain);
         return GetStartTotalRecursive(chain);
     }

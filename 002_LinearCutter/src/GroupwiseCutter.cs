@@ -23,8 +23,8 @@ public sealed class ExportDialog : Form
     private Label successLabel;
     public SheetBindings Bindings;
     public ExcelHelper Excel;
-    public StringOption Option;
-    public bool Succeeded;
+    public StringOption License;
+    public bool Completed;
     private ExportWorker worker;
 
     public ExportDialog()
@@ -194,7 +194,7 @@ public sealed class ExportDialog : Form
         this.worker = new ExportWorker();
         this.worker.Excel = this.Excel;
         this.worker.Bindings = this.Bindings;
-        this.worker.Option = this.Option;
+        this.worker.Option = this.License;
         this.worker.Start();
         DateTime startTime = DateTime.Now;
         this.startValueLabel.Text = startTime.ToLongTimeString();
@@ -217,11 +217,11 @@ public sealed class ExportDialog : Form
         this.hideButton.Text = "OK";
         this.hideButton.DialogResult = DialogResult.OK;
         this.speedLabel.Font = new Font(this.speedLabel.Font, FontStyle.Bold);
-        this.Succeeded = !this.worker.Cancelled && string.IsNullOrEmpty(this.worker.Result);
+        this.Completed = !this.worker.Cancelled && string.IsNullOrEmpty(this.worker.Result);
         this.errorLabel.Text = this.worker.Result;
         this.progressGroup.Visible = false;
-        this.errorGroup.Visible = !this.Succeeded;
-        this.successGroup.Visible = this.Succeeded;
+        this.errorGroup.Visible = !this.Completed;
+        this.successGroup.Visible = this.Completed;
         this.worker = null;
     }
 
@@ -307,33 +307,33 @@ public sealed class GroupwiseCutter : StripCutter
 
     private void ConfigureEvaluator(ItemEvaluator target)
     {
-        target.GetEvaluator().SetPrecision(this.GetPrecision());
-        target.GetEvaluator().Parts = this.PlacedParts;
-        target.GetEvaluator().GetTree().Nodes = this.PlacedParts;
+        target.GetEvaluator().SetMaxDepth(this.GetPrecision());
+        target.GetEvaluator().Items = this.PlacedParts;
+        target.GetEvaluator().GetNodeStore().Nodes = this.PlacedParts;
 
         if (this.GetBoundMode() != BoundMode.Linear)
         {
-            target.GetEvaluator().MinOffset = minOffset;
+            target.GetEvaluator().SpanCount = minOffset;
         }
         else
         {
-            target.GetEvaluator().MinOffset = 0;
+            target.GetEvaluator().SpanCount = 0;
         }
-        target.GetEvaluator().SetHorizontalRotation(this.AllowsHorizontalRotation());
-        target.GetEvaluator().SetVerticalRotation(this.AllowsVerticalRotation());
-        target.GetEvaluator().SetPrecision(this.GetPrecision());
-        target.GetEvaluator().Initialize();
-        target.GetEvaluator().SetComplete(this.IsComplete());
+        target.GetEvaluator().SetAllowSwap(this.AllowsHorizontalRotation());
+        target.GetEvaluator().SetAllowMove(this.AllowsVerticalRotation());
+        target.GetEvaluator().SetMaxDepth(this.GetPrecision());
+        target.GetEvaluator().Reset();
+        target.GetEvaluator().SetIsActive(this.IsComplete());
         target.GetEvaluator().SetUseHeuristic(this.useHeuristic);
-        target.GetEvaluator().SetMaxIterations(this.maxIterations);
+        target.GetEvaluator().SetDepthLimit(this.maxIterations);
 
         if (this.allowsOverlap)
         {
-            target.GetEvaluator().SetFillRatio(this.fillRatio);
+            target.GetEvaluator().SetCostFactor(this.fillRatio);
         }
-        target.GetEvaluator().SetCheckingEnabled(this.IsCheckingEnabled());
-        target.GetEvaluator().Prepared = this.IsPrepared();
-        target.GetEvaluator().AllowsOverlap = this.allowsOverlap;
+        target.GetEvaluator().SetIsLocked(this.IsCheckingEnabled());
+        target.GetEvaluator().IsPending = this.IsPrepared();
+        target.GetEvaluator().IsVisible = this.allowsOverlap;
         target.SetState(this.GetState());
     }
 
@@ -380,7 +380,7 @@ public sealed class GroupwiseCutter : StripCutter
 
             for (int index = start; index < start + this.layout.Items.GetCount(); index++)
             {
-                this.GetContainers()[index].SetUsed(true);
+                this.GetContainers()[index].SetMovable(true);
             }
             this.MarkItems(this.layout.Items, true);
         }
@@ -415,7 +415,7 @@ public sealed class GroupwiseCutter : StripCutter
             this.SwitchToContainer(start);
             this.ComputeStripCount();
 
-            if (this.GetCurrentItem().GetMode() == mode)
+            if (this.GetCurrentItem().GetDepth() == mode)
             {
                 groupByLength[this.ScaledLength] = group;
                 plan.AddOrIncrement(this.ScaledLength, size);
@@ -518,7 +518,7 @@ public sealed class GroupwiseCutter : StripCutter
                 {
                     NodeChain node = candidate.Trail[index];
 
-                    if (node.GetRatio() > 100)
+                    if (node.GetCount() > 100)
                     {
                         proceed = false;
                         return;
@@ -544,7 +544,7 @@ public sealed class GroupwiseCutter : StripCutter
 
                 for (int end = this.groupStarts[group] + this.groupSizes[group]; end > index; index++)
                 {
-                    if (this.GetContainers()[index].GetMode() > 0)
+                    if (this.GetContainers()[index].GetDepth() > 0)
                     {
                         count++;
                     }
@@ -713,8 +713,8 @@ public sealed class GroupwiseCutter : StripCutter
 
     private CutSequence EvaluateSequence(RouteCollection routes, int start, int group, int count, int precision, bool complete, bool firstOption, bool secondOption)
     {
-        this.evaluator.GetEvaluator().SetPrecision(precision);
-        this.evaluator.GetEvaluator().SetComplete(complete);
+        this.evaluator.GetEvaluator().SetMaxDepth(precision);
+        this.evaluator.GetEvaluator().SetIsActive(complete);
         this.unusedCount = start;
         this.SwitchToContainer(this.unusedCount);
         this.ComputeStripCount();
@@ -722,7 +722,7 @@ public sealed class GroupwiseCutter : StripCutter
 
         if (this.evaluator.Process(this.ScaledLength, this.StripCount, count, firstOption, secondOption))
         {
-            sequence = this.evaluator.GetEvaluator().GetResult();
+            sequence = this.evaluator.GetEvaluator().GetSections();
 
             if (sequence != null)
             {
@@ -735,7 +735,7 @@ public sealed class GroupwiseCutter : StripCutter
                 }
                 else
                 {
-                    weight = this.GetContainers()[start].GetLength() * this.GetContainers()[start].GetWidth();
+                    weight = this.GetContainers()[start].GetHeight() * this.GetContainers()[start].GetWidth();
                 }
 
                 if (complete && this.IsComplete())
@@ -763,7 +763,7 @@ public sealed class GroupwiseCutter : StripCutter
         fingerprinter.Nodes = this.PlacedParts;
         fingerprinter.SetBlocks(blocks);
         fingerprinter.minRun = this.maxIterations;
-        fingerprinter.allowOverlap = this.allowsOverlap;
+        fingerprinter.useLinearWalk = this.allowsOverlap;
         fingerprinter.Prepare(start, true);
     }
 
@@ -810,7 +810,7 @@ public sealed class GroupwiseCutter : StripCutter
     private void PrepareGroups()
     {
         this.FinalizeParts();
-        this.GetContainers().Sort(!this.logResults);
+        this.GetContainers().SortByArea(!this.logResults);
 
         IndexCollection breaks = this.CollectBreakIndices();
 

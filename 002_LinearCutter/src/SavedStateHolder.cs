@@ -7,9 +7,9 @@ public sealed class SavedStateHolder : PlotSettings
     {
     }
 
-    protected override void __ncecefed9fce33a483a74839e()
+    protected override void OnReadStarted()
     {
-        base.__ncecefed9fce33a483a74839e();
+        base.OnReadStarted();
         savedIndex = ReadInt(StringResolver.Resolve(-605712520));
     }
 

@@ -11,41 +11,41 @@ public sealed class ChainSolver : SearchBase
         canContinue = false;
         int minVal, nowCol, nowRow;
         bool jumpX, jumpY;
-        nowCol = State.rz();
-        if (State.ud())
-            nowCol = State.sh(0);
-        nowRow = State.sp() - 1;
+        nowCol = State.GetFirstFree();
+        if (State.HasCrossLinks())
+            nowCol = State.FindBestSlot(0);
+        nowRow = State.GetSlotCount() - 1;
         while (nowCol != -1)
         {
             jumpY = false;
             jumpX = false;
             if (nowRow != -1)
             {
-                minVal = State.rr(nowRow, nowCol, true, ref jumpY, ref jumpX);
+                minVal = State.ComputeSlack(nowRow, nowCol, true, ref jumpY, ref jumpX);
             }
             else
             {
-                nowRow = State.rc(State.so()[nowCol]);
-                minVal = State.st()[nowRow] - State.so()[nowCol];
+                nowRow = State.Allocate(State.GetWeights()[nowCol]);
+                minVal = State.GetCapacities()[nowRow] - State.GetWeights()[nowCol];
             }
             if (minVal == 0)
             {
-                State.qr(nowCol, nowRow, jumpY, jumpX);
+                State.AssignWithFlags(nowCol, nowRow, jumpY, jumpX);
                 nowRow = -1;
             }
             else if (minVal < 0)
             {
-                nowRow = State.rc(State.so()[nowCol]);
-                State.qr(nowCol, nowRow, jumpY, jumpX);
+                nowRow = State.Allocate(State.GetWeights()[nowCol]);
+                State.AssignWithFlags(nowCol, nowRow, jumpY, jumpX);
             }
             else
             {
-                State.qr(nowCol, nowRow, jumpY, jumpX);
+                State.AssignWithFlags(nowCol, nowRow, jumpY, jumpX);
             }
-            if (State.ud())
-                nowCol = State.sh(State.rp(nowCol), nowCol, ref nowRow);
+            if (State.HasCrossLinks())
+                nowCol = State.FindBestSlotFor(State.GetUpperValue(nowCol), nowCol, ref nowRow);
             else
-                State.sd(ref nowRow, ref nowCol);
+                State.Advance(ref nowRow, ref nowCol);
         }
     }
 }
@@ -66,17 +66,17 @@ public sealed class PathResolver : SearchBase
         firstX = false;
         secondX = false;
         int val;
-        int iRow = State.rz();
-        int jRow = State.sa();
+        int iRow = State.GetFirstFree();
+        int jRow = State.GetLastFree();
         while (iRow != -1 && iRow < jRow)
         {
-            if (State.rs(nowCol, iRow, jRow))
+            if (State.TryAccept(nowCol, iRow, jRow))
             {
                 bool iYax, jYax, iXax, jXax;
-                val = State.rr(nowCol, iRow, jRow, out iYax, out jYax, out iXax, out jXax);
-                if (val < 0 || !State.sw(val))
+                val = State.ComputeSlackFlagged(nowCol, iRow, jRow, out iYax, out jYax, out iXax, out jXax);
+                if (val < 0 || !State.IsWithinGap(val))
                 {
-                    iRow = State.sc(iRow);
+                    iRow = State.FindNextFree(iRow);
                     continue;
                 }
                 if (val < minVal)
@@ -90,7 +90,7 @@ public sealed class PathResolver : SearchBase
                     minVal = val;
                 }
             }
-            jRow = State.sf(jRow);
+            jRow = State.FindPreviousSlot(jRow);
         }
         return bestRow != -1 && bestCol != -1;
     }
@@ -98,7 +98,7 @@ public sealed class PathResolver : SearchBase
     //Performing algorithm.
     protected override void Evaluate()
     {
-        if (State.sa() == -1)
+        if (State.GetLastFree() == -1)
             return;
         canContinue = false;
         int nowRow, nowCol;
@@ -109,40 +109,40 @@ public sealed class PathResolver : SearchBase
         bool iYax = false, iXax = false;
         bool rYax = false, rXax = false, jYax = false, jXax = false;
 
-        nowRow = State.rz();
+        nowRow = State.GetFirstFree();
         while (nowRow != -1)
         {
             found = false;
-            if (State.ud())
-                nowCol = State.ro(nowRow, out rYax, out rXax);
+            if (State.HasCrossLinks())
+                nowCol = State.FindFreeCandidateFlagged(nowRow, out rYax, out rXax);
             else
-                nowCol = State.ro(State.so()[nowRow]);
+                nowCol = State.FindFreeCandidate(State.GetWeights()[nowRow]);
             if (nowCol != -1)
             {
-                iCol = State.rr(nowCol, nowRow, true, ref iYax, ref iXax);
-                if (iCol >= 0 && State.sw(iCol))
+                iCol = State.ComputeSlack(nowCol, nowRow, true, ref iYax, ref iXax);
+                if (iCol >= 0 && State.IsWithinGap(iCol))
                 {
                     found = FindBestPair(nowCol, iCol, out bestRow, out bestCol, out rYax, out jYax, out rXax, out jXax);
                     if (found)
                     {
-                        State.qr(bestRow, nowCol, rYax, rXax);
-                        State.qr(bestCol, nowCol, jYax, jXax);
+                        State.AssignWithFlags(bestRow, nowCol, rYax, rXax);
+                        State.AssignWithFlags(bestCol, nowCol, jYax, jXax);
                         if (nowRow == bestRow || nowRow == bestCol)
-                            State.sd(ref nowCol, ref nowRow);
+                            State.Advance(ref nowCol, ref nowRow);
                     }
                 }
                 if (!found)
                 {
                     found = true;
-                    State.qr(nowRow, nowCol, iYax, iXax);
-                    State.sd(ref nowCol, ref nowRow);
+                    State.AssignWithFlags(nowRow, nowCol, iYax, iXax);
+                    State.Advance(ref nowCol, ref nowRow);
                 }
             }
             if (!found)
             {
-                nowCol = State.rc(State.so()[nowRow]);
-                State.qr(nowRow, nowCol, false, false);
-                State.sd(ref nowCol, ref nowRow);
+                nowCol = State.Allocate(State.GetWeights()[nowRow]);
+                State.AssignWithFlags(nowRow, nowCol, false, false);
+                State.Advance(ref nowCol, ref nowRow);
             }
         }
     }

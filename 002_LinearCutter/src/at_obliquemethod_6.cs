@@ -19,14 +19,14 @@ public sealed class ReductionScanner : ConstrainedSearchBase
 				this.candidateWeights.Add(this.weights[i]);
 				this.candidateValues.Add(this.values[i]);
 				this.candidateIndices.Add(i);
-				this.Listener.cpk(i);
+				this.Listener.Mark(i);
 			}
 		}
 	}
 
 	private bool IsBetterThanPartner(int n)
 	{
-		int num = this.Listener.cpq(n);
+		int num = this.Listener.GetFirstTarget(n);
 		return num == -1 || !this.chosen[num] || this.values[n] >= this.values[num];
 	}
 
@@ -40,7 +40,7 @@ public sealed class ReductionScanner : ConstrainedSearchBase
 				this.selectedWeight += this.weights[num];
 				this.resultBound += this.values[num];
 				this.selection[num] = true;
-				this.Listener.cpk(num);
+				this.Listener.Mark(num);
 			}
 		}
 	}
@@ -61,7 +61,7 @@ public sealed class ReductionScanner : ConstrainedSearchBase
 		for (int i = 0; i < this.solver.GetItemCount(); i++)
 		{
 			int num = this.candidateIndices[i];
-			this.Listener.cpm(num);
+			this.Listener.Unmark(num);
 			if (this.solver[i])
 			{
 				this.picked.Add(num);

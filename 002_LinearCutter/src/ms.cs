@@ -216,69 +216,6 @@ public class RecordCollection: XmlDataBase {
   protected List<PlotSettings> items = new List<PlotSettings>();
   }
 /// <summary>
-/// Calculates the CRC32 polynomial (IEEE 802.3)
-/// for a stream of bytes.
-/// </summary>
-[ComVisible(false)]
-public sealed class Crc32Calculator {
-  /// <summary>
-  /// Initializes a new instance of the <c>Crc32Calculator</c> class.
-  /// </summary>
-  public Crc32Calculator() {
-    if (!FInitialized)
-      Initialize();
-    }
-  /// <summary>
-  /// See constructor.
-  /// </summary>
-  private void Initialize() {
-    uint C;
-    int I;
-    for (uint N = 0; N < ByteBound; N++) {
-      C = N;
-      for (I = ByteSize; I > 0; I--) {
-        if ((C & Even) != 0)
-          C = (C >> 1) ^ PolynomialReversed;
-        else 
-          C >>= 1;
-        }
-      CrcTable[N] = C;
-      }
-    FInitialized = true;
-    }
-  /// <summary>
-  /// Calculates the CRC32 polynomial for a stream of bytes.
-  /// </summary>
-  public uint ComputeBytes(byte[] aBuffer) {
-    uint Result = StartValue;
-    for (int I = 0; I < aBuffer.Length; I++)
-      Result = ((Result >> ByteSize) & AndBits) ^ CrcTable[(Result ^ aBuffer[I]) & ModuloBits];
-    return Result;
-    }
-  /// <summary>
-  /// Calculates the CRC32 polynomial for a string.
-  /// </summary>
-  public uint ComputeString(string aString) {
-    uint Result = StartValue, C;
-    byte A;
-    for (int I = 0; I < aString.Length; I++) {
-      C = (uint)Convert.ToUInt32(aString[I]);
-      A = (byte)(C % ModuloBits);
-      Result = ((Result >> ByteSize) & AndBits) ^ CrcTable[(Result ^ A) & ModuloBits];
-      }
-    return Result;
-    }
-  private const int ByteBound = 256;
-  private const int ByteSize = 8;
-  private const uint Even = 1;
-  private const uint PolynomialReversed = 0xEDB88320;
-  private const uint StartValue = uint.MaxValue;
-  private const uint AndBits = 0x00FFFFFF;
-  private const uint ModuloBits = 255;
-  private bool FInitialized = false;
-  private uint[] CrcTable = new uint[ByteBound];
-  }
-/// <summary>
 /// Runs a fixed sequence of search stages on a shared state.
 /// </summary>
 [ComVisible(false)]
@@ -291,12 +228,12 @@ public sealed class ProcessingPipeline: SearchBase {
   /// Runs a single stage and accepts its result if it improved the state.
   /// </summary>
   private void RunStage(SearchBase Stage) {
-    State.BeginStage();
+    State.ClearAll();
     Stage.SetState(GetState());
     Stage.State = State;
     Stage.Run();
-    if (State.IsImproved())
-      State.AcceptStage();
+    if (State.IsSatisfied())
+      State.SaveState();
     }
   /// <summary>
   /// Runs all stages in order.
@@ -313,7 +250,7 @@ public sealed class ProcessingPipeline: SearchBase {
   /// </summary>
   protected override void Evaluate() {
     RunStages();
-    State.Finish();
+    State.RestoreState();
     }
   /// <summary>
   /// Returns the first stage.
@@ -354,15 +291,15 @@ public sealed class ProcessingPipeline: SearchBase {
 /// <summary>
 /// Checks characters entered by the user.
 /// </summary>
-public sealed class KeyFilter2 {
+public sealed class CharacterFilter {
   /// <summary>
   /// Initializes the <c>KeyFilter2</c> class.
   /// </summary>
-  public KeyFilter2() { }
+  public CharacterFilter() { }
   /// <summary>
   /// Determines whether the entered character is accepted.
   /// </summary>
-  public static bool IsAcceptedKey(String S, char aChar) {
+  public static bool IsAllowedChar(String S, char aChar) {
     if (aChar == 8)
       return true;
     aChar = Char.ToUpper(aChar, CultureInfo.InvariantCulture);

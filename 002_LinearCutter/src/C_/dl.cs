@@ -42,14 +42,14 @@ public sealed class TreeLayout : ThrottledUpdater
             return null;
         }
 
-        ScanTerminals(chain.Tree);
+        ScanTerminals(chain.Root);
 
         LayoutNode node = new LayoutNode(chain, parent);
 
         node.Width = ContourProvider(chain, true);
         node.Height = ContourProvider(chain, false);
 
-        if (chain.Horizontal)
+        if (chain.IsHorizontal)
         {
             node.RightChild = BuildNodes(chain.GetNext(), node, false);
             if (!singleBranch)
@@ -81,7 +81,7 @@ public sealed class TreeLayout : ThrottledUpdater
 
         if (node.LeftChild != null && node.RightChild != null)
         {
-            if (node.Owner.Horizontal)
+            if (node.Owner.IsHorizontal)
             {
                 Place(node.RightChild, node.GetBottomEdge(), node.X);
                 Place(node.LeftChild, node.Y, node.GetRightEdge());
@@ -266,26 +266,26 @@ public sealed class TreeLayout : ThrottledUpdater
 
         NodeChain next;
         NodeChain chain = node.Owner;
-        if (chain.Horizontal)
+        if (chain.IsHorizontal)
         {
-            if (chain.Tree.GetRight() != null)
+            if (chain.Root.GetRight() != null)
             {
                 return false;
             }
         }
-        else if (chain.Tree.GetLeft() != null)
+        else if (chain.Root.GetLeft() != null)
         {
             return false;
         }
 
         LayoutNode current = node;
-        if (!chain.Horizontal)
+        if (!chain.IsHorizontal)
         {
             chain.Rotate();
         }
 
         bool merged = false;
-        TreeNode last = chain.Tree.GetRoot();
+        TreeNode last = chain.Root.GetRoot();
         current = current.RightChild;
         while (current != null && current.LeftChild == null)
         {
@@ -294,17 +294,17 @@ public sealed class TreeLayout : ThrottledUpdater
                 break;
             }
             next = current.Owner;
-            if (next.Horizontal && next.GetNext() != null)
+            if (next.IsHorizontal && next.GetNext() != null)
             {
                 break;
             }
             chain.SetBranch(next.GetBranch());
-            if (!next.Horizontal)
+            if (!next.IsHorizontal)
             {
                 next.Rotate();
             }
-            last.SetLeft(next.Tree);
-            last = next.Tree.GetRoot();
+            last.SetLeft(next.Root);
+            last = next.Root.GetRoot();
             current = current.RightChild;
             node.RightChild = current;
             merged = true;
@@ -321,26 +321,26 @@ public sealed class TreeLayout : ThrottledUpdater
 
         NodeChain next;
         NodeChain chain = node.Owner;
-        if (chain.Horizontal)
+        if (chain.IsHorizontal)
         {
-            if (chain.Tree.GetLeft() != null)
+            if (chain.Root.GetLeft() != null)
             {
                 return false;
             }
         }
-        else if (chain.Tree.GetRight() != null)
+        else if (chain.Root.GetRight() != null)
         {
             return false;
         }
 
         LayoutNode current = node;
-        if (chain.Horizontal)
+        if (chain.IsHorizontal)
         {
             chain.Rotate();
         }
 
         bool merged = false;
-        TreeNode last = chain.Tree.GetRoot();
+        TreeNode last = chain.Root.GetRoot();
         current = current.LeftChild;
         while (current != null && current.RightChild == null)
         {
@@ -349,17 +349,17 @@ public sealed class TreeLayout : ThrottledUpdater
                 break;
             }
             next = current.Owner;
-            if (!next.Horizontal && next.GetNext() != null)
+            if (!next.IsHorizontal && next.GetNext() != null)
             {
                 break;
             }
             chain.SetBranch(next.GetBranch());
-            if (next.Horizontal)
+            if (next.IsHorizontal)
             {
                 next.Rotate();
             }
-            last.SetLeft(next.Tree);
-            last = next.Tree.GetRoot();
+            last.SetLeft(next.Root);
+            last = next.Root.GetRoot();
             current = current.LeftChild;
             node.LeftChild = current;
             merged = true;

@@ -31,7 +31,7 @@ public sealed class RankineCelsiusConverter : Transform
     /// <returns>
     /// c translated into the Rankine scale
     /// </returns>
-    public override double Backward(double c)
+    public override double Inverse(double c)
     {
         return c * 9d / 5d + 491.67f;
     }

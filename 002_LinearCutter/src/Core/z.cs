@@ -51,10 +51,10 @@ public sealed class PruningStrategy : BatchRunnerBase {
 			}
 			IndexCollection saved = null;
 			if (source.GetSearchState() != null) {
-				saved = source.GetSearchState().alc();
-				source.GetSearchState().ald(subset);
-				source.GetSearchState().akq = source.GetOwners();
-				source.GetSearchState().akm = key;
+				saved = source.GetSearchState().GetPermutation();
+				source.GetSearchState().SetPermutation(subset);
+				source.GetSearchState().RightSlots = source.GetOwners();
+				source.GetSearchState().ItemCount = key;
 			}
 			solver.State = source;
 			solver.SetState(GetState());
@@ -63,8 +63,8 @@ public sealed class PruningStrategy : BatchRunnerBase {
 				return false;
 			}
 			if (source.GetSearchState() != null) {
-				source.GetSearchState().ald(saved);
-				source.GetSearchState().akq = null;
+				source.GetSearchState().SetPermutation(saved);
+				source.GetSearchState().RightSlots = null;
 			}
 			source.ReindexWith(null);
 			if (source.GetSlotCount() > remaining) {
@@ -125,7 +125,7 @@ public sealed class PruningStrategy : BatchRunnerBase {
 				if (order.GetCount()>2) {
 					SequenceGenerator generator = new SequenceGenerator();
 					for(int i=1;i<order.GetCount();i++) {
-						order.Swap(0, generator.dev(1, order.GetCount()-1));
+						order.Swap(0, generator.Next(1, order.GetCount()-1));
 					}
 					RunOptimization();
 				}

@@ -10,7 +10,7 @@ public sealed class JustTuning : Transform
         return value * 5d / 4d;
     }
 
-    public override double __nb8955ea0cf1f09d35540deff(double value)
+    public override double Inverse(double value)
     {
         return value * 4d / 5d;
     }

@@ -235,7 +235,7 @@ public sealed class ScheduleSolver
   elapsedSeconds = 0.0;
   long startTicks = System.DateTime.Now.Ticks;
 
-  if (GetConfig().GetSeries().GetTotalCount() == 0)
+  if (GetConfig().GetSeries().GetCount() == 0)
   {
    return (StringResolver.Resolve(-605691021));
   }
@@ -348,7 +348,7 @@ public sealed class ScheduleSolver
  public bool TryAddPairDetailed(double length, double width, int count, string label, string info, string note, bool flag)
  {
   //Stock pieces can be from 1 up to 100.000.000 pieces of each length. 
-  if (GetConfig().GetSeries().GetTotalCount() >= 100000000)
+  if (GetConfig().GetSeries().GetCount() >= 100000000)
   {
    return (false);
   }
@@ -367,7 +367,7 @@ public sealed class ScheduleSolver
  public bool TryAddSingle(double length, int count, double start, double end, string label, string info, string note)
  {
   //Stock pieces can be from 1 up to 100.000.000 pieces of each length. 
-  if (GetConfig().GetSeries().GetTotalCount() >= 100000000)
+  if (GetConfig().GetSeries().GetCount() >= 100000000)
   {
    return (false);
   }
@@ -386,7 +386,7 @@ public sealed class ScheduleSolver
  public bool TryAddCount(double length, double width, int count, string label, int value)
  {
   //Stock pieces can be from 1 up to 100.000.000 pieces of each length. 
-  if (GetConfig().GetAnnotations().GetTotalCount() >= 100000000)
+  if (GetConfig().GetAnnotations().GetCount() >= 100000000)
   {
    return (false);
   }
@@ -1010,8 +1010,8 @@ public sealed class TreeFingerprinter : ComponentTree
   }
   else
   {
-   int width = GetOwner().GetProcessor().GetNodeStore().ComputeEndValue(node);
-   int height = GetOwner().GetProcessor().GetNodeStore().ComputeStartValue(node);
+   int width = GetOwner().GetEvaluator().GetNodeStore().ComputeEndValue(node);
+   int height = GetOwner().GetEvaluator().GetNodeStore().ComputeStartValue(node);
    parts.Add(FormatNode(x, y, node));
    VisitChildren(node, x, y, width, height, horizontal);
   }
@@ -1033,8 +1033,8 @@ public sealed class TreeFingerprinter : ComponentTree
  {
   string format = "{0} {1} {2} {3} {4} {5} {{";
   string text;
-  text = string.Format(format, GetOwner().GetProcessor().GetNodeStore().ComputeEndValue(node), GetOwner().GetProcessor().GetNodeStore().ComputeStartValue(node),
-      GetOwner().GetProcessor().GetNodeStore().GetFirstAngle(node), GetOwner().GetProcessor().GetNodeStore().GetSecondAngle(node), x, y);
+  text = string.Format(format, GetOwner().GetEvaluator().GetNodeStore().ComputeEndValue(node), GetOwner().GetEvaluator().GetNodeStore().ComputeStartValue(node),
+      GetOwner().GetEvaluator().GetNodeStore().GetFirstAngle(node), GetOwner().GetEvaluator().GetNodeStore().GetSecondAngle(node), x, y);
   return (text);
  }
 
@@ -1050,7 +1050,7 @@ public sealed class TreeFingerprinter : ComponentTree
     if (node.IsTerminal())
     { step = ((DualValueNode)node).GetValue2(); }
     else
-    { step = GetOwner().GetProcessor().GetNodeStore().ComputeEndValue(node); }
+    { step = GetOwner().GetEvaluator().GetNodeStore().ComputeEndValue(node); }
     parts.Add(FormatNode(position, 0, node));
     node = node.GetLeft();
     position = position + step;
@@ -1104,10 +1104,10 @@ public sealed class TreeFingerprinter : ComponentTree
   {
    builder.Append('T');
    AppendNode(chain.Root);
-   if (chain.GetChild() != null)
+   if (chain.GetBranch() != null)
    {
     builder.Append('R');
-    AppendChain(chain.GetChild());
+    AppendChain(chain.GetBranch());
    }
    chain = chain.GetNext();
   }
@@ -1201,18 +1201,18 @@ public sealed class TreeFingerprinter : ComponentTree
  {
   if (end == false)
   {
-   return (GetOwner().GetProcessor().GetNodeStore().GetStartTotal(chain));
+   return (GetOwner().GetEvaluator().GetNodeStore().GetStartTotal(chain));
   }
-  return (GetOwner().GetProcessor().GetNodeStore().GetEndTotal(chain));
+  return (GetOwner().GetEvaluator().GetNodeStore().GetEndTotal(chain));
  }
 
  private int GetNodeValue(TreeNode node, bool end)
  {
   if (end == false)
   {
-   return (GetOwner().GetProcessor().GetNodeStore().ComputeStartValue(node));
+   return (GetOwner().GetEvaluator().GetNodeStore().ComputeStartValue(node));
   }
-  return (GetOwner().GetProcessor().GetNodeStore().ComputeEndValue(node));
+  return (GetOwner().GetEvaluator().GetNodeStore().ComputeEndValue(node));
  }
 
  public void Prepare(int offset, bool useLayout)
@@ -1367,7 +1367,7 @@ public abstract class ProcessorBase : PartitionSolver
   if (chain != null)
   {
    MarkNodes(chain.Root, mark);
-   MarkTrees(chain.GetChild(), mark);
+   MarkTrees(chain.GetBranch(), mark);
    MarkTrees(chain.GetNext(), mark);
   }
  }

@@ -5,6 +5,8 @@ using CommonLib;
 
 namespace LinearCutter
 {
+    [ComVisible(true)]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IRuntimeCutter
     {
         #region Execute

@@ -488,11 +488,11 @@ public sealed class LayoutConstraintSolver
 		int rightLevel = level;
 		if (firstPass)
 		{
-			if (node.RightChild != null && node.RightChild.Owner == node.Owner.GetPartner())
+			if (node.RightChild != null && node.RightChild.Owner == node.Owner.GetBranch())
 			{
 				rightLevel++;
 			}
-			if (node.LeftChild != null && node.LeftChild.Owner == node.Owner.GetPartner())
+			if (node.LeftChild != null && node.LeftChild.Owner == node.Owner.GetBranch())
 			{
 				leftLevel++;
 			}

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Runtime.InteropServices;
+using CollectionMode = Vectors.PointDRoundMode;
 
 internal static class Sequences
 {
@@ -48,30 +49,30 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 
  protected bool TryUpdate()
     {
-        if (options == null || options.bkl == null)
+        if (options == null || options.Callback == null)
         {
             return false;
         }
-        if (options.bkk)
+        if (options.Aborted)
         {
             return true;
         }
         long now = DateTime.Now.Ticks;
-        if (options.bkn(now))
+        if (options.IsDue(now))
         {
             Options locked;
             Monitor.Enter(locked = options);
             try
             {
-                options.bkm = now;
-                options.bkl.Invoke(ref options.bkk);
+                options.LastTick = now;
+                options.Callback.Invoke(ref options.Aborted);
             }
             finally
             {
                 Monitor.Exit(locked);
             }
         }
-        return options.bkk;
+        return options.Aborted;
     }
 	 
     public Options GetState()
@@ -162,7 +163,7 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 [System.Runtime.InteropServices.ComVisible(false)]public sealed class PointCollection : SortableArrayBase
 {
  public DoublePoint[] Points;
- private CollectionMode mode = CollectionMode.ByX;
+ private CollectionMode mode = CollectionMode.by_X;
 	
  public PointCollection ()
 	{
@@ -277,12 +278,12 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 		}
 	}
 
- protected override int __n3278b7c1584ffbaff40fc486(int first, int second)
+ protected override int CompareItems(int first, int second)
     {
         int result = 0;
         DoublePoint a = this.Points[first];
         DoublePoint b = this.Points[second];
-        if (this.GetMode() == CollectionMode.ByX)
+        if (this.GetMode() == CollectionMode.by_X)
         {
             result = Math.Sign(a.X - b.X);
             if (result == 0)
@@ -290,7 +291,7 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
                 result = Math.Sign(a.Y - b.Y);
             }
         }
-        else if (this.GetMode() == CollectionMode.ByY)
+        else if (this.GetMode() == CollectionMode.by_Y)
         {
             result = Math.Sign(a.Y - b.Y);
             if (result == 0)
@@ -298,18 +299,18 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
                 result = Math.Sign(a.X - b.X);
             }
         }
-        else if (this.GetMode() == CollectionMode.ByArea)
+        else if (this.GetMode() == CollectionMode.by_XY)
         {
             result = Math.Sign(a.X * a.Y - b.X * b.Y);
         }
-        else if (this.GetMode() == CollectionMode.ByArea)
+        else if (this.GetMode() == CollectionMode.by_XY)
         {
             result = Math.Sign(this.GetValue(a) - this.GetValue(b));
         }
         return result;
     }
 
- protected override void __nfadf53143c2aaf2caec897a3(int from, int to, int count)
+ protected override void MoveItems(int from, int to, int count)
 	{
 		if (from == to)
 		{
@@ -409,19 +410,19 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 
  public double GetValue(DoublePoint point)
 	{
-		if (GetMode() == CollectionMode.ByX)
+		if (GetMode() == CollectionMode.by_X)
 		{
 			return point.X;
 		}
-		if (GetMode() == CollectionMode.ByY)
+		if (GetMode() == CollectionMode.by_Y)
 		{
             return point.Y;
 		}
-		if (GetMode() == CollectionMode.ByArea)
+		if (GetMode() == CollectionMode.by_XY)
 		{
             return point.X * point.Y;
 		}
-		if (GetMode() == CollectionMode.ByArea)
+		if (GetMode() == CollectionMode.by_XY)
 		{
             return Math.Sqrt(point.X * point.X + point.Y * point.Y);
 		}
@@ -556,12 +557,12 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 		}
 	}
 
- protected override int __n3278b7c1584ffbaff40fc486(int first, int second)
+ protected override int CompareItems(int first, int second)
 	{
 		return (Indices[first] - Indices[second]);
 	}
 
- protected override void __nfadf53143c2aaf2caec897a3(int from, int to, int count)
+ protected override void MoveItems(int from, int to, int count)
 	{
 		if (from == to)
 		{
@@ -807,12 +808,12 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 	{
 		while (chain != null)
 		{
-			AppendNodes(builder, chain.cck);
-			if (chain.ccq() != null)
+			AppendNodes(builder, chain.Root);
+			if (chain.GetBranch() != null)
 			{
-				AppendChain(builder, chain.ccq());
+				AppendChain(builder, chain.GetBranch());
 			}
-            chain = chain.cco();
+            chain = chain.GetNext();
 		}
 	}
 
@@ -866,15 +867,15 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 		{
             slots = plan.GetLinkedSlots(firstSlot + i);
 			NodeChain chain = new NodeChain();
-			chain.ccj = false;
+			chain.IsHorizontal = false;
 			sequence[i] = chain;
 			
 			int slot = slots[0];
 			int item = itemIds[slot];
 			used[item] = true;
-			chain.cck = new TreeNode(item, plan.GetLowerFlags()[slot]);
-			TreeNode node = chain.cck;
-            node.age = plan.GetUpperFlags()[slot];
+			chain.Root = new TreeNode(item, plan.GetLowerFlags()[slot]);
+			TreeNode node = chain.Root;
+            node.IsMarked = plan.GetUpperFlags()[slot];
             
 			for (step = 1; step < slots.GetCount(); step++)
 			{
@@ -882,7 +883,7 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 				item = itemIds[slot];
 				used[item] = true;
 				node.SetLeft(new TreeNode(item, plan.GetLowerFlags()[slot]));
-				node.GetLeft().age = plan.GetUpperFlags()[slot];
+				node.GetLeft().IsMarked = plan.GetUpperFlags()[slot];
 				node = node.GetLeft();
 			}
 			
@@ -894,7 +895,7 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 			int remaining = length - plan.GetCounts()[firstSlot + j];
 			if (remaining > 0)
 			{
-				int upper = positionById[chain.cck.GetRoot().GetMagnitude()];
+				int upper = positionById[chain.Root.GetRoot().GetMagnitude()];
 				if (plan.GetLowerPenalty()[upper] != 0)
 				{
 					remaining -= plan.GetLowerPenalty()[upper] + plan.GetScaleExponent();
@@ -923,7 +924,7 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
                             rest.Weight = 180.0 - rest.Weight;
 						}
 					}
-                    chain.cck.GetRoot().SetLeft(rest);
+                    chain.Root.GetRoot().SetLeft(rest);
                 }
 			}
             else
@@ -962,18 +963,18 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 		{
 			return;
 		}
-		CollectNodes(nodes, chain.cck, ref count, ref terminal);
-		CollectChain(nodes, chain.ccq(), ref count, ref terminal);
-        CollectChain(nodes, chain.cco(), ref count, ref terminal);
-        chain.ccr(null);
-        chain.ccp(null);
+		CollectNodes(nodes, chain.Root, ref count, ref terminal);
+		CollectChain(nodes, chain.GetBranch(), ref count, ref terminal);
+        CollectChain(nodes, chain.GetNext(), ref count, ref terminal);
+        chain.SetBranch(null);
+        chain.SetNext(null);
     }
 
  private void SortChain(NodeChain chain, bool descending)
 	{
 		int i;
 		IndexCollection keys;
-		TreeNode[] nodes = new TreeNode[chain.cdg()];
+		TreeNode[] nodes = new TreeNode[chain.GetCount()];
 		IndexCollection order;
 		TreeNode node, terminal;
         int count = 0;
@@ -989,9 +990,9 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 		order = new IndexCollection();
 		order.ResetToIdentity(keys.GetCount());
 		keys.SortIndirectSwap(order, descending);
-        chain.ccj = false;
-		chain.cck = nodes[order[0]];
-		node = chain.cck;
+        chain.IsHorizontal = false;
+		chain.Root = nodes[order[0]];
+		node = chain.Root;
 		i = 1;
 		for (; i < keys.GetCount(); i++)
 		{
@@ -1035,9 +1036,9 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 	{
 		if (chain != null)
 		{
-			ShiftNodes(chain.cck, offset);
-			ShiftChain(chain.cco(), offset);
-			ShiftChain(chain.ccq(), offset);
+			ShiftNodes(chain.Root, offset);
+			ShiftChain(chain.GetNext(), offset);
+			ShiftChain(chain.GetBranch(), offset);
 		}
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Microsoft.Office.Interop.Excel;
@@ -7,6 +8,8 @@ using CommonLib;
 
 namespace LinearCutter
 {
+    [ComVisible(true)]
+    [ClassInterface(ClassInterfaceType.None)]
     public class RuntimeCutter : IRuntimeCutter
     {
         ExcelHelper fExcelManager = new ExcelHelper();
@@ -105,7 +108,7 @@ namespace LinearCutter
 
         void CheckCutterData()
         {
-            fExcelManager.ExcelApplication = Connect.applicationObject;
+            fExcelManager.ExcelApplication = Globals.ThisAddIn.Application;
             if (fCutterData == null)
             {
                 fCutterData = new SheetBindings(fExcelManager, GetSettingSheet());

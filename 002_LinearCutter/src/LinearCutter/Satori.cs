@@ -22,7 +22,7 @@ private Hashtable observers = new Hashtable();
         IRangeAccessor accessor = observer as IRangeAccessor;
         if (accessor != null)
         {
-            string key = accessor.GetKey();
+            string key = accessor.GetName();
             if (!this.observers.ContainsKey(key))
             {
                 this.observers.Add(key, observer);
@@ -184,12 +184,12 @@ public System.Byte[] Data;
         }
     }
     
-    protected  override int Compare(int first, int second)
+    protected  override int CompareItems(int first, int second)
     {
         return this.Data[first] - this.Data[second];
     }
     
-    protected  override void MoveRange(int from, int to, int count)
+    protected  override void MoveItems(int from, int to, int count)
     {
         if (from != to)
         {
@@ -463,7 +463,7 @@ private IndexCollection labelWidths = new IndexCollection();
             5,
             10
         };
-        double pixels = this.GetViewport().GetScale() * step;
+        double pixels = this.GetView().GetInverseZoom() * step;
         double bestError = pixels;
         double error = 0.0;
         int candidate = 0;
@@ -486,13 +486,13 @@ private IndexCollection labelWidths = new IndexCollection();
         {
             this.xLabelWidth = this.MeasureLabelWidth(this.GetXDataMin(), this.GetXDataMax(), this.XDecimals);
         }
-        this.ComputeTicks(this.XMin, this.XMax, this.xLabelWidth, this.GetViewport().GetBounds().Width, ref count, ref this.xStep);
+        this.ComputeTicks(this.XMin, this.XMax, this.xLabelWidth, this.GetView().GetViewport().Width, ref count, ref this.xStep);
         this.ChooseMinorTicks(this.xStep, ref this.xMinorSpacing, ref this.xMinorCount);
         if (this.yLabelHeight == -1)
         {
             this.yLabelHeight = this.MeasureLabelHeight(this.GetYDataMin(), this.GetYDataMax(), this.YDecimals);
         }
-        this.ComputeTicks(this.YMin, this.YMax, this.yLabelHeight, this.GetViewport().GetBounds().Height, ref count, ref this.yStep);
+        this.ComputeTicks(this.YMin, this.YMax, this.yLabelHeight, this.GetView().GetViewport().Height, ref count, ref this.yStep);
         this.ChooseMinorTicks(this.yStep, ref this.yMinorSpacing, ref this.yMinorCount);
     }
     
@@ -500,22 +500,22 @@ private IndexCollection labelWidths = new IndexCollection();
     {
         int halfWidth = this.xLabelWidth / 2;
         int x;
-        int top = this.GetViewport().GetBounds().Top - 6;
+        int top = this.GetView().GetViewport().Top - 6;
         double value = Math.Floor((MathTools.RoundToMultiple(this.XMax - this.XMin, this.xStep) - this.XMin) / this.xStep);
         value = MathTools.RoundToMultiple(this.XMax - this.XMin, this.xStep) - this.xStep * value;
-        int labelLeft = this.GetViewport().GetBounds().Left + halfWidth;
-        int labelRight = this.GetViewport().GetBounds().Right - halfWidth;
+        int labelLeft = this.GetView().GetViewport().Left + halfWidth;
+        int labelRight = this.GetView().GetViewport().Right - halfWidth;
         NativeGdi.Rect rect = new NativeGdi.Rect(0, -1, 0, top - 1);
         int minorX;
         nint hpen = NativeGdi.CreatePen((int)this.gridPenStyle, 1, NativeGdi.ToColorRef(this.gridColor));
         try
         {
-            x = this.GetViewport().GetBounds().Left + (int) Math.Round((value - this.XMin) * this.GetViewport().GetScale());
+            x = this.GetView().GetViewport().Left + (int) Math.Round((value - this.XMin) * this.GetView().GetInverseZoom());
             int i = 1;
             while (i < this.xMinorCount)
             {
                 minorX = x - i * this.xMinorSpacing;
-                if (minorX <= this.GetViewport().GetBounds().Left)
+                if (minorX <= this.GetView().GetViewport().Left)
                 {
                     break;
                 }
@@ -524,7 +524,7 @@ private IndexCollection labelWidths = new IndexCollection();
             }
             while (value < this.XMax)
             {
-                x = this.GetViewport().GetBounds().Left + (int) Math.Round((value - this.XMin) * this.GetViewport().GetScale());
+                x = this.GetView().GetViewport().Left + (int) Math.Round((value - this.XMin) * this.GetView().GetInverseZoom());
                 NativeGdi.DrawLine(hdc, x, top - 1, x, top + 6);
                 i = 1;
                 while (i < this.xMinorCount)
@@ -533,10 +533,10 @@ private IndexCollection labelWidths = new IndexCollection();
                     NativeGdi.DrawLine(hdc, minorX, top + 2, minorX, top + 6);
                     i++;
                 }
-                if (this.GetShowGrid() && x > this.GetViewport().GetBounds().Left)
+                if (this.GetShowGrid() && x > this.GetView().GetViewport().Left)
                 {
                     nint oldPen = NativeGdi.SelectObject(hdc, hpen);
-                    NativeGdi.DrawLine(hdc, x, top + 6, x, this.GetViewport().GetBounds().Bottom + this.GetViewport().GetExtraHeight());
+                    NativeGdi.DrawLine(hdc, x, top + 6, x, this.GetView().GetViewport().Bottom + this.GetView().GetVerticalPrecision());
                     NativeGdi.SelectObject(hdc, oldPen);
                 }
                 if (x >= labelLeft & x < labelRight)
@@ -554,7 +554,7 @@ private IndexCollection labelWidths = new IndexCollection();
         {
             NativeGdi.DeleteObject(hpen);
         }
-        NativeGdi.DrawLine(hdc, this.GetViewport().GetBounds().Left, top + 6, this.GetViewport().GetBounds().Right + this.GetViewport().GetExtraWidth(), top + 6);
+        NativeGdi.DrawLine(hdc, this.GetView().GetViewport().Left, top + 6, this.GetView().GetViewport().Right + this.GetView().GetHorizontalPrecision(), top + 6);
     }
     
     private int GetLabelWidth(int index, string text, nint hdc)
@@ -582,24 +582,24 @@ private IndexCollection labelWidths = new IndexCollection();
     {
         int halfHeight = this.yLabelHeight / 2;
         int y;
-        int left = this.GetViewport().GetBounds().Left - 6;
+        int left = this.GetView().GetViewport().Left - 6;
         double value = System.Math.Floor((MathTools.RoundToMultiple(this.YMax - this.YMin, this.yStep) - this.YMin) / this.yStep);
         value = MathTools.RoundToMultiple(this.YMax - this.YMin, this.yStep) - this.yStep * value;
-        int top = this.GetViewport().GetBounds().Top + halfHeight;
-        int bottom = this.GetViewport().GetBounds().Bottom - halfHeight;
+        int top = this.GetView().GetViewport().Top + halfHeight;
+        int bottom = this.GetView().GetViewport().Bottom - halfHeight;
         int labelIndex = 0;
         NativeGdi.Rect rect = new NativeGdi.Rect(0, 0, left, this.yLabelHeight);
         int minorY;
         nint hpen = NativeGdi.CreatePen((int)this.gridPenStyle, 1, NativeGdi.ToColorRef(this.gridColor));
         try
         {
-            y = this.GetViewport().GetBounds().Top + (int) System.Math.Round((value - this.YMin) * this.GetViewport().GetScale());
+            y = this.GetView().GetViewport().Top + (int) System.Math.Round((value - this.YMin) * this.GetView().GetInverseZoom());
             int i = 1;
             int halfText;
             while (i < this.yMinorCount)
             {
                 minorY = y - i * this.yMinorSpacing;
-                if (minorY <= this.GetViewport().GetBounds().Top)
+                if (minorY <= this.GetView().GetViewport().Top)
                 {
                     break;
                 }
@@ -608,7 +608,7 @@ private IndexCollection labelWidths = new IndexCollection();
             }
             while (value < this.YMax)
             {
-                y = this.GetViewport().GetBounds().Top + (int) System.Math.Round((value - this.YMin) * this.GetViewport().GetScale());
+                y = this.GetView().GetViewport().Top + (int) System.Math.Round((value - this.YMin) * this.GetView().GetInverseZoom());
                 NativeGdi.DrawLine(hdc, left, y, left + 6, y);
                 i = 1;
                 while (i < this.yMinorCount)
@@ -617,10 +617,10 @@ private IndexCollection labelWidths = new IndexCollection();
                     NativeGdi.DrawLine(hdc, left + 2, minorY, left + 6, minorY);
                     i++;
                 }
-                if (this.GetShowGrid() && y > this.GetViewport().GetBounds().Top)
+                if (this.GetShowGrid() && y > this.GetView().GetViewport().Top)
                 {
                     nint oldPen = NativeGdi.SelectObject(hdc, hpen);
-                    NativeGdi.DrawLine(hdc, left + 6, y, this.GetViewport().GetBounds().Right + this.GetViewport().GetExtraWidth(), y);
+                    NativeGdi.DrawLine(hdc, left + 6, y, this.GetView().GetViewport().Right + this.GetView().GetHorizontalPrecision(), y);
                     NativeGdi.SelectObject(hdc, oldPen);
                 }
                 if (y >= top & y < bottom)
@@ -640,7 +640,7 @@ private IndexCollection labelWidths = new IndexCollection();
         {
             NativeGdi.DeleteObject(hpen);
         }
-        NativeGdi.DrawLine(hdc, left + 6, this.GetViewport().GetBounds().Top, left + 6, this.GetViewport().GetBounds().Bottom + this.GetViewport().GetExtraHeight());
+        NativeGdi.DrawLine(hdc, left + 6, this.GetView().GetViewport().Top, left + 6, this.GetView().GetViewport().Bottom + this.GetView().GetVerticalPrecision());
     }
     
     protected  override string GetDisplayName()
@@ -651,12 +651,12 @@ private IndexCollection labelWidths = new IndexCollection();
     public  override void UpdateLayout()
     {
         base.UpdateLayout();
-        this.scaleChanged = !MathTools.AlmostEquals(this.lastScale, this.GetViewport().GetScale());
+        this.scaleChanged = !MathTools.AlmostEquals(this.lastScale, this.GetView().GetInverseZoom());
         if (this.scaleChanged)
         {
             this.xLabelWidth = -1;
             this.yLabelHeight = -1;
-            this.lastScale = this.GetViewport().GetScale();
+            this.lastScale = this.GetView().GetInverseZoom();
         }
         if (this.scaleChanged | !MathTools.AlmostEquals(this.lastYMin, this.YMin))
         {
@@ -816,7 +816,7 @@ public int SelectedIndex = -1;
     private bool IsDrawable(BranchNode node)
     {
         bool result;
-        if (node.Enabled)
+        if (node.Active)
         {
             if (node.Kind == NodeKind.Point)
             {

@@ -6,11 +6,11 @@ namespace LinearCutter
 {
   public sealed partial class ThisAddIn
   {
-    private MsOfficeSupport.ExcelSupport fExcelManager = new MsOfficeSupport.ExcelSupport();
+    private ExcelHelper fExcelManager = new ExcelHelper();
 
     private void ThisAddIn_Startup(object sender, System.EventArgs e)
     {
-      fExcelManager.AppObject = Application;
+      fExcelManager.ExcelApplication = Application;
     }
 
     private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
@@ -22,6 +22,15 @@ namespace LinearCutter
       LinearCutterRibbon lCreate = new LinearCutterRibbon();
       lCreate.fctExcelSupport = fExcelManager;
       return Globals.Factory.GetRibbonFactory().CreateRibbonManager(new IRibbonExtension[] {lCreate});
+    }
+
+    private RuntimeCutter fRuntimeCutter;
+
+    protected override object RequestComAddInAutomationService()
+    {
+      if (fRuntimeCutter == null)
+        fRuntimeCutter = new RuntimeCutter();
+      return fRuntimeCutter;
     }
 
     #region VSTO と ThisAddin のコード

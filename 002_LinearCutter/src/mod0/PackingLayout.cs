@@ -358,6 +358,6 @@ public sealed class PackingLayout : ThrottledUpdater
                 Assign(secondaryBuckets, lengths[j], lengthCounts[j]);
             }
         }
-        solver.GetContainers().Compact();
+        solver.GetContainers().ClearItems();
     }
 }

@@ -85,7 +85,7 @@ public abstract class TrialLicenseBase
 
 	public ulong ParseKey(string text)
 	{
-		return ArrayHelpers.ParseUnsignedHex(text);
+		return TextConvert.TextSupport.GetHashCode(text);
 	}
 
 	private bool VerifyUserKey(ulong key, string text)

@@ -181,12 +181,12 @@ public sealed class ScrollSynchronizer
         scrolledX = originX;
         if (GetHorizontalBar() != null)
         {
-            scrolledX += (double) (GetHorizontalBar().Value * GetZoom());
+            scrolledX += (double) (GetHorizontalBar().Value * GetScale());
         }
         scrolledY = originY;
         if (GetVerticalBar() != null)
         {
-            scrolledY += (double) (GetVerticalBar().Value * GetZoom());
+            scrolledY += (double) (GetVerticalBar().Value * GetScale());
         }
     }
 
@@ -208,12 +208,12 @@ public sealed class ScrollSynchronizer
         }
     }
 
-    public double GetZoom()
+    public double GetScale()
     {
         return zoom;
     }
 
-    public void SetZoom(double newZoom)
+    public void SetScale(double newZoom)
     {
         if (IsZoomAllowed(newZoom))
         {
@@ -350,22 +350,22 @@ public sealed class ScrollSynchronizer
         }
     }
 
-    public double GetRightEdge()
+    public double GetScrollX()
     {
-        return scrolledX + (((double) viewport.Width) * GetZoom()) * 0.5;
+        return scrolledX + (((double) viewport.Width) * GetScale()) * 0.5;
     }
 
-    public void ScrollToX(double centerX)
+    public void SetScrollX(double centerX)
     {
         CenterHorizontal(centerX);
     }
 
-    public double GetBottomEdge()
+    public double GetScrollY()
     {
-        return scrolledY + (((double) viewport.Height) * GetZoom()) * 0.5;
+        return scrolledY + (((double) viewport.Height) * GetScale()) * 0.5;
     }
 
-    public void ScrollToY(double centerY)
+    public void SetScrollY(double centerY)
     {
         CenterVertical(centerY);
     }

@@ -8,7 +8,7 @@ public sealed class SearchSolver : SearchBase
     private RepeatedCompaction compaction = new RepeatedCompaction();
     private PartitionSolver2 partitionSolver = new PartitionSolver2();
     private LocalSearchSolver localSearch = new LocalSearchSolver();
-    private SecondBoundChecker secondBoundChecker = new SecondBoundChecker();
+    private LocalSearchSolver secondBoundChecker = new LocalSearchSolver();
     private ProcessingPipeline pipeline = new ProcessingPipeline();
     private BoundCalculator boundCalculator = new BoundCalculator();
     private WeightComparer comparer;

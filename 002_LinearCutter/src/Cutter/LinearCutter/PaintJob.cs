@@ -238,7 +238,7 @@ public abstract class CPaintJob
         return String.Format(StringResolver.Resolve(-605698987), SheetName, column, row);
     }
 
-    protected string CoordinateLocation(string firstColumn, string lastColumn, int row)
+    protected string RangeAddress(string firstColumn, string lastColumn, int row)
     {
         if (firstColumn != lastColumn)
         {
@@ -250,10 +250,10 @@ public abstract class CPaintJob
         return singleCoor;
     }// coordinateLocation
 
-    protected string CoordinateLocation(string firstColumn, int columnCount, int row)
+    protected string RangeAddress(string firstColumn, int columnCount, int row)
     {
         string lastColumn = ExcelHelper.ColumnLetters(firstColumn, columnCount - 1);
-        return CoordinateLocation(firstColumn, lastColumn, row);
+        return RangeAddress(firstColumn, lastColumn, row);
     }
 
     private bool CreateImage(string name, ref int row)
@@ -306,13 +306,13 @@ public abstract class CPaintJob
         Book = new LayerCollection();
         new ChartLayerBuilder(Book, Table.FirstAdjacency, Table.SecondAdjacency, Table.Statistics, 8, 8);
 
-        GridLabelRenderer labels = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699900));
+        GridLabelRenderer labels = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699900));
         if (labels != null)
         {
             labels.SetShowTopLabels(false);
             labels.SetShowSelectionBadge(false);
         }
-        labels = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699863));
+        labels = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699863));
         if (labels != null)
         {
             labels.SetShowTopLabels(false);
@@ -334,17 +334,17 @@ public abstract class CPaintJob
 
     private void SelectPage(int page)
     {
-        GridLabelRenderer labels = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699900));
+        GridLabelRenderer labels = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699900));
         if (labels != null)
         {
             labels.SetSelectedIndex(page);
         }
-        labels = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699863));
+        labels = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699863));
         if (labels != null)
         {
             labels.SetSelectedIndex(page);
         }
-        ChartItem item = (ChartItem)Book.Find(StringResolver.Resolve(-605699841));
+        ChartItem item = (ChartItem)Book.GetLayer(StringResolver.Resolve(-605699841));
         if (item != null)
         {
             item.SetSelectedIndex(page);
@@ -607,10 +607,10 @@ public abstract class CPaintJob
         if (Options.IsOptionThree())
         {
             SetupImageClasses();
-            for (int page = 0; page < Table.AddedItems.Count; page++)
+            for (int page = 0; page < Table.BarGroups.Count; page++)
             {
                 SheetName = PaintJobSheetName(page + 1);
-                GridOffset item = Table.AddedItems[page];
+                GridOffset item = Table.BarGroups[page];
                 WritePage(item.Start, item.Count);
             }
         }

@@ -168,7 +168,7 @@ public abstract class SearchSolverBase : ThrottledUpdater
 
         mSwapAttempts++;
         int i, idx;
-        if (path.GetCount() > 1 && mBuckets.Find(volume, out idx) == volume)
+        if (path.GetCount() > 1 && mBuckets.Floor(volume, out idx) == volume)
         {
             ToggleItem(idx, true);
             Selection[idx] = true;

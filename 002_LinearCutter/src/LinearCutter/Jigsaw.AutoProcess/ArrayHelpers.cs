@@ -14,7 +14,7 @@ public sealed class ArrayHelpers
 		return array;
 	}
 
-	public static void Reorder(List<string> values, IndexCollection order)
+	public static void PermuteList(List<string> values, IndexCollection order)
 	{
 		string[] array = new string[order.GetCount()];
 		for (int i = 0; i < order.GetCount(); i++)
@@ -27,20 +27,9 @@ public sealed class ArrayHelpers
 		}
 	}
 
-	public static ulong ParseUnsignedHex(string text)
-	{
-		Crc32Calculator crc = new Crc32Calculator();
-		int num = text.Length / 2;
-		string str = text.Substring(0, num);
-		ulong num2 = crc.ComputeString(str);
-		str = text.Substring(num);
-		ulong num3 = crc.ComputeString(str);
-		return (num2 << 32) + num3;
-	}
-
 	public static long ParseSignedHex(string text)
 	{
-		ulong num = ArrayHelpers.ParseUnsignedHex(text) >> 1;
+		ulong num = TextConvert.TextSupport.GetHashCode(text) >> 1;
 		return (long)num;
 	}
 }

@@ -491,7 +491,7 @@ public sealed class CodeEntryDialog : Form
   }
   private string GetDirectionRule()
   {
-    return tbTimeLimit.Text + ":" + tbConvergence.Text + ":" + tbGridSize.Text + ":" + tbNumThreads.Text;
+    return tbTimeLimit.Text + "-" + tbConvergence.Text + "-" + tbGridSize.Text + "-" + tbNumThreads.Text;
   }
   public string GetCode()
   {
@@ -516,7 +516,7 @@ public sealed class CodeEntryDialog : Form
   {
     var tb = (TextBox)sender;
     char t = e.KeyChar;
-    var isNumber = KeyFilter2.IsAcceptedKey(tb.Text, t);
+    var isNumber = CharacterFilter.IsAllowedChar(tb.Text, t);
     e.Handled = !isNumber;
     base.OnKeyPress(e);
     if (isNumber && tb.Text.Length == 3)

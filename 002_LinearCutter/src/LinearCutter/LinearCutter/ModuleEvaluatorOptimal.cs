@@ -17,9 +17,9 @@ public sealed class BinPackingBound : SearchBase2
   }
   private bool FindUnfilledSize()
   {
-    double upperLimit = Host.GetMaxProfileLength() * 0.5;
-    double lowerLimit = Host.GetMaxProfileLength() / 3d;
-    int c = Host.GetFirstPointer();
+    double upperLimit = Host.GetCapacity() * 0.5;
+    double lowerLimit = Host.GetCapacity() / 3d;
+    int c = Host.GetFirstFree();
     selectionSum = 0;
     selectionSumMax = 0;
     itemsInDriveMax = -1;
@@ -27,33 +27,33 @@ public sealed class BinPackingBound : SearchBase2
     itemsInDrive = 0;
     while (c != -1)
     {
-      if (Host.GetProfiles()[c] > upperLimit)
+      if (Host.GetWeights()[c] > upperLimit)
       {
         selectionSum++;
         itemsInDriveMax = c;
       }
-      else if (Host.GetProfiles()[c] > lowerLimit)
+      else if (Host.GetWeights()[c] > lowerLimit)
       {
         selectionSumMax++;
-        itemsInDrive += Host.GetProfiles()[c];
+        itemsInDrive += Host.GetWeights()[c];
         cuttersUsedMax = c;
       }
-      c = Host.GetNextPointerTo(c);
+      c = Host.FindNextFree(c);
     }
     return itemsInDriveMax != -1 && cuttersUsedMax != -1;
   }
   private void FindLeftOvers()
   {
     int itemsSmall = itemsInDriveMax;
-    int itemsLarge = Host.GetNextPointerTo(itemsInDriveMax);
+    int itemsLarge = Host.FindNextFree(itemsInDriveMax);
     while (itemsSmall != -1 && itemsLarge <= cuttersUsedMax)
     {
-      if (Host.GetProfiles()[itemsSmall] + Host.GetProfiles()[itemsLarge] <= Host.GetMaxProfileLength())
+      if (Host.GetWeights()[itemsSmall] + Host.GetWeights()[itemsLarge] <= Host.GetCapacity())
       {
         selectionSumMax--;
-        itemsSmall = Host.GetPreviousPointerTo(itemsSmall);
+        itemsSmall = Host.FindPreviousSlot(itemsSmall);
       }
-      itemsLarge = Host.GetNextPointerTo(itemsLarge);
+      itemsLarge = Host.FindNextFree(itemsLarge);
     }
     selectionSumMax *= 0.5;
   }
@@ -64,20 +64,20 @@ public sealed class BinPackingBound : SearchBase2
     int loadedLength = 0;
     int filledCount = 0;
     itemsSmall = itemsInDriveMax;
-    itemsLarge = Host.GetNextPointerTo(cuttersUsedMax);
+    itemsLarge = Host.FindNextFree(cuttersUsedMax);
     bestFillRatio = 0;
     while (itemsSmall != -1 && itemsLarge != -1)
     {
-      int itemsLoad = Host.GetProfiles()[itemsLarge];
-      if (Host.GetProfiles()[itemsSmall] <= Host.GetMaxProfileLength() - itemsLoad)
+      int itemsLoad = Host.GetWeights()[itemsLarge];
+      if (Host.GetWeights()[itemsSmall] <= Host.GetCapacity() - itemsLoad)
       {
-        filledLength += Host.GetProfiles()[itemsSmall];
+        filledLength += Host.GetWeights()[itemsSmall];
         filledCount++;
-        itemsSmall = Host.GetPreviousPointerTo(itemsSmall);
+        itemsSmall = Host.FindPreviousSlot(itemsSmall);
       }
       loadedLength += itemsLoad;
-      itemsLarge = Host.GetNextPointerTo(itemsLarge);
-      double trialRatio = (filledLength + loadedLength) / Host.GetMaxProfileLength() - filledCount - selectionSumMax;
+      itemsLarge = Host.FindNextFree(itemsLarge);
+      double trialRatio = (filledLength + loadedLength) / Host.GetCapacity() - filledCount - selectionSumMax;
       if (trialRatio > bestFillRatio)
       {
         bestFillRatio = trialRatio;
@@ -87,7 +87,7 @@ public sealed class BinPackingBound : SearchBase2
   protected override void OnExecute()
   {
     neededSizes = 0;
-    if (Host.GetNumberOfCuts() == 0)
+    if (Host.GetFreeCount() == 0)
     {
       return;
     }

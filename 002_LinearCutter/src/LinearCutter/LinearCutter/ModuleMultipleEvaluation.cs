@@ -27,14 +27,14 @@ public sealed class KnapsackSearch : ConstrainedSearchBase
   }
   private void UpdateSelectionsBySize(int size)
   {
-    Listener.Reset();
-    Listener.GetTargetDrive().SetAll(false);
+    Listener.UnmarkAll();
+    Listener.GetAvailableFlags().SetAll(false);
     for (int i = 0; i < GetItemCount(); i++)
     {
       if (profileSizeIndexes[i] == size)
       {
-        Listener.AddItemByCapacity(i);
-        Listener.GetTargetDrive()[i] = true;
+        Listener.Unmark(i);
+        Listener.GetAvailableFlags()[i] = true;
       }
     }
   }
@@ -83,12 +83,12 @@ public sealed class KnapsackSearch : ConstrainedSearchBase
     hSolver.SetCapacity(GetCapacity());
     hSolver.Solve();
 
-    Listener.SetAllSelections();
+    Listener.UnmarkAll();
     for (int i = 0; i < GetItemCount(); i++)
     {
       if (hSolver[i])
       {
-        Listener.AddSelection(i);
+        Listener.Mark(i);
       }
     }
     for (int i = 0; i < GetItemCount(); i++)
@@ -115,7 +115,7 @@ public sealed class KnapsackSearch : ConstrainedSearchBase
       // Forget current value
       optimalSize = optimalSizeIndexes.Floor(optimalSize - 1);
     }
-    Listener.GetTargetDrive().SetAll(true);
-    Listener.SetAllSelections();
+    Listener.GetAvailableFlags().SetAll(true);
+    Listener.UnmarkAll();
   }
 }

@@ -1,21 +1,21 @@
 [System.Runtime.InteropServices.ComVisible(false)]
 public struct GridOffset
 {
-    public int X;
-    public int Y;
+    public int Start;
+    public int Count;
     public double Factor;
 
     public GridOffset(int x, int y)
     {
-        X = x;
-        Y = y;
+        Start = x;
+        Count = y;
         Factor = 1.0;
     }
 
     public GridOffset(int x, int y, double factor)
     {
-        X = x;
-        Y = y;
+        Start = x;
+        Count = y;
         Factor = factor;
     }
 }

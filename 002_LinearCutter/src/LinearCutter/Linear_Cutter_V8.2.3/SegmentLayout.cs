@@ -152,32 +152,32 @@ public sealed class SegmentLayout : ComponentTree
 
     private int CompareByPosition(Segment first, Segment second)
     {
-        if (first.cfd && second.cfd)
+        if (first.IsVertical && second.IsVertical)
         {
-            if (first.cfb == second.cfb)
+            if (first.StartY == second.StartY)
             {
-                return Math.Sign(first.cez - second.cez);
+                return Math.Sign(first.StartX - second.StartX);
             }
-            return Math.Sign(first.cfb - second.cfb);
+            return Math.Sign(first.StartY - second.StartY);
         }
         else
         {
-            if (first.cez == second.cez)
+            if (first.StartX == second.StartX)
             {
-                return Math.Sign(first.cfb - second.cfb);
+                return Math.Sign(first.StartY - second.StartY);
             }
-            return Math.Sign(first.cez - second.cez);
+            return Math.Sign(first.StartX - second.StartX);
         }
     }
 
     private int CompareByLevel(Segment first, Segment second)
     {
-        int result = Math.Sign(first.cfg - second.cfg);
+        int result = Math.Sign(first.Rank - second.Rank);
         if (result == 0)
         {
-            if (first.cfd != second.cfd)
+            if (first.IsVertical != second.IsVertical)
             {
-                if (first.cfd)
+                if (first.IsVertical)
                 {
                     result = -1;
                 }
@@ -202,13 +202,13 @@ public sealed class SegmentLayout : ComponentTree
         while (index < list.Count)
         {
             Segment segment = list[index];
-            if (segment.cfd)
+            if (segment.IsVertical)
             {
-                verticalIndex.Add(segment.cez, index);
+                verticalIndex.Add(segment.StartX, index);
             }
             else
             {
-                horizontalIndex.Add(segment.cfb, index);
+                horizontalIndex.Add(segment.StartY, index);
             }
             index++;
         }
@@ -235,7 +235,7 @@ public sealed class SegmentLayout : ComponentTree
             while (index < bucket.Count)
             {
                 Segment item = bucket[index];
-                if (!current.cfh(item))
+                if (!current.Merge(item))
                 {
                     current = item;
                     segments.Add(current);
@@ -257,25 +257,25 @@ public sealed class SegmentLayout : ComponentTree
             {
                 int segmentIndex = indices[j];
                 Segment segment = segments[segmentIndex];
-                if (segment.cfa > left && segment.cez < right && segment.cfg == -1)
+                if (segment.EndX > left && segment.StartX < right && segment.Rank == -1)
                 {
-                    if (segment.cez < left)
+                    if (segment.StartX < left)
                     {
-                        Segment part = new Segment(segment.cez, segment.cfb, left, segment.cfc);
-                        segment.cez = left;
+                        Segment part = new Segment(segment.StartX, segment.StartY, left, segment.EndY);
+                        segment.StartX = left;
                         segments.Add(part);
                         indices.Add(segments.Count - 1);
                     }
-                    if (segment.cfa > right)
+                    if (segment.EndX > right)
                     {
-                        Segment part = new Segment(right, segment.cfb, segment.cfa, segment.cfc);
-                        segment.cfa = right;
+                        Segment part = new Segment(right, segment.StartY, segment.EndX, segment.EndY);
+                        segment.EndX = right;
                         segments.Add(part);
                         indices.Add(segments.Count - 1);
                     }
-                    if (segment.cez == left && segment.cfa == right)
+                    if (segment.StartX == left && segment.EndX == right)
                     {
-                        segment.cfg = level;
+                        segment.Rank = level;
                         found = segmentIndex;
                         break;
                     }
@@ -288,8 +288,8 @@ public sealed class SegmentLayout : ComponentTree
                     start = top;
                 }
                 Segment segment = segments[found];
-                SplitVertical(level + 1, left, start, right, segment.cfb);
-                start = segment.cfb;
+                SplitVertical(level + 1, left, start, right, segment.StartY);
+                start = segment.StartY;
             }
             key = horizontalIndex.Ceiling(key + 1);
         }
@@ -309,25 +309,25 @@ public sealed class SegmentLayout : ComponentTree
             {
                 int segmentIndex = indices[j];
                 Segment segment = segments[segmentIndex];
-                if (segment.cfc > top && segment.cfb < bottom && segment.cfg == -1)
+                if (segment.EndY > top && segment.StartY < bottom && segment.Rank == -1)
                 {
-                    if (segment.cfb < top)
+                    if (segment.StartY < top)
                     {
-                        Segment part = new Segment(segment.cez, segment.cfb, segment.cfa, top);
-                        segment.cfb = top;
+                        Segment part = new Segment(segment.StartX, segment.StartY, segment.EndX, top);
+                        segment.StartY = top;
                         segments.Add(part);
                         indices.Add(segments.Count - 1);
                     }
-                    if (segment.cfc > bottom)
+                    if (segment.EndY > bottom)
                     {
-                        Segment part = new Segment(segment.cez, bottom, segment.cfa, segment.cfc);
-                        segment.cfc = bottom;
+                        Segment part = new Segment(segment.StartX, bottom, segment.EndX, segment.EndY);
+                        segment.EndY = bottom;
                         segments.Add(part);
                         indices.Add(segments.Count - 1);
                     }
-                    if (segment.cfb == top && segment.cfc == bottom)
+                    if (segment.StartY == top && segment.EndY == bottom)
                     {
-                        segment.cfg = level;
+                        segment.Rank = level;
                         found = segmentIndex;
                         break;
                     }
@@ -340,8 +340,8 @@ public sealed class SegmentLayout : ComponentTree
                     start = left;
                 }
                 Segment segment = segments[found];
-                SplitHorizontal(level + 1, start, top, segment.cez, bottom);
-                start = segment.cez;
+                SplitHorizontal(level + 1, start, top, segment.StartX, bottom);
+                start = segment.StartX;
             }
             key = verticalIndex.Ceiling(key + 1);
         }
@@ -353,8 +353,8 @@ public sealed class SegmentLayout : ComponentTree
     {
         foreach (Segment item in segments)
         {
-            if (item.cfi(GetTertiaryIndex(), GetSecondaryIndex()))
-                return item.cfd;
+            if (item.CrossesSheet(GetTertiaryIndex(), GetSecondaryIndex()))
+                return item.IsVertical;
         }
         return false;
     }
@@ -362,7 +362,7 @@ public sealed class SegmentLayout : ComponentTree
     private void CheckUnassigned()
     {
         if (segments.Count > 0
-            && segments[0].cfg == -1)
+            && segments[0].Rank == -1)
         {
             errorMessage = string.Format("Empty_{0}_{1}_{2}", GetTertiaryIndex(), GetSecondaryIndex(), segments.Count);
         }
@@ -561,8 +561,8 @@ public sealed class SegmentLayout : ComponentTree
             else
             {
                 arc.isMirrored = node.IsNegative();
-                arc.showLabel = node.age;
-                if (node.age)
+                arc.showLabel = node.IsMarked;
+                if (node.IsMarked)
                 {
                     double angle = 180.0 - arc.startAngle;
                     arc.startAngle = 180.0 - arc.endAngle;
@@ -629,14 +629,14 @@ public sealed class SegmentLayout : ComponentTree
         }
         if (directMode)
         {
-            ArrangeChain(parent, layoutNode.Owner.cck, layoutNode.X, layoutNode.Y, layoutNode.Owner.ccj, ref counter);
+            ArrangeChain(parent, layoutNode.Owner.Root, layoutNode.X, layoutNode.Y, layoutNode.Owner.IsHorizontal, ref counter);
         }
         else
         {
-            ArrangeBranch(parent, layoutNode.Owner.cck, layoutNode.X, layoutNode.Y, layoutNode.Owner.ccj, ref counter);
+            ArrangeBranch(parent, layoutNode.Owner.Root, layoutNode.X, layoutNode.Y, layoutNode.Owner.IsHorizontal, ref counter);
         }
-        ArrangeLayout(layoutNode.Owner.cck, layoutNode.LeftChild, ref counter);
-        ArrangeLayout(layoutNode.Owner.cck, layoutNode.RightChild, ref counter);
+        ArrangeLayout(layoutNode.Owner.Root, layoutNode.LeftChild, ref counter);
+        ArrangeLayout(layoutNode.Owner.Root, layoutNode.RightChild, ref counter);
     }
 
     private void AddPart(DualValueNode part, int x, int y)
@@ -667,22 +667,22 @@ public sealed class SegmentLayout : ComponentTree
     private BranchNode CreateBranch(Segment segment)
     {
         BranchNode branch = new BranchNode();
-        if (segment.cff)
+        if (segment.IsAngle)
         {
-            branch.StartPoint.ehl = (double)segment.cez * scale;
-            branch.StartPoint.ehm = (double)segment.cfe;
-            branch.EndPoint.ehl = 0.0;
-            branch.EndPoint.ehm = 0.0;
+            branch.StartPoint.X = (double)segment.StartX * scale;
+            branch.StartPoint.Y = (double)segment.Angle;
+            branch.EndPoint.X = 0.0;
+            branch.EndPoint.Y = 0.0;
             branch.Kind = NodeKind.Angle;
         }
         else
         {
-            branch.StartPoint.ehl = (double)segment.cez * scale;
-            branch.EndPoint.ehl = (double)segment.cfa * scale;
-            branch.StartPoint.ehm = (double)segment.cfb * scale;
-            branch.EndPoint.ehm = (double)segment.cfc * scale;
+            branch.StartPoint.X = (double)segment.StartX * scale;
+            branch.EndPoint.X = (double)segment.EndX * scale;
+            branch.StartPoint.Y = (double)segment.StartY * scale;
+            branch.EndPoint.Y = (double)segment.EndY * scale;
             branch.Kind = NodeKind.Line;
-            branch.SourceIndex = segment.cfg;
+            branch.SourceIndex = segment.Rank;
         }
         return branch;
     }
@@ -716,20 +716,20 @@ public sealed class SegmentLayout : ComponentTree
     {
         while (chain != null)
         {
-            ApplyOrientation(chain.cck);
+            ApplyOrientation(chain.Root);
 
 
-            if (chain.ccq() != null)
+            if (chain.GetBranch() != null)
             {
-                ApplyOrientationChain(chain.ccq());
+                ApplyOrientationChain(chain.GetBranch());
             }
-            chain = chain.cco();
+            chain = chain.GetNext();
         }
     }
 
     private void ApplyOrientationAll()
     {
-        for (int i = 0; i < Items.fjw(); i++)
+        for (int i = 0; i < Items.GetCount(); i++)
         {
             ApplyOrientationChain(Items[i]);
         }
@@ -737,7 +737,7 @@ public sealed class SegmentLayout : ComponentTree
 
     private void CountItems()
     {
-        totalCount = Items.fjw();
+        totalCount = Items.GetCount();
     }
 
     private BranchNode BuildPath(NodeChain chain)
@@ -758,7 +758,7 @@ public sealed class SegmentLayout : ComponentTree
         {
             return "Toolpath - Het aantal te produceren stukken is gelijk aan 0!";
         }
-        if (Items.fjw() == 0)
+        if (Items.GetCount() == 0)
         {
             return "Toolpath - Er dient minstens 1 tekening geselecteerd te worden!";
         }
@@ -785,9 +785,9 @@ public sealed class SegmentLayout : ComponentTree
 
     private bool IsTerminalChain(NodeChain chain)
     {
-        return chain != null && chain.cck.IsTerminal()
-            && (chain.cco() == null || chain.cco().cck.IsTerminal())
-            && (chain.ccq() == null || chain.ccq().cck.IsTerminal());
+        return chain != null && chain.Root.IsTerminal()
+            && (chain.GetNext() == null || chain.GetNext().Root.IsTerminal())
+            && (chain.GetBranch() == null || chain.GetBranch().Root.IsTerminal());
     }
 
     private bool FillsCorner(int x, int y, int width, int height)
@@ -835,12 +835,12 @@ public sealed class SegmentLayout : ComponentTree
         }
         AddRectangle(layoutNode.X, layoutNode.Y, layoutNode.Width, layoutNode.Height);
         NodeChain owner = layoutNode.Owner;
-        if (IsTerminalChain(owner.ccq()))
+        if (IsTerminalChain(owner.GetBranch()))
         {
-            DualValueNode part = (DualValueNode)owner.ccq().cck;
-            if (owner.ccj)
+            DualValueNode part = (DualValueNode)owner.GetBranch().Root;
+            if (owner.IsHorizontal)
             {
-                AddParts(part, layoutNode.X, layoutNode.GetBottomEdge(), owner.ccj);
+                AddParts(part, layoutNode.X, layoutNode.GetBottomEdge(), owner.IsHorizontal);
                 if (closeCorners && FillsCorner(layoutNode.X, layoutNode.GetBottomEdge(), part.GetValue2(), part.GetStoredValue()))
                 {
                     AddSegment(layoutNode.GetRightEdge(), layoutNode.GetBottomEdge(), layoutNode.GetRightEdge(), GetSecondaryIndex());
@@ -848,19 +848,19 @@ public sealed class SegmentLayout : ComponentTree
             }
             else
             {
-                AddParts(part, layoutNode.GetRightEdge(), layoutNode.Y, owner.ccj);
+                AddParts(part, layoutNode.GetRightEdge(), layoutNode.Y, owner.IsHorizontal);
                 if (closeCorners && FillsCorner(layoutNode.GetRightEdge(), layoutNode.Y, part.GetValue2(), part.GetStoredValue()))
                 {
                     AddSegment(layoutNode.GetRightEdge(), layoutNode.GetBottomEdge(), GetTertiaryIndex(), layoutNode.GetBottomEdge());
                 }
             }
         }
-        if (IsTerminalChain(owner.cco()))
+        if (IsTerminalChain(owner.GetNext()))
         {
-            DualValueNode part = (DualValueNode)owner.cco().cck;
-            if (owner.ccj)
+            DualValueNode part = (DualValueNode)owner.GetNext().Root;
+            if (owner.IsHorizontal)
             {
-                AddParts(part, layoutNode.GetRightEdge(), layoutNode.Y, owner.ccj);
+                AddParts(part, layoutNode.GetRightEdge(), layoutNode.Y, owner.IsHorizontal);
                 if (closeCorners && FillsCorner(layoutNode.GetRightEdge(), layoutNode.Y, part.GetValue2(), part.GetStoredValue()))
                 {
                     AddSegment(layoutNode.GetRightEdge(), layoutNode.GetBottomEdge(), GetTertiaryIndex(), layoutNode.GetBottomEdge());
@@ -868,7 +868,7 @@ public sealed class SegmentLayout : ComponentTree
             }
             else
             {
-                AddParts(part, layoutNode.X, layoutNode.GetBottomEdge(), owner.ccj);
+                AddParts(part, layoutNode.X, layoutNode.GetBottomEdge(), owner.IsHorizontal);
                 if (closeCorners && FillsCorner(layoutNode.X, layoutNode.GetBottomEdge(), part.GetValue2(), part.GetStoredValue()))
                 {
                     AddSegment(layoutNode.GetRightEdge(), layoutNode.GetBottomEdge(), layoutNode.GetRightEdge(), GetSecondaryIndex());
@@ -898,7 +898,7 @@ public sealed class SegmentLayout : ComponentTree
         {
             BranchNode branch = Network[offset + currentIndex];
             int index = currentIndex;
-            if (Items.fjw() > index)
+            if (Items.GetCount() > index)
             {
                 BranchNode path = BuildPath(Items[index]);
                 branch.GetHead().SetPrevious(path);

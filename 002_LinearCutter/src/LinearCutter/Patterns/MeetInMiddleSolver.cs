@@ -144,14 +144,14 @@ public sealed class MeetInMiddleSolver : SearchSolverBase
 		{
 			return true;
 		}
-		Listener.Reset();
+		Listener.UnmarkAll();
 		uint bit = 1u;
 		int index = 0;
 		for (; index < GetItemCount(); index++)
 		{
 			if ((firstMask & bit) > 0u)
 			{
-				Listener.Select(index);
+				Listener.Mark(index);
 			}
 			bit <<= 1;
 		}
@@ -159,7 +159,7 @@ public sealed class MeetInMiddleSolver : SearchSolverBase
 		index = 0;
 		for (; index < GetItemCount(); index++)
 		{
-			if ((secondMask & bit) > 0u && !Listener.CanSelect(index))
+			if ((secondMask & bit) > 0u && !Listener.IsAvailable(index))
 			{
 				return false;
 			}

@@ -36,7 +36,7 @@ public sealed class LayerCollection : NamedPropertyBase
 		layers.Sort(comparer);
 	}
 
-	public Layer Find(string name)
+	public Layer GetLayer(string name)
 	{
 		return (Layer)layersByName[name];
 	}
@@ -46,13 +46,13 @@ public sealed class LayerCollection : NamedPropertyBase
 		layer.SetOrder(GetItemCount());
 		layer.SetView(GetView());
 		layer.SetTable(GetTable());
-		layersByName.Add(layer.GetKey(), layer);
+		layersByName.Add(layer.GetName(), layer);
 		layers.Add(layer);
 	}
 
 	public bool Remove(string name)
 	{
-		Layer layer = this.Find(name);
+		Layer layer = this.GetLayer(name);
 		if (layer == null)
 		{
 			return false;
@@ -75,7 +75,7 @@ public sealed class LayerCollection : NamedPropertyBase
 
 	public bool Move(string name, int delta)
 	{
-		Layer layer = this.Find(name);
+		Layer layer = this.GetLayer(name);
 		if (layer == null)
 		{
 			return false;
@@ -235,7 +235,7 @@ public sealed class LayerCollection : NamedPropertyBase
 		return this.extent;
 	}
 
-	public void SetExtent(Bounds2 value)
+	public void SetBounds(Bounds2 value)
 	{
 		this.extent = value;
 	}
@@ -245,7 +245,7 @@ public sealed class LayerCollection : NamedPropertyBase
 		return this.extentLocked;
 	}
 
-	public void SetExtentLocked(bool value)
+	public void SetFitToView(bool value)
 	{
 		this.extentLocked = value;
 	}

@@ -53,7 +53,7 @@ public sealed class SheetBindings
 		}
 	}
 	
-	public string GetCachedValue(string address)
+	public string GetFormat(string address)
 	{			
 		ControlBinding controlItem = FindBinding(address);
 		
@@ -390,27 +390,27 @@ public sealed class SheetBindings
 		}
 	}
 	
-	public string ReadPrimaryLabel()
+	public string GetTrailingTrimText()
 	{
 		return ReadCell(StringResolver.Resolve(-605698508));
 	}
 	
-	public string ReadSecondaryLabel()
+	public string GetCutLimitText()
 	{
 		return ReadCell(StringResolver.Resolve(-605694199));
 	}
 	
-	public string ReadTertiaryLabel()
+	public string GetLeadingTrimText()
 	{
 		return ReadCell(StringResolver.Resolve(-605698547));
 	}
 	
-	public string ReadQuaternaryLabel()
+	public string GetKerfText()
 	{
 		return ReadCell(StringResolver.Resolve(-605698501));
 	}
 	
-	public string ReadQuinaryLabel()
+	public string GetMinRemnantText()
 	{
 		return ReadCell(StringResolver.Resolve(-605698526));
 	}
@@ -599,7 +599,7 @@ public sealed class SheetBindings
 		WriteCell(StringResolver.Resolve(-605693779), value?StringResolver.Resolve(-605694078):StringResolver.Resolve(-605694053));
 	}
 	
-	public string ReadSenaryLabel() {
+	public string GetDefaultWidthText() {
 		return ReadCell(StringResolver.Resolve(-605698519));
 	}
 	

@@ -187,7 +187,7 @@ public abstract class SolverBase : ThrottledUpdater
     {
         if (chain != null)
         {
-            return ComputeCost(chain.Root, includeTerminals) + ComputeSubtreeCost(chain.GetChild(), includeTerminals) + ComputeSubtreeCost(chain.GetNext(), includeTerminals);
+            return ComputeCost(chain.Root, includeTerminals) + ComputeSubtreeCost(chain.GetBranch(), includeTerminals) + ComputeSubtreeCost(chain.GetNext(), includeTerminals);
         }
         else
         {
@@ -428,7 +428,7 @@ public abstract class SolverBase : ThrottledUpdater
         if (chain != null)
         {
             SetSubtreeActive(chain.Root, active);
-            SetChainActive(chain.GetChild(), active);
+            SetChainActive(chain.GetBranch(), active);
             SetChainActive(chain.GetNext(), active);
         }
     }
@@ -1725,8 +1725,8 @@ public abstract class SolverBase : ThrottledUpdater
         for (int i = 0; i < offsets.Count; i++)
         {
             GridOffset offset = offsets[i];
-            bool isLastLight = ((i == offsets.Count - 1) && sequence.GetWeights()[offset.Index] < 0.75);
-            if (!TryPlaceGroup(sequence, (offset.Index), offset.Offset, width, height, isLastLight)) return false;
+            bool isLastLight = ((i == offsets.Count - 1) && sequence.GetWeights()[offset.Start] < 0.75);
+            if (!TryPlaceGroup(sequence, (offset.Start), offset.Count, width, height, isLastLight)) return false;
         }
 
         return true;
@@ -1800,10 +1800,10 @@ public abstract class SolverBase : ThrottledUpdater
             return null;
         }
 
-        if (chain.GetChild() != null)
+        if (chain.GetBranch() != null)
         {
-            copy.SetChild(CloneChain(chain.GetChild()));
-            if (copy.GetChild() == null)
+            copy.SetBranch(CloneChain(chain.GetBranch()));
+            if (copy.GetBranch() == null)
             {
                 SetChainActive(copy, true);
                 return null;

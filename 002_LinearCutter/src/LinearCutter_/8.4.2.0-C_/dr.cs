@@ -435,7 +435,7 @@ public sealed class LayoutNode
     if (checkOther && chainEnd.CheckTopBoundary(false, out otherPosition))
     {
       if (position == 0 && otherPosition == 0 || position != 0 && otherPosition != 0)
-        return !this.Owner.ccj;
+        return !this.Owner.IsHorizontal;
       if (position == 0)
         return true;
       return false;
@@ -491,7 +491,7 @@ public sealed class LayoutNode
       if (chainEnd.CheckLeftBoundary(false, out otherPosition))
       {
         if (otherPosition == 0 && position == 0 || otherPosition != 0 && position != 0)
-          return this.Owner.ccj;
+          return this.Owner.IsHorizontal;
         if (position == 0)
           return true;
         return false;
@@ -547,13 +547,13 @@ public sealed class LayoutNode
       if (this.IsRightChild())
         return true;
     }
-    if (this.Owner.ccq() != null || this.Owner.cco() != null)
+    if (this.Owner.GetBranch() != null || this.Owner.GetNext() != null)
     {
-      if (this.Owner.ccj)
-        return this.Owner.ccq() != null;
-      return this.Owner.cco() != null;
+      if (this.Owner.IsHorizontal)
+        return this.Owner.GetBranch() != null;
+      return this.Owner.GetNext() != null;
     }
-    return this.Owner.cdi();
+    return this.Owner.ExtendsRight();
   }
 
   private void CollectNodes(LayoutNode node, List<LayoutNode> nodes, ref int maxRight, ref int maxBottom)
@@ -622,13 +622,13 @@ public sealed class LayoutNode
       LabeledArc arc = new LabeledArc(node.Width, node.Height);
       arc.SetX(node.X);
       arc.SetY(node.Y);
-      arc.SetLabelText(string.Format(StringResolver.Resolve(-605691207), (object) node.Owner.cck.agm(), (object) node.X, (object) node.Y));
+      arc.SetLabelText(string.Format(StringResolver.Resolve(-605691207), (object) node.Owner.Root.GetMagnitude(), (object) node.X, (object) node.Y));
       arc.SetLabelIndex(0);
       labels.AddItem(arc);
     }
     layers.RefreshExtent();
-    layers.GetView().asl(new Rectangle(0, 0, pixelWidth - 1, pixelHeight - 1));
-    layers.GetView().asi(viewWidth / (double) pixelWidth);
+    layers.GetView().SetViewport(new Rectangle(0, 0, pixelWidth - 1, pixelHeight - 1));
+    layers.GetView().SetScale(viewWidth / (double) pixelWidth);
     layers.ApplyZoomAll();
     layers.ResizeAll();
     Bitmap bitmap = new Bitmap(pixelWidth + 1, pixelHeight + 1);

@@ -803,7 +803,7 @@ public abstract class SolverBase3 : SolverBase
         if (!IsLayoutValid(root, false))
         {
             PruneChains(root.Owner);
-            root = Evaluator.BuildTree(root.Owner, false, width, height, Tolerance, debug);
+            root = Evaluator.Layout(root.Owner, false, width, height, Tolerance, debug);
             if (debug)
             {
                 SaveSnapshot(root, StringResolver.Resolve(-605691598), 2000);
@@ -823,7 +823,7 @@ public abstract class SolverBase3 : SolverBase
             if (!IsLayoutValid(root, true))
             {
                 PruneChains(root.Owner);
-                root = Evaluator.BuildTree(root.Owner, false, width, height, Tolerance, debug);
+                root = Evaluator.Layout(root.Owner, false, width, height, Tolerance, debug);
                 if (debug)
                 {
                     SaveSnapshot(root, StringResolver.Resolve(-605691149), 2000);
@@ -907,8 +907,8 @@ public abstract class SolverBase3 : SolverBase
             return;
         }
 
-        target.X = source.X;
-        target.Y = source.Y;
+        target.FixedX = source.FixedX;
+        target.FixedY = source.FixedY;
         CopyTerminals(source.Root, target.Root);
 
         NodeChain copy;
@@ -916,7 +916,7 @@ public abstract class SolverBase3 : SolverBase
         {
             if (source.GetBranch().Root.IsTerminal())
             {
-                copy = source.GetBranch().CloneChain(true);
+                copy = source.GetBranch().Clone();
                 if (source.GetBranch().GetNext() != null)
                 {
                     copy.SetNext(target.GetBranch());
@@ -934,7 +934,7 @@ public abstract class SolverBase3 : SolverBase
         {
             if (source.GetNext().Root.IsTerminal())
             {
-                copy = source.GetNext().CloneChain(true);
+                copy = source.GetNext().Clone();
                 if (source.GetNext().GetNext() != null)
                 {
                     copy.SetNext(target.GetNext());
@@ -956,8 +956,8 @@ public abstract class SolverBase3 : SolverBase
             return;
         }
 
-        node.Owner.X = node.X;
-        node.Owner.Y = node.Y;
+        node.Owner.FixedX = node.X;
+        node.Owner.FixedY = node.Y;
         StorePositions(node.LeftChild);
         StorePositions(node.RightChild);
     }
@@ -1197,7 +1197,7 @@ public abstract class SolverBase3 : SolverBase
         bool debug = false;
         visitedPositions.Clear();
 
-        root = Evaluator.BuildTree(chain, false, width, height, Tolerance, debug);
+        root = Evaluator.Layout(chain, false, width, height, Tolerance, debug);
         constraints.SnapEnabled = IsFlagEnabled() || GetSearchDepth() < 6;
         if (keepMode || !ReorderAllowed || !MergeAllowed)
         {

@@ -41,9 +41,9 @@ public sealed class SolutionCandidate
 		List<GridOffset> list = new List<GridOffset>();
 		fingerprinter.SetOwner(p);
 		fingerprinter.Items = t;
-		fingerprinter.Nodes = p.GetEvaluator().bvz;
+		fingerprinter.Nodes = p.GetEvaluator().Items;
 		fingerprinter.SetBlocks(list);
-		fingerprinter.minRun = p.GetEvaluator().dqh();
+		fingerprinter.minRun = p.GetEvaluator().GetDepthLimit();
 		fingerprinter.Prepare(0, true);
 		t.Cost = list.Count;
 	}
@@ -139,9 +139,9 @@ public sealed class SolutionCandidate
 	{
 		if (avtRegion != null)
 		{
-			AddTreeCosts(avtRegion.cck, toolCostPerMmCurtailed, tei);
-			AddChainCosts(avtRegion.ccq(), toolCostPerMmCurtailed, tei);
-			AddChainCosts(avtRegion.cco(), toolCostPerMmCurtailed, tei);
+			AddTreeCosts(avtRegion.Root, toolCostPerMmCurtailed, tei);
+			AddChainCosts(avtRegion.GetBranch(), toolCostPerMmCurtailed, tei);
+			AddChainCosts(avtRegion.GetNext(), toolCostPerMmCurtailed, tei);
 		}
 	}
 
@@ -195,9 +195,9 @@ public sealed class SolutionCandidate
 	{
 		if (avtRegion != null)
 		{
-			FindMinAspect(avtRegion.cck, ref mini);
-			FindMinAspectInChain(avtRegion.ccq(), ref mini);
-			FindMinAspectInChain(avtRegion.cco(), ref mini);
+			FindMinAspect(avtRegion.Root, ref mini);
+			FindMinAspectInChain(avtRegion.GetBranch(), ref mini);
+			FindMinAspectInChain(avtRegion.GetNext(), ref mini);
 		}
 	}
 
@@ -233,9 +233,9 @@ public sealed class SolutionCandidate
 	{
 		if (avtRegion != null)
 		{
-			FindMaxExtent(avtRegion.cck, ref maxi);
-			FindMaxExtentInChain(avtRegion.ccq(), ref maxi);
-			FindMaxExtentInChain(avtRegion.cco(), ref maxi);
+			FindMaxExtent(avtRegion.Root, ref maxi);
+			FindMaxExtentInChain(avtRegion.GetBranch(), ref maxi);
+			FindMaxExtentInChain(avtRegion.GetNext(), ref maxi);
 		}
 	}
 
@@ -272,9 +272,9 @@ public sealed class SolutionCandidate
 	{
 		if (avtRegion != null)
 		{
-			CountLeaves(avtRegion.cck, ref noOfMatSegments);
-			CountLeavesInChain(avtRegion.ccq(), ref noOfMatSegments);
-			CountLeavesInChain(avtRegion.cco(), ref noOfMatSegments);
+			CountLeaves(avtRegion.Root, ref noOfMatSegments);
+			CountLeavesInChain(avtRegion.GetBranch(), ref noOfMatSegments);
+			CountLeavesInChain(avtRegion.GetNext(), ref noOfMatSegments);
 		}
 	}
 

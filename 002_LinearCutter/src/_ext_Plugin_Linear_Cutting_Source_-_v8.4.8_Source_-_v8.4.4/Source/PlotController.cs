@@ -79,8 +79,8 @@ public sealed class PlotController
     // mouse up
     private void OnMouseUp(object sender, MouseEventArgs args)
     {
-        ox = imgdraw.GetView().GetOffsetX() + imgdraw.GetView().GetScale() * (double)(args.X - x);
-        oy = imgdraw.GetView().GetOffsetY() + imgdraw.GetView().GetScale() * (double)(args.Y - y);
+        ox = imgdraw.GetView().GetOriginX() + imgdraw.GetView().GetScale() * (double)(args.X - x);
+        oy = imgdraw.GetView().GetOriginY() + imgdraw.GetView().GetScale() * (double)(args.Y - y);
         if (pixelpoint != null && ignoremdown == false)
         {
             pixelpoint(args.X, args.Y);
@@ -127,19 +127,19 @@ public sealed class PlotController
         double dy = 0;
         if (args.KeyCode == Keys.Left)
         {
-            dx = imgdraw.GetView().GetHScrollBar().SmallChange;
+            dx = imgdraw.GetView().GetHorizontalBar().SmallChange;
         }
         else if (args.KeyCode == Keys.Right)
         {
-            dx = -imgdraw.GetView().GetHScrollBar().SmallChange;
+            dx = -imgdraw.GetView().GetHorizontalBar().SmallChange;
         }
         else if (args.KeyCode == Keys.Up)
         {
-            dy = imgdraw.GetView().GetVScrollBar().SmallChange;
+            dy = imgdraw.GetView().GetVerticalBar().SmallChange;
         }
         else if (args.KeyCode == Keys.Down)
         {
-            dy = -imgdraw.GetView().GetVScrollBar().SmallChange;
+            dy = -imgdraw.GetView().GetVerticalBar().SmallChange;
         }
         else if (args.KeyCode == Keys.Return)
         {
@@ -147,10 +147,10 @@ public sealed class PlotController
             oy = this.GetScrollY();
             int wx;
             int wy;
-            Rectangle clip = imgdraw.GetView().GetClientRegion();
-            wx = (clip.Right + imgdraw.GetView().GetClientRegion().Left) / 2;
-            clip = imgdraw.GetView().GetClientRegion();
-            wy = (clip.Bottom + imgdraw.GetView().GetClientRegion().Top) / 2;
+            Rectangle clip = imgdraw.GetView().GetViewport();
+            wx = (clip.Right + imgdraw.GetView().GetViewport().Left) / 2;
+            clip = imgdraw.GetView().GetViewport();
+            wy = (clip.Bottom + imgdraw.GetView().GetViewport().Top) / 2;
             if (pixelpoint != null)
             {
                 pixelpoint(wx, wy);
@@ -262,7 +262,7 @@ public sealed class PlotController
             }
         }
 
-        this.GetDocument().GetView().ApplyScroll();
+        this.GetDocument().GetView().RecalculateOffsets();
         int i;
         for (i = 0; i < this.GetDocument().GetItemCount(); ++i)
         {
@@ -339,7 +339,7 @@ public sealed class PlotController
 
         if (this.GetDocument() != null)
         {
-            this.GetDocument().GetView().Reset();
+            this.GetDocument().GetView().SuspendUpdates();
 
             this.GetDocument().RefreshExtent();
 
@@ -349,20 +349,20 @@ public sealed class PlotController
             {
                 region.X = this.GetOriginX();
                 region.Y = this.GetOriginY();
-                region.Width = GetPanel().ClientRectangle.Width - this.GetOriginX() - this.GetDocument().GetView().GetRightMargin();
-                region.Height = GetPanel().ClientRectangle.Height - this.GetOriginY() - this.GetDocument().GetView().GetBottomMargin();
+                region.Width = GetPanel().ClientRectangle.Width - this.GetOriginX() - this.GetDocument().GetView().GetHorizontalPrecision();
+                region.Height = GetPanel().ClientRectangle.Height - this.GetOriginY() - this.GetDocument().GetView().GetVerticalPrecision();
             }
             else
             {
                 region.Width = this.bmpwpixels;
                 region.Height = this.bmphpixels;
             }
-            this.GetDocument().GetView().SetClientRegion(region);
+            this.GetDocument().GetView().SetViewport(region);
 
             // the scale that fits the whole extent into the region
             this.scale = Math.Max(this.GetDocument().GetExtent().Width / region.Width, this.GetDocument().GetExtent().Height / region.Height);
 
-            this.GetDocument().GetView().SetAutoFit(false);
+            this.GetDocument().GetView().ResumeUpdates(false);
 
             this.GetDocument().GetView().SetScale(this.scale * this.GetZoom());
 
@@ -482,7 +482,7 @@ public sealed class PlotController
     public HScrollBar GetHScrollBar()
     {
         if (GetDocument() != null)
-            return GetDocument().GetView().GetHScrollBar();
+            return GetDocument().GetView().GetHorizontalBar();
         return null;
     }
 
@@ -491,12 +491,12 @@ public sealed class PlotController
     {
         if (GetDocument() != null)
         {
-            if (GetDocument().GetView().GetHScrollBar() != null)
+            if (GetDocument().GetView().GetHorizontalBar() != null)
             {
-                GetDocument().GetView().GetHScrollBar().ValueChanged -= new EventHandler(OnHScroll);
+                GetDocument().GetView().GetHorizontalBar().ValueChanged -= new EventHandler(OnHScroll);
             }
-            GetDocument().GetView().SetHScrollBar(sb);
-            GetDocument().GetView().GetHScrollBar().ValueChanged += new EventHandler(OnHScroll);
+            GetDocument().GetView().SetHorizontalBar(sb);
+            GetDocument().GetView().GetHorizontalBar().ValueChanged += new EventHandler(OnHScroll);
             UpdateView();
         }
     }
@@ -505,7 +505,7 @@ public sealed class PlotController
     public VScrollBar GetVScrollBar()
     {
         if (GetDocument() != null)
-            return GetDocument().GetView().GetVScrollBar();
+            return GetDocument().GetView().GetVerticalBar();
         return null;
     }
 
@@ -514,12 +514,12 @@ public sealed class PlotController
     {
         if (GetDocument() != null)
         {
-            if (GetDocument().GetView().GetVScrollBar() != null)
+            if (GetDocument().GetView().GetVerticalBar() != null)
             {
-                GetDocument().GetView().GetVScrollBar().ValueChanged -= new EventHandler(OnVScroll);
+                GetDocument().GetView().GetVerticalBar().ValueChanged -= new EventHandler(OnVScroll);
             }
-            GetDocument().GetView().SetVScrollBar(sb);
-            GetDocument().GetView().GetVScrollBar().ValueChanged += new EventHandler(OnVScroll);
+            GetDocument().GetView().SetVerticalBar(sb);
+            GetDocument().GetView().GetVerticalBar().ValueChanged += new EventHandler(OnVScroll);
             UpdateView();
         }
     }
@@ -682,5 +682,11 @@ public sealed class PlotController
     public void SetFixedWidth(int value)
     {
         bmpwpixels = value;
+    }
+
+    // the length in pixels that a page of the extent is drawn at: the width of the drawing region
+    public int GetReferenceLength()
+    {
+        return this.GetDocument().GetView().GetViewport().Width;
     }
 }

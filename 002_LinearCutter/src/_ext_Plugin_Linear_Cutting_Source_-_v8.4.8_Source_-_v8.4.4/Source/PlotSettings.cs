@@ -59,7 +59,7 @@ public class PlotSettings : RectangleSize
         Title = source.Title;
         OffsetX = source.OffsetX;
         OffsetY = source.OffsetY;
-        SetUserData(source.GetUserData());
+        SetTag(source.GetTag());
     }
 
     public int GetPrecision()

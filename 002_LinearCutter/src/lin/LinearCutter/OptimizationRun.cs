@@ -10,11 +10,11 @@ public sealed class OptimizationRun
 	public ScheduleSolver Engine;
 	public double Scale = 1;
 	public bool NothingToSpend;
-	public bool HasTargetData;
-	public bool HasTextLabels;
-	public bool HasRangeBounds;
+	public bool HasWidths;
+	public bool HasComments;
+	public bool HasAngles;
 	public System.Collections.Generic.List<string> RowLabels = new System.Collections.Generic.List<string>();
-	public bool ReserveFlag;
+	public bool HasStockNames;
 	public DoubleSortableList RowValues = new DoubleSortableList();
 	public DoubleSortableList RowTargets = new DoubleSortableList();
 	public System.Collections.Generic.List<string> RowNames = new System.Collections.Generic.List<string>();
@@ -23,7 +23,7 @@ public sealed class OptimizationRun
 	public IndexCollection RowKinds = new IndexCollection();
 	public string ReportTitle = String.Empty;
 	public bool ShowDetails = true;
-	public bool ExtraFlag;
+	public bool HasPartNames;
 	public System.Collections.Generic.List<string> ColumnLabels = new System.Collections.Generic.List<string>();
 	public System.Collections.Generic.List<string> ColumnResults = new System.Collections.Generic.List<string>();
 	public DoubleSortableList ColumnValues = new DoubleSortableList();
@@ -43,7 +43,7 @@ public sealed class OptimizationRun
 	private IndexCollection slotPartCounts = new IndexCollection();
 	public System.Collections.BitArray ReachableMask;
 	private System.Collections.Generic.List<string> addedTags = new System.Collections.Generic.List<string>();
-	public System.Collections.Generic.List<GridOffset> AddedItems = new System.Collections.Generic.List<GridOffset>();
+	public System.Collections.Generic.List<GridOffset> BarGroups = new System.Collections.Generic.List<GridOffset>();
 	public DoubleSortableList SlotValues = new DoubleSortableList();
 	public DoubleSortableList SlotResults = new DoubleSortableList();
 	public IndexCollection ColumnSlots = new IndexCollection();
@@ -109,11 +109,11 @@ public sealed class OptimizationRun
 		this.RowBases.SetCount(this.RowValues.GetCount());
 		this.RowKinds.SetCount(this.RowValues.GetCount());
 		this.ResizeLabels(RowLabels, this.RowValues.GetCount(), false);
-		if (!this.HasTextLabels)
+		if (!this.HasComments)
 			this.RowNames.Clear();
 		this.ResizeLabels(this.RowNames, this.RowValues.GetCount(), true);
 		this.RowBases.SetCount(this.RowValues.GetCount());
-		if (!this.HasTargetData)
+		if (!this.HasWidths)
 			this.RowTargets.Clear();
 		this.RowTargets.SetCount(this.RowValues.GetCount());
 		this.NothingToSpend = true;
@@ -155,7 +155,7 @@ public sealed class OptimizationRun
 				if (quantity > 0)
 					slotCount += quantity;
 				else
-					slotCount += this.Engine.GetConfig().UnlimitedCount;
+					slotCount += this.Engine.GetConfig().DefaultRowCount;
 			}
 			row++;
 		}
@@ -199,12 +199,12 @@ public sealed class OptimizationRun
 		this.ColumnCounts.SetCount(this.ColumnValues.GetCount());
 		this.ResizeLabels(this.ColumnLabels, this.ColumnValues.GetCount(), false);
 		this.ResizeLabels(this.ColumnResults, this.ColumnValues.GetCount(), false);
-		if (!this.HasTextLabels)
+		if (!this.HasComments)
 			this.ColumnNames.Clear();
 		this.ResizeLabels(this.ColumnNames, this.ColumnValues.GetCount(), true);
-		if (!this.HasTargetData)
+		if (!this.HasWidths)
 			this.ColumnTargets.Clear();
-		if (this.HasRangeBounds)
+		if (this.HasAngles)
 		{
 			this.ColumnLowerBounds.SetCount(this.ColumnValues.GetCount());
 			this.ColumnUpperBounds.SetCount(this.ColumnValues.GetCount());
@@ -236,7 +236,7 @@ public sealed class OptimizationRun
 				this.ColumnValues.RemoveAt(column);
 				this.ColumnCounts.RemoveAt(column);
 				this.ColumnTargets.RemoveAt(column);
-				if (this.HasRangeBounds)
+				if (this.HasAngles)
 				{
 					this.ColumnLowerBounds.RemoveAt(column);
 					this.ColumnUpperBounds.RemoveAt(column);
@@ -287,9 +287,9 @@ public sealed class OptimizationRun
 	}
 	private string PrepareData()
 	{
-		this.HasTargetData = this.RowTargets.GetCount() > 0 && this.ColumnTargets.GetCount() > 0;
-		this.HasTextLabels = this.RowNames.Count > 0 && this.ColumnNames.Count > 0;
-		this.HasRangeBounds = this.ColumnLowerBounds.GetCount() > 0 && this.ColumnUpperBounds.GetCount() > 0;
+		this.HasWidths = this.RowTargets.GetCount() > 0 && this.ColumnTargets.GetCount() > 0;
+		this.HasComments = this.RowNames.Count > 0 && this.ColumnNames.Count > 0;
+		this.HasAngles = this.ColumnLowerBounds.GetCount() > 0 && this.ColumnUpperBounds.GetCount() > 0;
 		string error = PrepareRows();
 		if (error != String.Empty)
 			return error;
@@ -307,9 +307,9 @@ public sealed class OptimizationRun
 		this.RowTargets.Permute(order);
 		this.RowKinds.Permute(order);
 		if (RowValues.GetCount() > 50)
-			this.Engine.GetConfig().UnlimitedCount = 2000;
+			this.Engine.GetConfig().DefaultRowCount = 2000;
 		else
-			this.Engine.GetConfig().UnlimitedCount = 20000;
+			this.Engine.GetConfig().DefaultRowCount = 20000;
 		AllocateSlots();
 		order = BuildSortOrder(this.ColumnTargets, this.ColumnNames, this.ColumnLabels, null);
 		ArrayHelpers.PermuteList(this.ColumnLabels, order);
@@ -318,7 +318,7 @@ public sealed class OptimizationRun
 		this.ColumnValues.Permute(order);
 		this.ColumnCounts.Permute(order);
 		this.ColumnTargets.Permute(order);
-		if (this.HasRangeBounds)
+		if (this.HasAngles)
 		{
 			this.ColumnLowerBounds.Permute(order);
 			this.ColumnUpperBounds.Permute(order);
@@ -348,7 +348,7 @@ public sealed class OptimizationRun
 						break;
 					}
 				}
-				if (!found && this.Engine.GetConfig().GetRequireAll())
+				if (!found && this.Engine.GetConfig().IsAutoScale())
 				{
 					if (name == string.Empty)
 						name = "<NULL>";
@@ -432,7 +432,7 @@ public sealed class OptimizationRun
 					cell.SetValue(this.ColumnValues[column]);
 					text = cell.GetFormattedText();
 					this.ColumnResults[column] = text;
-					if (this.HasRangeBounds)
+					if (this.HasAngles)
 					{
 						lowerBound = this.ColumnLowerBounds[column];
 						upperBound = this.ColumnUpperBounds[column];
@@ -471,13 +471,13 @@ public sealed class OptimizationRun
 			if (this.RowQuantities[row] >= 0)
 				offset += this.RowQuantities[row];
 			else
-				offset += this.Engine.GetConfig().UnlimitedCount;
+				offset += this.Engine.GetConfig().DefaultRowCount;
 		}
 		return offset;
 	}
 	private void ResetResults()
 	{
-		this.AddedItems.Clear();
+		this.BarGroups.Clear();
 		this.addedTags.Clear();
 		this.FirstAdjacency.ClearItems();
 		this.SecondAdjacency.ClearItems();
@@ -522,8 +522,8 @@ public sealed class OptimizationRun
 		for (groupIndex = 0; groupIndex < this.Engine.GetGroups().Count; groupIndex++)
 		{
 			GridOffset group = this.Engine.GetGroups()[groupIndex];
-			group.Offset = group.Offset + offset;
-			this.AddedItems.Add(group);
+			group.Start = group.Start + offset;
+			this.BarGroups.Add(group);
 		}
 		index = 0;
 		while (index < this.Engine.GetDimensions().GetCount())
@@ -617,7 +617,7 @@ public sealed class OptimizationRun
 			int slot = offset + index;
 			if (this.Engine.GetDimensions()[index].IsMovable())
 			{
-				partCount = this.Engine.GetStats().GetPartTable().GetPartCount(index);
+				partCount = this.Engine.GetStats().GetOutput().GetEntryLength(index);
 				this.slotPartCounts[slot] = partCount;
 				if (partCount != 0)
 				{
@@ -626,7 +626,7 @@ public sealed class OptimizationRun
 					while (part < partCount)
 					{
 						double start, end;
-						this.Engine.GetStats().GetPartTable().GetPartBounds(index, part, out start, out end);
+						this.Engine.GetStats().GetOutput().TryGetRange(index, part, out start, out end);
 						this.partStarts.Add(start);
 						this.partEnds.Add(end);
 						part++;
@@ -708,46 +708,46 @@ public sealed class OptimizationRun
 	}
 	private void SaveSettings()
 	{
-		this.savedSettings[0] = this.Engine.GetConfig().GetSetting0();
-		this.savedSettings[1] = this.Engine.GetConfig().GetBound();
-		this.savedSettings[2] = this.Engine.GetConfig().GetRequireAll()?1:0;
+		this.savedSettings[0] = this.Engine.GetConfig().GetOffset();
+		this.savedSettings[1] = this.Engine.GetConfig().GetScaleFactor();
+		this.savedSettings[2] = this.Engine.GetConfig().IsAutoScale()?1:0;
 		this.savedSettings[3] = 0;
-		this.savedSettings[4] = this.Engine.GetConfig().GetSetting4();
-		this.savedSettings[5] = this.Engine.GetConfig().GetSetting5();
-		this.savedSettings[6] = this.Engine.GetConfig().GetSetting6();
-		this.savedSettings[10] = this.Engine.GetConfig().GetSetting10();
-		this.savedSettings[7] = this.Engine.GetConfig().GetTargetValue();
-		this.savedSettings[8] = this.Engine.GetConfig().GetFlag8() ? 1 : 0;
-		this.savedSettings[9] = this.Engine.GetConfig().GetFlag9()?1 : 0;
-		this.savedSettings[11] = this.Engine.GetConfig().GetFlag11()? 1 : 0;
-		this.savedSettings[12] = this.Engine.GetConfig().GetSetting12();
-		this.savedSettings[13] = this.Engine.GetConfig().GetSetting13();
-		this.savedSettings[14] = this.Engine.GetConfig().GetSetting14();
-		this.savedSettings[15] = this.Engine.GetConfig().GetFlag15()?1 : 0;
+		this.savedSettings[4] = this.Engine.GetConfig().GetMarginLeft();
+		this.savedSettings[5] = this.Engine.GetConfig().GetMarginRight();
+		this.savedSettings[6] = this.Engine.GetConfig().GetBarWidth();
+		this.savedSettings[10] = this.Engine.GetConfig().GetSelectedIndex();
+		this.savedSettings[7] = this.Engine.GetConfig().GetLabelOffset();
+		this.savedSettings[8] = this.Engine.GetConfig().IsLocked() ? 1 : 0;
+		this.savedSettings[9] = this.Engine.GetConfig().IsSelectable()?1 : 0;
+		this.savedSettings[11] = this.Engine.GetConfig().IsFrozen()? 1 : 0;
+		this.savedSettings[12] = this.Engine.GetConfig().GetStartOffset();
+		this.savedSettings[13] = this.Engine.GetConfig().GetLineWidth();
+		this.savedSettings[14] = this.Engine.GetConfig().GetPageIndex();
+		this.savedSettings[15] = this.Engine.GetConfig().IsReadOnly()?1 : 0;
 	}
 	private void RestoreSettings()
 	{
-		this.Engine.GetConfig().SetSetting0(this.savedSettings[0]);
-		this.Engine.GetConfig().SetBound(this.savedSettings[1]);
-		if (this.Engine.GetConfig().GetBound() > 0.0)
-			this.Engine.GetConfig().SetBoundMode(BoundMode.Fixed);
+		this.Engine.GetConfig().SetOffset(this.savedSettings[0]);
+		this.Engine.GetConfig().SetScaleFactor(this.savedSettings[1]);
+		if (this.Engine.GetConfig().GetScaleFactor() > 0.0)
+			this.Engine.GetConfig().SetLegendPosition(BoundMode.Fixed);
 		else
-			this.Engine.GetConfig().SetBoundMode(BoundMode.Free);
-		this.Engine.GetConfig().SetRequireAll(this.savedSettings[2] == 1.0);
-		this.Engine.GetConfig().SetSetting4(this.savedSettings[4]);
-		this.Engine.GetConfig().SetSetting5(this.savedSettings[5]);
-		this.Engine.GetConfig().SetSetting6(this.savedSettings[6]);
-		this.Engine.GetConfig().SetChartKind(ChartKind.Linear);
-		this.Engine.GetConfig().SetOrderMode(11);
-		this.Engine.GetConfig().SetSetting10((int)this.savedSettings[10]);
-		this.Engine.GetConfig().SetTargetValue(this.savedSettings[7]);
-		this.Engine.GetConfig().SetFlag8(this.savedSettings[8] == 1.0);
-		this.Engine.GetConfig().SetFlag9(this.savedSettings[9] == 1.0);
-		this.Engine.GetConfig().SetFlag11(this.savedSettings[11] == 1.0);
-		this.Engine.GetConfig().SetSetting12((int)this.savedSettings[12]);
-		this.Engine.GetConfig().SetSetting13(this.savedSettings[13]);
-		this.Engine.GetConfig().SetSetting14((int)this.savedSettings[14]);
-		this.Engine.GetConfig().SetFlag15(this.savedSettings[15] == 1.0);
+			this.Engine.GetConfig().SetLegendPosition(BoundMode.Free);
+		this.Engine.GetConfig().SetAutoScale(this.savedSettings[2] == 1.0);
+		this.Engine.GetConfig().SetMarginLeft(this.savedSettings[4]);
+		this.Engine.GetConfig().SetMarginRight(this.savedSettings[5]);
+		this.Engine.GetConfig().SetBarWidth(this.savedSettings[6]);
+		this.Engine.GetConfig().SetAlignment(ChartKind.Linear);
+		this.Engine.GetConfig().SetMode(11);
+		this.Engine.GetConfig().SetSelectedIndex((int)this.savedSettings[10]);
+		this.Engine.GetConfig().SetLabelOffset(this.savedSettings[7]);
+		this.Engine.GetConfig().SetLocked(this.savedSettings[8] == 1.0);
+		this.Engine.GetConfig().SetSelectable(this.savedSettings[9] == 1.0);
+		this.Engine.GetConfig().SetFrozen(this.savedSettings[11] == 1.0);
+		this.Engine.GetConfig().SetStartOffset((int)this.savedSettings[12]);
+		this.Engine.GetConfig().SetLineWidth(this.savedSettings[13]);
+		this.Engine.GetConfig().SetPageIndex((int)this.savedSettings[14]);
+		this.Engine.GetConfig().SetReadOnly(this.savedSettings[15] == 1.0);
 	}
 	private void ReportCalcState(ref bool aborted)
 	{
@@ -766,7 +766,7 @@ public sealed class OptimizationRun
         this.SaveSettings();
 		int offset;
         bool empty;
-        bool requireAll = this.Engine.GetConfig().GetRequireAll();
+        bool requireAll = this.Engine.GetConfig().IsAutoScale();
         while (row < RowValues.GetCount())
         {
             Engine.Reset();
@@ -783,10 +783,10 @@ public sealed class OptimizationRun
                 return error;
             if (!empty)
             {
-				if (this.Engine.GetConfig().GetTargetValue() < 0 && this.currentTarget > 0)
-					this.Engine.GetConfig().SetTargetValue(this.currentTarget);
+				if (this.Engine.GetConfig().GetLabelOffset() < 0 && this.currentTarget > 0)
+					this.Engine.GetConfig().SetLabelOffset(this.currentTarget);
 				if (this.currentKind == 1)
-					this.Engine.GetConfig().SetRequireAll(false);
+					this.Engine.GetConfig().SetAutoScale(false);
                 error = this.Engine.Execute(true);
                 if (error != string.Empty)
                 {
@@ -812,7 +812,7 @@ public sealed class OptimizationRun
 		}
 		this.ColumnScores.SortIndirectSwap(chain, true);
 	}
-	public void GetPartRange(int slot, DoubleSortableList starts, DoubleSortableList ends)
+	public void GetCutPositions(int slot, DoubleSortableList starts, DoubleSortableList ends)
 	{
 		starts.SetCount(this.slotPartCounts[slot]);
 		ends.SetCount(starts.GetCount());
@@ -834,7 +834,7 @@ public sealed class OptimizationRun
 		}
 		return null;
 	}
-	public System.Collections.Generic.List<string> ToStringList(string[] items)
+	public System.Collections.Generic.List<string> ToList(string[] items)
 	{
 		if (items != null)
 			return new System.Collections.Generic.List<string>(items);
@@ -896,7 +896,7 @@ public sealed class OptimizationRun
 		else
 			return this.RowValues[source];
 	}
-	public double GetSlotTarget(int slot)
+	public double GetBarWidth(int slot)
 	{
 		int source = this.SlotSources[slot];
 		if (source < -1)
@@ -907,7 +907,7 @@ public sealed class OptimizationRun
 		else
 			return this.RowTargets[source];
 	}
-	public string GetSlotLabel(int slot)
+	public string GetBarComment(int slot)
 	{
 		int source = this.SlotSources[slot];
 		if (source < -1)

@@ -53,7 +53,7 @@ namespace Win32
                 fHardwareStr = "Error";
             }
             fHardwareID = TextConvert.TextSupport.GetHashCode(fHardwareStr);
-            fHardwareIDStr = TextConvert.convBinHex.UInt64ToHex(fHardwareID, true);
+            fHardwareIDStr = HexConverter.ToHexFromUlong(fHardwareID, true);
         }
         public static ulong HardwareID
         {

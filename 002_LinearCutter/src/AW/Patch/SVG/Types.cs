@@ -25,12 +25,12 @@ public class LocalSearchSolver : SearchBase
 
 	void ResetTabu()
 	{
-		maxIterations = 5 * State.ta() + 1000;
-		tabuTenure = State.ta() / 20;
+		maxIterations = 5 * State.GetTotalSlots() + 1000;
+		tabuTenure = State.GetTotalSlots() / 20;
 		iteration = 1;
 
-		lastMoved = new int[State.ta()];
-		for (int index = 0; index < State.ta(); index++)
+		lastMoved = new int[State.GetTotalSlots()];
+		for (int index = 0; index < State.GetTotalSlots(); index++)
 		{
 			lastMoved[index] = 0;
 		}
@@ -45,13 +45,13 @@ public class LocalSearchSolver : SearchBase
 
 	protected virtual void BuildLinkLists()
 	{
-		firstArc = new int[State.sp()];
+		firstArc = new int[State.GetSlotCount()];
 		int index;
 		for (index = 0; index < firstArc.Length; index++)
 		{
 			firstArc[index] = -1;
 		}
-		for (index = State.ta() - 1; index >= 0; index--)
+		for (index = State.GetTotalSlots() - 1; index >= 0; index--)
 		{
 			int group = State[index];
 			if (firstArc[group] != -1)
@@ -111,23 +111,23 @@ public class LocalSearchSolver : SearchBase
 
 	void InitializeLevel()
 	{
-		State.__n5c8872710e3f958f97d98db9();
+		State.ClearAll();
 		int index = 0;
 		for (; index < currentLevel; index++)
 		{
-			State.rc(0);
+			State.Allocate(0);
 		}
-		int item = State.rz();
+		int item = State.GetFirstFree();
 		while (item != -1)
 		{
-			index = State.rv();
-			State.qr(item, index);
-			item = State.sc(item);
+			index = State.FindLast();
+			State.Assign(item, index);
+			item = State.FindNextFree(item);
 		}
 		if (currentLevel == StartLevel)
 		{
-			index = State.rw();
-			finished = State.ss()[index] <= State.sq();
+			index = State.FindFirst();
+			finished = State.GetCounts()[index] <= State.GetCapacity();
 		}
 	}
 
@@ -135,11 +135,11 @@ public class LocalSearchSolver : SearchBase
 	{
 		int maxCost;
 		maxCost = 0;
-		for (int group = 0; group < State.sp(); group++)
+		for (int group = 0; group < State.GetSlotCount(); group++)
 		{
-			if (group != first && group != second && State.ss()[group] > maxCost)
+			if (group != first && group != second && State.GetCounts()[group] > maxCost)
 			{
-				maxCost = State.ss()[group];
+				maxCost = State.GetCounts()[group];
 			}
 		}
 		return maxCost;
@@ -156,19 +156,19 @@ public class LocalSearchSolver : SearchBase
 		bestOther = -1;
 		bestTarget = -1;
 		arc = firstArc[group];
-		bestCost = State.ss()[group];
+		bestCost = State.GetCounts()[group];
 		while (arc != -1)
 		{
 			if (IsMoveAllowed(arc))
 			{
-				int load = State.so()[arc];
-				int remaining = State.ss()[group] - load;
-				for (target = 0; target < State.sp(); target++)
+				int load = State.GetWeights()[arc];
+				int remaining = State.GetCounts()[group] - load;
+				for (target = 0; target < State.GetSlotCount(); target++)
 				{
 					if (target != group)
 					{
 						sourceCost = remaining;
-						targetCost = State.ss()[target] + load;
+						targetCost = State.GetCounts()[target] + load;
 						cost = Math.Max(sourceCost, targetCost);
 						if (cost < bestCost)
 						{
@@ -182,9 +182,9 @@ public class LocalSearchSolver : SearchBase
 						{
 							if (IsMoveAllowed(otherArc))
 							{
-								int otherLoad = State.so()[otherArc];
+								int otherLoad = State.GetWeights()[otherArc];
 								sourceCost = remaining + otherLoad;
-								targetCost = State.ss()[target] + load - otherLoad;
+								targetCost = State.GetCounts()[target] + load - otherLoad;
 								cost = Math.Max(sourceCost, targetCost);
 								if (cost < bestCost)
 								{
@@ -230,8 +230,8 @@ public class LocalSearchSolver : SearchBase
 
 	protected void ApplyMove(int arc, int fromGroup, int toGroup)
 	{
-		State.qu(arc, fromGroup);
-		State.qr(arc, toGroup);
+		State.Unassign(arc, fromGroup);
+		State.Assign(arc, toGroup);
 		RelinkArc(arc, fromGroup, toGroup);
 		MarkMoved(arc);
 		return;
@@ -246,11 +246,11 @@ public class LocalSearchSolver : SearchBase
 
 	protected virtual bool FindCandidateMove()
 	{
-		int worst = State.rw();
-		int worstCost = State.ss()[worst];
-		for (int group = 0; group < State.sp(); group++)
+		int worst = State.FindFirst();
+		int worstCost = State.GetCounts()[worst];
+		for (int group = 0; group < State.GetSlotCount(); group++)
 		{
-			if (State.ss()[group] == worstCost)
+			if (State.GetCounts()[group] == worstCost)
 			{
 				if (TryImproveGroup(group) == true)
 				{
@@ -263,10 +263,10 @@ public class LocalSearchSolver : SearchBase
 
 	protected bool CheckTermination()
 	{
-		int worst = State.rw();
-		if (State.ss()[worst] <= State.sq())
+		int worst = State.FindFirst();
+		if (State.GetCounts()[worst] <= State.GetCapacity())
 		{
-			EndLevel = State.sp();
+			EndLevel = State.GetSlotCount();
 			finished = StartLevel == EndLevel;
 			return true;
 		}
@@ -279,7 +279,7 @@ public class LocalSearchSolver : SearchBase
 
 		currentLevel = StartLevel;
 
-		nextArc = new int[State.ta()];
+		nextArc = new int[State.GetTotalSlots()];
 
 		while (currentLevel < EndLevel)
 		{
@@ -582,14 +582,14 @@ public abstract class ConstrainedSearchBase
 
 	void FillBuckets()
 	{
-		buckets.bte();
+		buckets.Clear();
 		for (int index = 0; index < itemCount; index++)
 		{
 			if (selection[index] == false)
 			{
 				if (CanSelect(index))
 				{
-					buckets.btb(values[index], index);
+					buckets.Add(values[index], index);
 				}
 			}
 		}
@@ -599,7 +599,7 @@ public abstract class ConstrainedSearchBase
 	{
 		int item;
 
-		IndexCollection bucket = buckets.btm(value);
+		IndexCollection bucket = buckets.GetValues(value);
 
 		if (bucket == null)
 			return -1;
@@ -634,7 +634,7 @@ public abstract class ConstrainedSearchBase
 			int item = FindItem(weight, value);
 			if (item >= 0)
 			{
-				buckets.btc(value, item);
+				buckets.Remove(value, item);
 				NotifySelected(item);
 
 				selection[item] = true;
@@ -642,7 +642,7 @@ public abstract class ConstrainedSearchBase
 				for (int position = 0; position < group.GetCount(); position++)
 				{
 					item = group[position];
-					buckets.btb(values[item], item);
+					buckets.Add(values[item], item);
 					NotifyDeselected(item);
 					selection[item] = false;
 				}

@@ -29,7 +29,7 @@ public sealed class GreedySubsetSearch : SearchSolverBase
 
         for (int k = 0; k < GetItemCount(); k++)
         {
-            j = random.dev(GetItemCount() - 1);
+            j = random.Next(GetItemCount() - 1);
             if (IsAllowed(j) && (usedInPass[j] < currentPass))
             {
                 sLen = Weights[j];
@@ -131,7 +131,7 @@ public sealed class GreedySubsetSearch : SearchSolverBase
 
         for (int k = 0; k < chosen.GetCount(); k++)
         {
-            v = random.dev(chosen.GetCount() - 1);
+            v = random.Next(chosen.GetCount() - 1);
             i = chosen[v];
             ii = FindReplacement(Weights[i]);
             if (ii != -1)
@@ -162,8 +162,8 @@ public sealed class GreedySubsetSearch : SearchSolverBase
     {
         if (Heuristic != null)
         {
-            Heuristic.akz(solution);
-            return Heuristic.akw(startIndex);
+            Heuristic.SetActive(solution);
+            return Heuristic.Contains(startIndex);
         }
         return true;
     }

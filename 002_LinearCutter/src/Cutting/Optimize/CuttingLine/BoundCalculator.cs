@@ -22,20 +22,20 @@ public sealed class BoundCalculator : SearchBase2
     {
         double Sum = 0.0;
 
-        int a = Host.rz();
+        int a = Host.GetFirstFree();
 
         while (a != -1)
         {
-            Sum += Host.so()[a];
-            a = Host.sc(a);
+            Sum += Host.GetWeights()[a];
+            a = Host.FindNextFree(a);
         }
-        Sum /= (double)Host.sq();
-        this.result = (int)Math.Ceiling(Sum) + Host.sp();
+        Sum /= (double)Host.GetCapacity();
+        this.result = (int)Math.Ceiling(Sum) + Host.GetSlotCount();
     }
 
     void ComputeCountBound()
     {
-        this.result = Host.sb() + Host.sp();
+        this.result = Host.GetFreeCount() + Host.GetSlotCount();
     }
 
     int SumRange(int Index, int LastIndex, ref int ItemNum)
@@ -44,8 +44,8 @@ public sealed class BoundCalculator : SearchBase2
         ItemNum = 0;
         while (Index != -1 && (Index <= LastIndex))
         {
-            r += Host.so()[Index];
-            Index = Host.sc(Index);
+            r += Host.GetWeights()[Index];
+            Index = Host.FindNextFree(Index);
             ItemNum++;
         }
         return r;
@@ -54,23 +54,23 @@ public sealed class BoundCalculator : SearchBase2
     int SumEqualRun(ref int ix)
     {
         int r = 0;
-        int m = Host.so()[ix];
+        int m = Host.GetWeights()[ix];
         int v = ix;
 
         while (v != -1)
         {
-            if (Host.so()[v] != m)
+            if (Host.GetWeights()[v] != m)
                 break;
             r += m;
             ix = v;
-            v = Host.sc(v);
+            v = Host.FindNextFree(v);
         }
         return r;
     }
 
     int EstimateCount(int ToSubtract)
     {
-        double tmp = (double)(ToSubtract + smallSum) / (double)Host.sq() - smallCount;
+        double tmp = (double)(ToSubtract + smallSum) / (double)Host.GetCapacity() - smallCount;
 
         tmp = Math.Ceiling(tmp);
 
@@ -81,10 +81,10 @@ public sealed class BoundCalculator : SearchBase2
     {
         int rIndex = index;
 
-        while ((index != -1) && (Host.so()[index] >= k))
+        while ((index != -1) && (Host.GetWeights()[index] >= k))
         {
             rIndex = index;
-            index = Host.sf(index);
+            index = Host.FindPreviousSlot(index);
         }
         return rIndex;
     }
@@ -96,17 +96,17 @@ public sealed class BoundCalculator : SearchBase2
         int r;
         int cnt = 0;
 
-        k = Host.qq(Host.ta(), (double)(Host.sq() / 2));
+        k = Host.FindUpperSlot(Host.GetTotalSlots(), (double)(Host.GetCapacity() / 2));
 
         if (k == -1)
         {
-            k = Host.qq(Host.ta(), (double)(Host.sq() / 2));
+            k = Host.FindUpperSlot(Host.GetTotalSlots(), (double)(Host.GetCapacity() / 2));
         }
 
-        baseCount = Host.sn(k);
-        largeSum = this.SumRange(k, Host.ta() - 1, ref cnt);
+        baseCount = Host.CountFreeBefore(k);
+        largeSum = this.SumRange(k, Host.GetTotalSlots() - 1, ref cnt);
 
-        v = this.FindFirstFitting(k, Host.sq() - Host.so()[k]);
+        v = this.FindFirstFitting(k, Host.GetCapacity() - Host.GetWeights()[k]);
 
         smallSum = this.SumRange(v, k - 1, ref this.smallCount);
 
@@ -116,38 +116,38 @@ public sealed class BoundCalculator : SearchBase2
 
         int maxValue = baseCount;
 
-        v = Host.sf(v);
+        v = Host.FindPreviousSlot(v);
         while (r != -1)
         {
             maxValue = Math.Max(maxValue, (int)this.EstimateCount(this.groupSum));
-            r = Host.sc(r);
+            r = Host.FindNextFree(r);
             if (r == -1)
                 break;
             this.groupSum = this.groupSum + this.SumEqualRun(ref r);
-            while ((v >= 0) && (Host.so()[v] <= (Host.sq() - Host.so()[r])))
+            while ((v >= 0) && (Host.GetWeights()[v] <= (Host.GetCapacity() - Host.GetWeights()[r])))
             {
                 this.smallCount++;
-                smallSum = smallSum + Host.so()[v];
-                v = Host.sf(v);
+                smallSum = smallSum + Host.GetWeights()[v];
+                v = Host.FindPreviousSlot(v);
             }
             if (this.EstimateCount(largeSum) <= maxValue)
                 break;
         }
-        this.result = maxValue + Host.sp();
+        this.result = maxValue + Host.GetSlotCount();
     }
 
     protected override void OnExecute()
     {
         this.result = 0;
-        if (Host.sb() == 0)
+        if (Host.GetFreeCount() == 0)
             return;
 
-        if (Host.so()[Host.rz()] <= Host.sq() / 2)
+        if (Host.GetWeights()[Host.GetFirstFree()] <= Host.GetCapacity() / 2)
         {
             this.ComputeAverageBound();
             return;
         }
-        if (Host.so()[Host.sa()] > Host.sq() / 2)
+        if (Host.GetWeights()[Host.GetLastFree()] > Host.GetCapacity() / 2)
         {
             this.ComputeCountBound();
             return;

@@ -96,7 +96,7 @@ public class Validator : CutSolverBase
         else
         {
             double mlm = this.GetCurrentItem().GetHeight();
-            if (this.GetContainers().ari() > 0)
+            if (this.GetContainers().CountSelected() > 0)
             {
                 mlm = this.GetContainers().GetHeight();
             }
@@ -153,7 +153,7 @@ public class Validator : CutSolverBase
         LabeledArc o;
         for (int i = 0; i < this.GetSolutionSet().GetCount(); i++)
         {
-            o = (LabeledArc)( (fa)this.GetSolutionSet()[i]);
+            o = (LabeledArc)( (LayoutItem)this.GetSolutionSet()[i]);
 
             if (o.IsLocked2() && (!this.CheckItemOverlaps(i, o, this.GetContext().GetOutput(), StringResolver.Resolve(-605689152), StringResolver.Resolve(-605689101))))
             {
@@ -164,7 +164,7 @@ public class Validator : CutSolverBase
         {
             for (int i = 0; i < this.GetSettings().GetCount(); i++)
             {
-                o = (LabeledArc)((fa)this.GetSettings()[i]);
+                o = (LabeledArc)((LayoutItem)this.GetSettings()[i]);
                 if (!this.CheckItemOverlaps(i, o, this.GetContext().GetOutput(), StringResolver.Resolve(-605689115), StringResolver.Resolve(-605689101)))
                 {
                     return false;
@@ -176,14 +176,14 @@ public class Validator : CutSolverBase
 
         for (int i = 0; i < this.GetSolutionSet().GetCount(); i++)
         {
-            o = (LabeledArc)( (fa)this.GetSolutionSet()[i]);
+            o = (LabeledArc)( (LayoutItem)this.GetSolutionSet()[i]);
 
             if (o.IsLocked2())
             {
-                if (this.GetContainers().ari() > 0)
+                if (this.GetContainers().CountSelected() > 0)
                 {
-                    this.GetContainers().arc(o.GetLabelIndex());
-                    this.SwitchToContainer(this.GetContainers().arb());
+                    this.GetContainers().SelectItem(o.GetLabelIndex());
+                    this.SwitchToContainer(this.GetContainers().GetSelectedIndex());
                 }
                 else
                 {

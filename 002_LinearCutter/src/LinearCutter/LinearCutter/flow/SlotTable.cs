@@ -91,7 +91,7 @@ public class SlotTable
         this.firstFree = 0;
         this.lastFree = slotCount - 1;
         this.version = 0;
-        this.links.bjz(slotCount);
+        this.links.AddSlots(slotCount);
         this.ResetOwners();
     }
 
@@ -226,7 +226,7 @@ public class SlotTable
         if (owner != -1)
         {
             IndexCollection members = new IndexCollection();
-            this.links.bke(owner, members);
+            this.links.GetSlots(owner, members);
             this.searchState.SetActive(members);
         }
         else
@@ -423,7 +423,7 @@ public class SlotTable
         {
             remaining = this.ComputeSlack(owner, slot, false, ref mirrored, ref swapped);
             this.counts[owner] = this.capacities[owner] - remaining;
-            int last = this.links.bka(owner);
+            int last = this.links.GetLast(owner);
             if (last == -1)
             {
                 mirrored = false;
@@ -440,7 +440,7 @@ public class SlotTable
         this.owners[slot] = owner;
         this.slotVersions[slot] = this.version;
         this.UnlinkFree(slot);
-        this.links.bkb(owner, slot);
+        this.links.Append(owner, slot);
         this.remainingIndex.Add(remaining, owner);
         --this.freeCount;
     }
@@ -455,7 +455,7 @@ public class SlotTable
 
     public void RecalculateSlack(int owner)
     {
-        this.links.bke(owner, this.buffer);
+        this.links.GetSlots(owner, this.buffer);
         int slot;
         int total = 0;
         int index;
@@ -478,7 +478,7 @@ public class SlotTable
 
     public int ComputeRouteCost(int owner)
     {
-        this.links.bke(owner, this.buffer);
+        this.links.GetSlots(owner, this.buffer);
         if (this.buffer.GetCount() == 0)
         {
             return 0;
@@ -508,7 +508,7 @@ public class SlotTable
         }
         int remaining = this.capacities[owner] - this.counts[owner];
         this.remainingIndex.Remove(remaining, owner);
-        this.links.bkc(owner, slot);
+        this.links.Remove(owner, slot);
         if (this.hasCrossLinks)
         {
             this.RecalculateSlack(owner);
@@ -535,7 +535,7 @@ public class SlotTable
         while (count > 0)
         {
             int owner = this.counts.GetCount() - 1;
-            this.links.bke(owner, this.buffer);
+            this.links.GetSlots(owner, this.buffer);
             for (int index = 0; index < this.buffer.GetCount(); ++index)
             {
                 int slot = this.buffer[index];
@@ -550,7 +550,7 @@ public class SlotTable
             this.counts.SetCount(this.counts.GetCount() - 1);
             this.capacities.SetCount(this.capacities.GetCount() - 1);
             this.entryVersions.SetCount(this.entryVersions.GetCount() - 1);
-            this.links.bkg();
+            this.links.RemoveLastOwner();
             --count;
         }
     }
@@ -632,7 +632,7 @@ public class SlotTable
         this.endOffsets.Permute(this.buffer);
         this.endPenalties.Permute(this.buffer);
         this.startPenalties.Permute(this.buffer);
-        this.links.bki(this.buffer, this.sortOrder);
+        this.links.Renumber(this.buffer, this.sortOrder);
         SortableArrayBase.PermuteBits(this.mirroredFlags, this.buffer);
         SortableArrayBase.PermuteBits(this.swappedFlags, this.buffer);
         this.sortOrder.SetCount(0);
@@ -657,7 +657,7 @@ public class SlotTable
         }
         this.counts.Permute(order);
         this.capacities.Permute(order);
-        this.links.bkj(order);
+        this.links.PermuteOwners(order);
         this.remainingIndex.Clear();
         for (int owner = 0; owner < this.counts.GetCount(); ++owner)
         {
@@ -707,7 +707,7 @@ public class SlotTable
         int owner = this.counts.Add(0);
         this.capacities.Add(length);
         this.entryVersions.Add(this.version);
-        this.links.bjy();
+        this.links.AddOwner();
         this.remainingIndex.Add(length, owner);
         this.OnSlotMoved(length, 1);
         return owner;
@@ -792,7 +792,7 @@ public class SlotTable
     public void AddEntryExact(int weight, int startOffset, int endOffset, int startPenalty, int endPenalty)
     {
         this.weights.Add(weight);
-        this.links.bjz();
+        this.links.AddSlots();
         this.owners.Add(-1);
         this.slotVersions.Add(-1);
         this.startOffsets.Add(startOffset);
@@ -838,7 +838,7 @@ public class SlotTable
         this.entryVersions.SetCount(0);
         this.freeListDirty = true;
         this.remainingIndex.Clear();
-        this.links.bkh();
+        this.links.Clear();
         this.version = 0;
     }
 
@@ -864,7 +864,7 @@ public class SlotTable
             return;
         }
         int lastOwner = this.GetSlotCount() - 1;
-        this.links.bke(lastOwner, this.buffer);
+        this.links.GetSlots(lastOwner, this.buffer);
         int target, remaining, candidateIndex, slot;
         IndexCollection candidates;
         int index = 0;
@@ -1021,7 +1021,7 @@ public class SlotTable
     {
         if (this.hasCrossLinks)
         {
-            int last = this.links.bka(owner);
+            int last = this.links.GetLast(owner);
             if (last == -1)
             {
                 return this.weights[slot];
@@ -1086,7 +1086,7 @@ public class SlotTable
         secondMirrored = false;
         int overlap = 0;
         int penalty = 0;
-        int last = this.links.bka(owner);
+        int last = this.links.GetLast(owner);
         if (last != -1)
         {
             overlap = this.OverlapLength(this.GetUpperValue(last), this.GetLowerValue(first, false, firstSwapped), true, ref firstMirrored);
@@ -1288,7 +1288,7 @@ public class SlotTable
         this.freeCount = other.freeCount;
         this.freeListDirty = other.freeListDirty;
         this.remainingIndex.CopyFrom(other.remainingIndex);
-        this.links.bkf(other.links);
+        this.links.CopyFrom(other.links);
         this.hasCrossLinks = other.hasCrossLinks;
         this.CopySettings(other);
     }
@@ -1531,9 +1531,9 @@ public class SlotTable
         this.savedLinks.SetCount(0);
         int index;
         int owner = 0;
-        for (; owner < this.links.bkd(); ++owner)
+        for (; owner < this.links.GetOwnerCount(); ++owner)
         {
-            this.links.bke(owner, this.buffer);
+            this.links.GetSlots(owner, this.buffer);
             for (index = 0; index < this.buffer.GetCount(); ++index)
             {
                 this.savedLinks.Add(this.buffer[index]);
@@ -1670,7 +1670,7 @@ public class SlotTable
 
     public IndexCollection GetLinkedSlots(int owner)
     {
-        this.links.bke(owner, this.buffer);
+        this.links.GetSlots(owner, this.buffer);
         return this.buffer;
     }
 

@@ -1203,12 +1203,12 @@ public sealed class FloatArrayList : SortableArrayBase
         }
     }
 
-    protected override int Compare(int first, int second)
+    protected override int CompareItems(int first, int second)
     {
         return Math.Sign(values[first] - values[second]);
     }
 
-    protected override void MoveRange(int sourceIndex, int targetIndex, int count)
+    protected override void MoveItems(int sourceIndex, int targetIndex, int count)
     {
         if (sourceIndex == targetIndex)
         {

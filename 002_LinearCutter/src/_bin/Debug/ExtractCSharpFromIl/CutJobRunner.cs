@@ -9,9 +9,9 @@ public sealed class CutJobRunner : TimedAlgorithm
 	private PruningStrategy pruning = new PruningStrategy();
 	private void SolveSingle()
 	{
-		int first = Context.dnq()[0];
+		int first = Context.GetKeys()[0];
 		IndexCollection indexes = new IndexCollection();
-		SlotTable table = Context.dno(first, indexes);
+		SlotTable table = Context.Subset(first, indexes);
 		if (table.GetWeights().GetCount() == 0)
 		{
 			return;
@@ -28,19 +28,19 @@ public sealed class CutJobRunner : TimedAlgorithm
 		IndexCollection previous = null;
 		if (table.GetSearchState() != null)
 		{
-			previous = table.GetSearchState().alc();
-			table.GetSearchState().ald(indexes);
-			table.GetSearchState().akq = table.GetOwners();
+			previous = table.GetSearchState().GetPermutation();
+			table.GetSearchState().SetPermutation(indexes);
+			table.GetSearchState().RightSlots = table.GetOwners();
 		}
 		search.State = table;
 		search.SetState(GetState());
 		search.Run();
 		if (table.GetSearchState() != null)
 		{
-			table.GetSearchState().ald(previous);
-			table.GetSearchState().akq = null;
+			table.GetSearchState().SetPermutation(previous);
+			table.GetSearchState().RightSlots = null;
 		}
-		int slotCount = Math.Min(table.GetSlotCount(), Context.dnr()[0]);
+		int slotCount = Math.Min(table.GetSlotCount(), Context.GetCounts2()[0]);
 		for (int i = 0; i < slotCount; i++)
 		{
 			Context.AllocateExact(first);
@@ -55,9 +55,9 @@ public sealed class CutJobRunner : TimedAlgorithm
 	}
 	protected override void Execute()
 	{
-		Context.dnj();
+		Context.Rebuild();
 		Context.ClearAll();
-		if (Context.dnq().GetCount() > 1)
+		if (Context.GetKeys().GetCount() > 1)
 		{
 			pruning.Context = Context;
 			pruning.SetState(GetState());
@@ -66,7 +66,7 @@ public sealed class CutJobRunner : TimedAlgorithm
 			{
 				return;
 			}
-			int size = Context.dnq().GetCount() * Context.GetTotalSlots();
+			int size = Context.GetKeys().GetCount() * Context.GetTotalSlots();
 			if (size < 20000 && Context.GetScaleBase() == 0 && Context.GetBlockSize() == 0)
 			{
 				scheduler = new WorkerScheduler();
@@ -92,7 +92,7 @@ public sealed class CutJobRunner : TimedAlgorithm
 		}
 		if (!TryUpdate())
 		{
-			Context.dnl();
+			Context.Sort();
 		}
 	}
 }

@@ -51,7 +51,7 @@ public sealed class CutSequence
 		result.weights.EnsureCapacity(result.items.Capacity);
 		for (int i = first; i <= last; i++)
 		{
-			result.items.Add(this[i].ccy());
+			result.items.Add(this[i].Clone());
 			if (weights.GetCount() > i)
 			{
 				result.weights.Add(weights[i]);
@@ -98,7 +98,7 @@ public sealed class CutSequence
 			Cost += other.Cost;
 			for (int i = 0; i < other.GetCount(); i++)
 			{
-				AddItem(clone ? other[i].ccy() : other[i]);
+				AddItem(clone ? other[i].Clone() : other[i]);
 				weights.Add(other.GetWeights()[i]);
 			}
 		}
@@ -123,7 +123,7 @@ public sealed class CutSequence
 		for (int i = 0; i < items.Count; i++)
 		{
 			order[i] = i;
-			keys[i] = items[i].cdg();
+			keys[i] = items[i].GetCount();
 		}
 		keys.SortIndirectSwap(order, descending);
 		Reorder(order);
@@ -132,7 +132,7 @@ public sealed class CutSequence
 	{
 		for (int i = 0; i < GetCount(); i++)
 		{
-			this[i].cct();
+			this[i].Clear();
 		}
 	}
 	public void RemoveNulls()
@@ -166,7 +166,7 @@ public sealed class CutSequence
 		int total = 0;
 		for (int i = 0; i < items.Count; i++)
 		{
-			total += this[i].cdg();
+			total += this[i].GetCount();
 		}
 		return total;
 	}
@@ -199,7 +199,7 @@ public sealed class CutSequence
 		int total = 0;
 		for (int i = 0; i < items.Count; i++)
 		{
-			total += items[i].cdg();
+			total += items[i].GetCount();
 		}
 		return total;
 	}
@@ -215,7 +215,7 @@ public sealed class CutSequence
 	{
 		for (int i = 0; i < items.Count; i++)
 		{
-			if (items[i].ccn)
+			if (items[i].RightFirst)
 			{
 				return true;
 			}

@@ -42,7 +42,7 @@ public class CutSolverBase : SolverBase2
 	}
 	private void NormalizeItems()
 	{
-		for (int i = 0; i < GetSolutionSet().epf(); i++)
+		for (int i = 0; i < GetSolutionSet().GetCount(); i++)
 		{
 			LabeledArc item = (LabeledArc)GetSolutionSet()[i];
 			item.SetLocked2(false);
@@ -51,9 +51,9 @@ public class CutSolverBase : SolverBase2
 				item.SwapAngles();
 			}
 		}
-		GetSolutionSet().epb(new PriorityComparer());
-		FlipFlags = new BitArray(GetSolutionSet().epf());
-		for (int j = 0; j < GetSolutionSet().epf(); j++)
+		GetSolutionSet().SortWith(new PriorityComparer());
+		FlipFlags = new BitArray(GetSolutionSet().GetCount());
+		for (int j = 0; j < GetSolutionSet().GetCount(); j++)
 		{
 			LabeledArc item = (LabeledArc)GetSolutionSet()[j];
 			FlipFlags[j] = item.IsSwapped();
@@ -61,7 +61,7 @@ public class CutSolverBase : SolverBase2
 	}
 	private void PrepareContainers()
 	{
-		GetContainers().aqy(true);
+		GetContainers().SortByMagnitude(true);
 	}
 	protected bool SnapToGrid(double scale, ref double value, out int units)
 	{
@@ -93,7 +93,7 @@ public class CutSolverBase : SolverBase2
 			}
 			finder.AddValue(units);
 		}
-		for (int j = 0; j < GetSolutionSet().epf(); j++)
+		for (int j = 0; j < GetSolutionSet().GetCount(); j++)
 		{
 			LabeledArc item = (LabeledArc)GetSolutionSet()[j];
 			value = item.GetWidth();
@@ -123,7 +123,7 @@ public class CutSolverBase : SolverBase2
 		}
 		if (CanRotate())
 		{
-			for (int k = 0; k < GetContainers().arh(); k++)
+			for (int k = 0; k < GetContainers().GetCount(); k++)
 			{
 				TreeNode2 container = GetContainers()[k];
 				value = container.GetWidth();
@@ -177,7 +177,7 @@ public class CutSolverBase : SolverBase2
 		IndexCollection breaks = new IndexCollection();
 		double lastWidth = 0.0;
 		double lastHeight = 0.0;
-		for (int i = 0; i < GetContainers().arh(); i++)
+		for (int i = 0; i < GetContainers().GetCount(); i++)
 		{
 			TreeNode2 container = GetContainers()[i];
 			if (!MathTools.AlmostEquals(container.GetWidth(), lastWidth) || !MathTools.AlmostEquals(container.GetHeight(), lastHeight))
@@ -189,7 +189,7 @@ public class CutSolverBase : SolverBase2
 		}
 		return breaks;
 	}
-	protected override void __n1876cfef944ea9f263868875()
+	protected override void OnContainerChanged()
 	{
 		ScaleToLimit();
 	}
@@ -216,8 +216,8 @@ public class CutSolverBase : SolverBase2
 	}
 	private void BuildPlacedParts()
 	{
-		PlacedParts = new RotatableRect[GetSolutionSet().epf()];
-		for (int i = 0; i < GetSolutionSet().epf(); i++)
+		PlacedParts = new RotatableRect[GetSolutionSet().GetCount()];
+		for (int i = 0; i < GetSolutionSet().GetCount(); i++)
 		{
 			LabeledArc item = (LabeledArc)GetSolutionSet()[i];
 			item.SetLocked2(false);
@@ -236,7 +236,7 @@ public class CutSolverBase : SolverBase2
 		for (int i = 0; i < breaks.GetCount(); i++)
 		{
 			int start = breaks[i];
-			int count = ((i < breaks.GetCount() - 1) ? (breaks[i + 1] - start) : (GetContainers().arh() - start));
+			int count = ((i < breaks.GetCount() - 1) ? (breaks[i + 1] - start) : (GetContainers().GetCount() - start));
 			TreeNode2 container = GetContainers()[start];
 			if (container.GetWidth() >= width && container.GetHeight() >= height)
 			{
@@ -258,7 +258,7 @@ public class CutSolverBase : SolverBase2
 	private void CountSizes(IndexCollection breaks, Dictionary<long, int> counts, Dictionary<long, double> areas, out double minArea)
 	{
 		minArea = 0.0;
-		for (int i = 0; i < GetSolutionSet().epf(); i++)
+		for (int i = 0; i < GetSolutionSet().GetCount(); i++)
 		{
 			RotatableRect part = PlacedParts[i];
 			long key = GetSizeKey(part);
@@ -291,7 +291,7 @@ public class CutSolverBase : SolverBase2
 		double threshold;
 		CountSizes(breaks, counts, areas, out threshold);
 		threshold *= 1.2;
-		for (int i = 0; i < GetSolutionSet().epf(); i++)
+		for (int i = 0; i < GetSolutionSet().GetCount(); i++)
 		{
 			long key = GetSizeKey(PlacedParts[i]);
 			double area = areas[key];
@@ -300,7 +300,7 @@ public class CutSolverBase : SolverBase2
 	}
 	protected void ApplyPlacedFlags()
 	{
-		for (int i = 0; i < GetSolutionSet().epf(); i++)
+		for (int i = 0; i < GetSolutionSet().GetCount(); i++)
 		{
 			LabeledArc item = (LabeledArc)GetSolutionSet()[i];
 			item.SetLocked2(PlacedParts[i].IsMarked);
@@ -317,9 +317,9 @@ public class CutSolverBase : SolverBase2
 	protected override bool RunSolver()
 	{
 		NormalizeItems();
-		GetContainers().aqq();
+		GetContainers().ResetItems();
 		PrepareContainers();
-		currentItem = GetContainers()[GetContainers().ara(false)];
+		currentItem = GetContainers()[GetContainers().FindLargestIndex(false)];
 		if (!ScaleToLimit())
 		{
 			return false;

@@ -170,7 +170,7 @@ public sealed class SequenceBuilder : ProcessorBase
 		target.PassLimit = GetDepthLimit();
 		target.GrowthFactor = GetCostFactor();
 		target.UseBounds = GetUseHeuristic();
-		target.ReverseOrder = dpi;
+		target.ReverseOrder = ReverseOrder;
 		target.SkipOrdering = IsVisible;
 		target.SetState(GetState());
 		target.Progress = Settings;

@@ -79,11 +79,11 @@ public class StripCutter : Validator
 	}
 	protected override bool CheckItemsFit()
 	{
-		for (int i = 0; i < GetSolutionSet().epf(); i++)
+		for (int i = 0; i < GetSolutionSet().GetCount(); i++)
 		{
 			LabeledArc item = (LabeledArc)GetSolutionSet()[i];
 			bool found = false;
-			for (int j = 0; j < GetContainers().arh(); j++)
+			for (int j = 0; j < GetContainers().GetCount(); j++)
 			{
 				TreeNode2 container = GetContainers()[j];
 				if (FitsWithin(item.GetWidth(), container.GetWidth()) && FitsWithin(item.GetHeight(), container.GetHeight()))

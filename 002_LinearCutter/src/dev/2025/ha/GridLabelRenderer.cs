@@ -50,7 +50,7 @@ public class GridLabelRenderer : Layer
             previous = NativeGdi.SelectObject(hdc, labelFont.GetHandle());
             labelTextHeight = TextMeasure.MeasureHeight(hdc, StringResolver.Resolve(-605699875));
             NativeGdi.SelectObject(hdc, previous);
-            labelMeasurer.bme(hdc, labelFont.GetHandle());
+            labelMeasurer.SelectFont(hdc, labelFont.GetHandle());
         }
         if (centerFont == null)
         {
@@ -58,7 +58,7 @@ public class GridLabelRenderer : Layer
             previous = NativeGdi.SelectObject(hdc, centerFont.GetHandle());
             centerTextHeight = TextMeasure.MeasureHeight(hdc, StringResolver.Resolve(-605699875));
             NativeGdi.SelectObject(hdc, previous);
-            centerMeasurer.bme(hdc, centerFont.GetHandle());
+            centerMeasurer.SelectFont(hdc, centerFont.GetHandle());
         }
     }
 
@@ -97,7 +97,7 @@ public class GridLabelRenderer : Layer
         {
             return;
         }
-        titleWidth = labelMeasurer.bmf(text);
+        titleWidth = labelMeasurer.MeasureText(text);
         titleHeight = labelTextHeight;
         if (area.Width() < titleWidth + titleHeight * 2 | area.Height() < titleHeight * 3)
         {
@@ -125,7 +125,7 @@ public class GridLabelRenderer : Layer
         int x = area.Left;
         if (alignRight)
         {
-            x = area.Right - labelMeasurer.bmf(text);
+            x = area.Right - labelMeasurer.MeasureText(text);
         }
         IntPtr previous = NativeGdi.SelectObject(hdc, labelFont.GetHandle());
         TextMeasure.ExtTextOut(hdc, x, area.Top, 0, IntPtr.Zero, text, text.Length, IntPtr.Zero);
@@ -139,7 +139,7 @@ public class GridLabelRenderer : Layer
         {
             return;
         }
-        sideLabelLength = labelMeasurer.bmf(text);
+        sideLabelLength = labelMeasurer.MeasureText(text);
         sideLabelWidth = verticalTextHeight;
         if (area.Width() < sideLabelWidth * 2 + centerWidth | area.Height() < sideLabelLength + sideLabelWidth * 2)
         {
@@ -174,7 +174,7 @@ public class GridLabelRenderer : Layer
             string text;
             IntPtr previousFont;
             int textWidth;
-            NativeGdi.Rect badge = new NativeGdi.Rect(1, 1, GetView().ask().Left, GetView().ask().Top);
+            NativeGdi.Rect badge = new NativeGdi.Rect(1, 1, GetView().GetViewport().Left, GetView().GetViewport().Top);
             brush = NativeGdi.CreateSolidBrush(NativeGdi.ToColorRef(Color.LightGoldenrodYellow));
             brush = NativeGdi.SelectObject(hdc, brush);
             pen = NativeGdi.CreatePen(0, 1, NativeGdi.ToColorRef(Color.Navy));
@@ -184,7 +184,7 @@ public class GridLabelRenderer : Layer
             NativeGdi.DeleteObject(NativeGdi.SelectObject(hdc, brush));
             previousFont = NativeGdi.SelectObject(hdc, labelFont.GetHandle());
             text = (GetSelectedIndex() + 1).ToString();
-            textWidth = labelMeasurer.bmf(text);
+            textWidth = labelMeasurer.MeasureText(text);
             NativeGdi.SetBkMode(hdc, NativeGdi.BackgroundMode.Transparent);
             NativeGdi.SetTextColor(hdc, NativeGdi.ToColorRef(Color.Navy));
             TextMeasure.ExtTextOut(hdc, (badge.Right - textWidth) / 2, 2, 0, IntPtr.Zero, text, text.Length, IntPtr.Zero);
@@ -200,10 +200,10 @@ public class GridLabelRenderer : Layer
         NativeGdi.Rect labelArea, area;
         IntPtr brush, pen;
         int areaHeight;
-        Rectangle view = GetView().ask();
+        Rectangle view = GetView().GetViewport();
         left = view.X;
-        top = GetView().ask().Y;
-        area = new NativeGdi.Rect(left + item.GetBounds().bvs - scrollX, top + item.GetBounds().bvt - scrollY, left + item.GetBounds().bvw() - scrollX + 1, top + item.GetBounds().bvx() - scrollY + 1);
+        top = GetView().GetViewport().Y;
+        area = new NativeGdi.Rect(left + item.GetBounds().X - scrollX, top + item.GetBounds().Y - scrollY, left + item.GetBounds().Right() - scrollX + 1, top + item.GetBounds().Bottom() - scrollY + 1);
         clipRight += left + 1;
         clipBottom += top + 1;
         if (area.Left < left)
@@ -235,7 +235,7 @@ public class GridLabelRenderer : Layer
             NativeGdi.SetTextColor(hdc, NativeGdi.ToColorRef(Color.Black));
             arc = (LabeledArc)item;
             centerText = arc.GetLabelText();
-            centerWidth = centerMeasurer.bmf(centerText);
+            centerWidth = centerMeasurer.MeasureText(centerText);
             centerHeight = centerTextHeight;
             DrawTitle(hdc, arc.FormatLabel(), arc.OffsetStartLabel(area));
             DrawSideLabel(hdc, string.IsNullOrEmpty(arc.unitText) ? item.GetHeight().ToString() : arc.unitText, area);
@@ -244,7 +244,7 @@ public class GridLabelRenderer : Layer
                 areaHeight = area.Height();
                 labelArea = arc.PlaceStartLabel(area, areaHeight, labelTextHeight);
                 labelArea = arc.PlaceEndLabel(labelArea, areaHeight, labelTextHeight);
-                if (labelMeasurer.bmf(arc.FormatStartAngle()) + labelMeasurer.bmf(arc.FormatEndAngle()) < labelArea.Width())
+                if (labelMeasurer.MeasureText(arc.FormatStartAngle()) + labelMeasurer.MeasureText(arc.FormatEndAngle()) < labelArea.Width())
                 {
                     DrawAngleLabel(hdc, arc.FormatStartAngle(), labelArea, false);
                     DrawAngleLabel(hdc, arc.FormatEndAngle(), labelArea, true);
@@ -255,7 +255,7 @@ public class GridLabelRenderer : Layer
         }
     }
 
-    public override void Draw(IntPtr hdc)
+    public override void Draw(nint hdc)
     {
         base.Draw(hdc);
         if (IsDrawable())

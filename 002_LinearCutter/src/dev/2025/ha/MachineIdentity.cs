@@ -56,7 +56,7 @@ public sealed class MachineIdentity
         object value = ReadProductId();
         if (value == null)
         {
-            string fallback = RegistryHelper.bjt(StringResolver.Resolve(-605712812), StringResolver.Resolve(-605712770));
+            string fallback = Win32.Registry64.ReadKeyLocalMachine(StringResolver.Resolve(-605712812), StringResolver.Resolve(-605712770));
             if (!string.IsNullOrEmpty(fallback))
             {
                 return fallback;
@@ -76,7 +76,7 @@ public sealed class MachineIdentity
         {
             machineCode = StringResolver.Resolve(-605693302);
         }
-        hashValue = ArrayHelpers.ParseUnsignedHex(machineCode);
+        hashValue = TextConvert.TextSupport.GetHashCode(machineCode);
         hashKey = HexConverter.ToHexFromUlong(hashValue, true);
     }
 }

@@ -225,7 +225,7 @@ public sealed class RouteCollection
         {
             return 0.0;
         }
-        return SubtreeCost(route, chain.cck, tree, ref valid) + ChainCost(route, chain.ccq(), tree, ref valid) + ChainCost(route, chain.cco(), tree, ref valid);
+        return SubtreeCost(route, chain.Root, tree, ref valid) + ChainCost(route, chain.GetBranch(), tree, ref valid) + ChainCost(route, chain.GetNext(), tree, ref valid);
     }
 
     private double FindCheapestAlternative(int toIndex, NodeChain chain, ComponentTree tree)
@@ -265,21 +265,21 @@ public sealed class RouteCollection
         List<GridOffset> blocks = new List<GridOffset>();
         fingerprinter.SetOwner(evaluator);
         fingerprinter.Items = route.Trail;
-        fingerprinter.Nodes = evaluator.GetEvaluator().bvz;
+        fingerprinter.Nodes = evaluator.GetEvaluator().Items;
         fingerprinter.SetBlocks(blocks);
-        fingerprinter.minRun = evaluator.GetEvaluator().dqh();
+        fingerprinter.minRun = evaluator.GetEvaluator().GetDepthLimit();
         fingerprinter.Prepare(route.FromIndex, true);
         route.Trail.Cost = blocks.Count;
     }
 
     public void RerouteAll(SolutionCandidate route, ItemEvaluator evaluator)
     {
-        RecomputeAllCosts(evaluator.GetEvaluator().dqn());
+        RecomputeAllCosts(evaluator.GetEvaluator().GetNodeStore());
         DoubleSortableList costs = new DoubleSortableList();
         costs.SetCount(route.Trail.GetCount());
         for (int index = 0; index < route.Trail.GetCount(); index++)
         {
-            costs[index] = FindCheapestAlternative(route.ToIndex, route.Trail[index], evaluator.GetEvaluator().dqn());
+            costs[index] = FindCheapestAlternative(route.ToIndex, route.Trail[index], evaluator.GetEvaluator().GetNodeStore());
             if (costs[index] >= 0.0)
             {
                 costs[index] -= route.GetRemainder(index);

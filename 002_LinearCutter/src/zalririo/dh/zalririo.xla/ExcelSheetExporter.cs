@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Excel = Microsoft.Office.Interop.Excel;
 
-public sealed class ExcelSheetExporter : SheetExporterBase
+public sealed class ExcelSheetExporter : CPaintJob
 {
 	private double currentBarLength;
 	public int maxLabelWidth;
@@ -54,40 +54,40 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			return error;
 		}
 		Table.HasStockNames = entries != null;
-		Table.StockNames.AddRange(Table.ToList(entries));
+		Table.RowLabels.AddRange(Table.ToList(entries));
 		values = new DoubleSortableList();
 		error = WriteSheetToFile(StringResolver.Resolve(-605698773), true, values);
 		if (error != string.Empty)
 		{
 			return error;
 		}
-		Table.StockLengths.AddRange(values);
+		Table.RowValues.AddRange(values);
 		IndexCollection quantities = new IndexCollection();
-		error = ReadIntegers(StringResolver.Resolve(-605698350), true, quantities, 0);
+		error = ReadIndexes(StringResolver.Resolve(-605698350), true, quantities, 0);
 		if (error != string.Empty)
 		{
 			return error;
 		}
 		this.FillTo(quantities, values.GetCount(), 0);
-		Table.StockQuantities.AddRange(quantities);
+		Table.RowQuantities.AddRange(quantities);
 		for (i = 0; i < values.GetCount(); i++)
 		{
 			values[i] = -1.0;
 		}
-		Table.StockCosts.AddRange(values);
+		Table.RowBases.AddRange(values);
 		error = WriteSheetToFile(StringResolver.Resolve(-605698344), false, values);
 		if (error != string.Empty)
 		{
 			return error;
 		}
-		Table.StockWidths.AddRange(values);
+		Table.RowTargets.AddRange(values);
 		error = ReadEntries(StringResolver.Resolve(-605698354), false, out entries);
-		Table.StockComments.AddRange(Table.ToList(entries));
-		int first = Table.StockFlags.GetCount();
-		Table.StockFlags.SetCount(Table.StockLengths.GetCount());
-		for (j = first; j < Table.StockFlags.GetCount(); j++)
+		Table.RowNames.AddRange(Table.ToList(entries));
+		int first = Table.RowKinds.GetCount();
+		Table.RowKinds.SetCount(Table.RowValues.GetCount());
+		for (j = first; j < Table.RowKinds.GetCount(); j++)
 		{
-			Table.StockFlags[j] = 1;
+			Table.RowKinds[j] = 1;
 		}
 		return error;
 	}
@@ -101,43 +101,43 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			return error;
 		}
 		Table.HasStockNames = entries != null;
-		Table.StockNames = Table.ToList(entries);
-		Table.SimplifyFractions = !Options.KeepFractions();
-		error = WriteSheetToFile(StringResolver.Resolve(-605698309), true, Table.StockLengths);
+		Table.RowLabels = Table.ToList(entries);
+		Table.ShowDetails = !Options.IsOptionTwentyFive();
+		error = WriteSheetToFile(StringResolver.Resolve(-605698309), true, Table.RowValues);
 		if (error != string.Empty)
 		{
 			return error;
 		}
-		error = ReadIntegers(StringResolver.Resolve(-605698334), false, Table.StockQuantities, -1);
+		error = ReadIndexes(StringResolver.Resolve(-605698334), false, Table.RowQuantities, -1);
 		if (error != string.Empty)
 		{
 			return error;
 		}
-		this.FillTo(Table.StockQuantities, Table.StockLengths.GetCount(), -1);
-		error = WriteSheetToFile(StringResolver.Resolve(-605698327), false, Table.StockCosts);
+		this.FillTo(Table.RowQuantities, Table.RowValues.GetCount(), -1);
+		error = WriteSheetToFile(StringResolver.Resolve(-605698327), false, Table.RowBases);
 		if (error != string.Empty)
 		{
 			return error;
 		}
-		this.FillTo(Table.StockCosts, Table.StockLengths.GetCount(), 0.0);
-		error = WriteSheetToFile(StringResolver.Resolve(-605698416), false, Table.StockWidths);
+		this.FillTo(Table.RowBases, Table.RowValues.GetCount(), 0.0);
+		error = WriteSheetToFile(StringResolver.Resolve(-605698416), false, Table.RowTargets);
 		if (error != string.Empty)
 		{
 			return error;
 		}
 		error = ReadEntries(StringResolver.Resolve(-605698425), false, out entries);
-		Table.StockComments = Table.ToList(entries);
-		Table.StockFlags.Clear();
-		Table.StockFlags.SetCount(Table.StockLengths.GetCount());
-		if (Options.UseExtraStock())
+		Table.RowNames = Table.ToList(entries);
+		Table.RowKinds.Clear();
+		Table.RowKinds.SetCount(Table.RowValues.GetCount());
+		if (Options.IsOptionEighteen())
 		{
 			error = this.ReadExtraStock();
 		}
-		Summary.GetParameters().ReportStyle = 4;
+		Summary.GetConfig().DecimalPlaces = 4;
 		return error;
 	}
 
-	protected override string ValidateParts()
+	protected override string DoChecks()
 	{
 		string[] entries = null;
 		string error = ReadEntries(StringResolver.Resolve(-605698418), false, out entries);
@@ -145,38 +145,38 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		{
 			return error;
 		}
-		Table.PartNames = Table.ToList(entries);
+		Table.ColumnLabels = Table.ToList(entries);
 		Table.HasPartNames = entries != null;
-		error = WriteSheetToFile(StringResolver.Resolve(-605698379), true, Table.PartLengths);
+		error = WriteSheetToFile(StringResolver.Resolve(-605698379), true, Table.ColumnValues);
 		if (error != string.Empty)
 		{
 			return error;
 		}
 		string text = StringResolver.Resolve(-605698379);
-		Table.LengthFormat = Options.GetFormat(text);
-		Table.SimplifyFractions = !Options.KeepFractions();
+		Table.ReportTitle = Options.GetFormat(text);
+		Table.ShowDetails = !Options.IsOptionTwentyFive();
 		ReadEntries(StringResolver.Resolve(-605698379), false, out entries);
-		Table.PartLengthTexts = Table.ToList(entries);
-		error = ReadIntegers(StringResolver.Resolve(-605698372), true, Table.PartQuantities);
+		Table.ColumnResults = Table.ToList(entries);
+		error = ReadIndexes(StringResolver.Resolve(-605698372), true, Table.ColumnCounts);
 		if (error != string.Empty)
 		{
 			return error;
 		}
-		error = WriteSheetToFile(StringResolver.Resolve(-605698397), false, Table.PartWidths);
+		error = WriteSheetToFile(StringResolver.Resolve(-605698397), false, Table.ColumnTargets);
 		if (error != string.Empty)
 		{
 			return error;
 		}
 		error = ReadEntries(StringResolver.Resolve(-605698390), false, out entries);
-		Table.PartComments = Table.ToList(entries);
-		if (Options.UseMiterCuts())
+		Table.ColumnNames = Table.ToList(entries);
+		if (Options.IsOptionFourteen())
 		{
-			error = WriteSheetToFile(StringResolver.Resolve(-605698479), true, Table.PartStartAngles);
+			error = WriteSheetToFile(StringResolver.Resolve(-605698479), true, Table.ColumnLowerBounds);
 			if (error != string.Empty)
 			{
 				return error;
 			}
-			error = WriteSheetToFile(StringResolver.Resolve(-605698472), true, Table.PartEndAngles);
+			error = WriteSheetToFile(StringResolver.Resolve(-605698472), true, Table.ColumnUpperBounds);
 			if (error != string.Empty)
 			{
 				return error;
@@ -190,7 +190,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		bool result;
 		try
 		{
-			cell.SetSimplify(!Options.KeepFractions());
+			cell.SetSimplify(!Options.IsOptionTwentyFive());
 			cell.ParseFormattedText(text);
 			message = string.Empty;
 			result = true;
@@ -198,7 +198,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		catch
 		{
 			message = string.Format(StringResolver.Resolve(-605698481), text);
-			Options.MarkInvalid(settingName);
+			Options.FocusBinding(settingName);
 			result = false;
 		}
 		return result;
@@ -213,11 +213,11 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		}
 	}
 
-	public override string GetFallbackOutput() { Table.ResultSummary = Summary; return Table.GetOutput(); }
+	public override string GetFallbackOutput() { Table.Engine = Summary; return Table.Solve(); }
 
 	public void RequestRefresh()
 	{
-		Table.RefreshRequested = true;
+		Table.CalcAborted = true;
 	}
 
 	protected override void OnBeforeBuild()
@@ -230,12 +230,12 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			if (partCount < this.maxLabelWidth)
 			{
 				text = string.Format(StringResolver.Resolve(-605698535), Math.Pow(10.0, this.maxLabelWidth - 1));
-				Options.SetFormat(StringResolver.Resolve(-605698379), text);
+				Options.SetCachedValue(StringResolver.Resolve(-605698379), text);
 			}
 		}
 	}
 
-	protected override string ApplySettings()
+	protected override string DoPostChecks()
 	{
 		string text = string.Empty;
 		this.maxLabelWidth = 0;
@@ -247,7 +247,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		if (!string.IsNullOrEmpty(text))
 		{
 			this.TrackFractionWidth(text);
-			if (!this.TryParseValue(Output.GetStartTrimCell(), text, StringResolver.Resolve(-605698547), ref text))
+			if (!this.TryParseValue(Output.GetGlobalOffset(), text, StringResolver.Resolve(-605698547), ref text))
 			{
 				return text;
 			}
@@ -260,17 +260,17 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		if (!string.IsNullOrEmpty(text))
 		{
 			this.TrackFractionWidth(text);
-			if (!this.TryParseValue(Output.GetEndTrimCell(), text, StringResolver.Resolve(-605698508), ref text))
+			if (!this.TryParseValue(Output.GetScaleFactorItem(), text, StringResolver.Resolve(-605698508), ref text))
 			{
 				return text;
 			}
-			Output.SetBoundMode(BoundMode.BothEnds);
+			Output.SetLegendPosition(BoundMode.BothEnds);
 		}
 		else
 		{
-			Output.SetBoundMode(BoundMode.SingleEnd);
+			Output.SetLegendPosition(BoundMode.SingleEnd);
 		}
-		Output.SetTrimBothEnds(Options != null ? Options.TrimBothEnds() : true);
+		Output.SetAutoScale(Options != null ? Options.IsOptionOne() : true);
 		if (Options != null)
 			text = Options.GetKerfText();
 		else
@@ -281,7 +281,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			text = StringResolver.Resolve(-605687913);
 		}
 		this.TrackFractionWidth(text);
-		if (!this.TryParseValue(Output.GetKerfCell(), text, StringResolver.Resolve(-605698501), ref text))
+		if (!this.TryParseValue(Output.GetMarginLeftItem(), text, StringResolver.Resolve(-605698501), ref text))
 		{
 			return text;
 		}
@@ -295,13 +295,13 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			text = StringResolver.Resolve(-605687913);
 		}
 		this.TrackFractionWidth(text);
-		if (!this.TryParseValue(Output.GetMinRemnantCell(), text, StringResolver.Resolve(-605698526), ref text))
+		if (!this.TryParseValue(Output.GetMarginRightItem(), text, StringResolver.Resolve(-605698526), ref text))
 		{
 			return text;
 		}
-		if (Options.UseCutLimit())
+		if (Options.IsOptionTwelve())
 		{
-			Output.SetCutLimitPercent((double)100);
+			Output.SetBarWidth((double)100);
 			if (Options != null)
 				text = Options.GetCutLimitText();
 			else
@@ -311,18 +311,18 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			{
 				int cutLimit;
 				if (int.TryParse(text, out cutLimit))
-					Output.SetCutLimit(cutLimit);
+					Output.SetSelectedIndex(cutLimit);
 				else
-					Output.SetCutLimit(0);
+					Output.SetSelectedIndex(0);
 			}
 		}
 		else
 		{
-			Output.SetCutLimitPercent((double)0);
+			Output.SetBarWidth((double)0);
 		}
-		if (Options.UseMiterCuts())
+		if (Options.IsOptionFourteen())
 		{
-			if (Table.StockWidths.GetCount() == 0 && Table.PartWidths.GetCount() == 0)
+			if (Table.RowTargets.GetCount() == 0 && Table.ColumnTargets.GetCount() == 0)
 			{
 				if (Options != null)
 					text = Options.GetDefaultWidthText();
@@ -333,73 +333,73 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 				{
 					text = StringResolver.Resolve(-605687913);
 				}
-				if (!this.TryParseValue(Output.GetDefaultWidthCell(), text, StringResolver.Resolve(-605698519), ref text))
+				if (!this.TryParseValue(Output.GetLabelOffsetItem(), text, StringResolver.Resolve(-605698519), ref text))
 				{
 					return text;
 				}
-				if (Output.GetDefaultWidth() < 0.0)
+				if (Output.GetLabelOffset() < 0.0)
 				{
 					return StringResolver.Resolve(-605698081);
 				}
 			}
 			else
 			{
-				Output.SetDefaultWidth(-1.0);
+				Output.SetLabelOffset(-1.0);
 			}
-			Output.SetMiterMode(Options.GetMiterMode());
-			Output.SetMiterSide(Options.GetMiterSide());
-			Output.SetMiterOrder(Options.GetMiterOrder());
+			Output.SetLocked(Options.IsOptionSixteen());
+			Output.SetSelectable(Options.IsOptionFifteen());
+			Output.SetFrozen(Options.IsOptionSeventeen());
 		}
 		else
 		{
-			Output.SetDefaultWidth((double)0);
+			Output.SetLabelOffset((double)0);
 		}
-		if (Options.UseRemnants())
+		if (Options.IsOptionNineteen())
 		{
-			Output.SetRemnantMode(Options.GetRemnantMode());
-			text = Options.GetSetting(StringResolver.Resolve(-605698158));
+			Output.SetStartOffset(Options.ZoomLevel());
+			text = Options.ReadCell(StringResolver.Resolve(-605698158));
 			if (!string.IsNullOrEmpty(text))
 			{
 				int percent;
 				if (int.TryParse(text, out percent))
-					Output.SetRemnantRatio((double)percent * 0.01);
+					Output.SetLineWidth((double)percent * 0.01);
 				else
-					Output.SetRemnantRatio((double)0);
+					Output.SetLineWidth((double)0);
 			}
 		}
 		else
 		{
-			Output.SetRemnantMode(0);
+			Output.SetStartOffset(0);
 		}
-		Output.SetOptimizationLevel(Options.GetOptimizationLevel());
-		if (Options.UseTimeLimit())
+		Output.SetExporting(Options.IsOptionTwentySix());
+		if (Options.IsOptionTwenty())
 		{
-			if (Options.HasTimeLimit())
+			if (Options.IsOptionTwentyOne())
 			{
-				Output.SetTimeLimit(Options.GetTimeLimit());
+				Output.SetPageIndex(Options.RowCount());
 			}
 			else
 			{
-				Output.SetTimeLimit(-1);
+				Output.SetPageIndex(-1);
 			}
-			Output.SetTimeLimitMode(Options.GetTimeLimitMode());
+			Output.SetReadOnly(Options.IsOptionTwentyTwo());
 		}
 		else
 		{
-			Output.SetTimeLimit(0);
+			Output.SetPageIndex(0);
 		}
 		return string.Empty;
 	}
 
 	public void GetItemValues(int bar, out string name, out double length, out double remnant, out double wastePercent, out double cost, out int pieceCount)
 	{
-		int stock = Table.BarStocks[bar];
+		int stock = Table.SlotSources[bar];
 		if (stock < -1)
 		{
 			name = string.Empty;
 			length = 0.0;
 			cost = 0.0;
-			IndexCollection group = Table.GetStockGroup(stock);
+			IndexCollection group = Table.DecodeGroup(stock);
 			int i = 0;
 			while (i < group.GetCount())
 			{
@@ -408,24 +408,24 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 				{
 					name,
 					(!string.IsNullOrEmpty(name)) ? StringResolver.Resolve(-605690832) : string.Empty,
-					Table.StockNames[stock]
+					Table.RowLabels[stock]
 				});
-				length += Table.StockLengths[stock];
-				cost += Table.StockCosts[stock];
+				length += Table.RowValues[stock];
+				cost += Table.RowBases[stock];
 				i++;
 			}
 		}
 		else
 		{
-			name = Table.StockNames[stock];
-			length = Table.StockLengths[stock];
-			cost = Table.StockCosts[stock];
+			name = Table.RowLabels[stock];
+			length = Table.RowValues[stock];
+			cost = Table.RowBases[stock];
 		}
-		remnant = Table.RemnantLengths[bar];
+		remnant = Table.SlotValues[bar];
 		IndexCollection pieces = new IndexCollection();
-		Table.GetBarParts(bar, pieces);
+		Table.GetSlotChain(bar, pieces);
 		pieceCount = pieces.GetCount();
-		wastePercent = Table.WasteRatios[bar] * 100.0;
+		wastePercent = Table.SlotResults[bar] * 100.0;
 		wastePercent = Math.Round(wastePercent, 2);
 	}
 
@@ -447,7 +447,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		count = 1;
 		while (bar <= lastBar)
 		{
-			if (!string.Equals(Table.GetBarName(bar), name, StringComparison.InvariantCultureIgnoreCase))
+			if (!string.Equals(Table.GetSlotName(bar), name, StringComparison.InvariantCultureIgnoreCase))
 			{
 				break;
 			}
@@ -485,7 +485,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		Host.BoldRange(range);
 		range = this.FormatPageTitle(row + 9, 1, StringResolver.Resolve(-605699029));
 		Host.BoldRange(range);
-		simplify = !Options.KeepFractions();
+		simplify = !Options.IsOptionTwentyFive();
 		DoubleSortableList values = new DoubleSortableList();
 		values.SetCount(5);
 		values[0] = barCount;
@@ -502,7 +502,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		int bar = firstBar;
 		while (bar < firstBar + barCount)
 		{
-			double usedLength = Table.GetUsedLength(bar);
+			double usedLength = Table.GetSlotValue(bar);
 			if (usedLength > 0.0)
 			{
 				values[2] = values[2] + usedLength;
@@ -512,7 +512,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		values[3] = wastePercent;
 		values[4] = 100.0 - wastePercent;
 		range = this.FormatPageTitle(row + 1, 5, StringResolver.Resolve(-605698274));
-		Host.WriteNumbers(range, values, false, !Options.KeepFractions());
+		Host.WriteNumbers(range, values, false, !Options.IsOptionTwentyFive());
 		values.SetCount(1);
 		values[0] = length;
 		range = this.FormatPageTitle(row + 2, 1, StringResolver.Resolve(-605698274));
@@ -584,21 +584,21 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			StringResolver.Resolve(-605697845)
 		};
 		string range = this.RangeAddress(StringResolver.Resolve(-605699029), StringResolver.Resolve(-605697796), row);
-		Host.WriteValues(range, labels, Options.UseGridLines());
+		Host.WriteValues(range, labels, Options.IsOptionTwentyFour());
 		Host.BoldRange(range);
 		row++;
 	}
 
-	protected override void WritePieces(IndexCollection pieces, string barLabel, ref int row)
+	protected override void WriteChain(IndexCollection pieces, string barLabel, ref int row)
 	{
 		int i;
 		string range;
-		bool gridLines = Options.UseGridLines();
+		bool gridLines = Options.IsOptionTwentyFour();
 		DoubleSortableList lengths;
 		DoubleSortableList cutLengths;
 		int part;
 		string format;
-		bool simplify = !Options.KeepFractions();
+		bool simplify = !Options.IsOptionTwentyFive();
 		string[] labels = new string[pieces.GetCount()];
 		string[] names = new string[pieces.GetCount()];
 		string[] texts = new string[pieces.GetCount()];
@@ -609,12 +609,12 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		for (i = 0; i < pieces.GetCount(); i++)
 		{
 			int piece = pieces[i];
-			part = Table.PiecePartIndices[piece];
+			part = Table.SlotColumns[piece];
 			labels[i] = barLabel;
-			names[i] = Table.PartNames[part];
-			texts[i] = Table.PartLengthTexts[part];
-			lengths[i] = Table.PartLengths[part];
-			cutLengths[i] = Table.PieceLengths[piece];
+			names[i] = Table.ColumnLabels[part];
+			texts[i] = Table.ColumnResults[part];
+			lengths[i] = Table.ColumnValues[part];
+			cutLengths[i] = Table.ColumnScores[piece];
 		}
 		range = this.FormatPageTitle(row, pieces.GetCount(), StringResolver.Resolve(-605699029));
 		Host.WriteValues(range, labels, gridLines);
@@ -637,8 +637,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 
 	protected override void WriteStart(int bar, ref int row)
 	{
-		bool gridLines = Options.UseGridLines();
-		bool simplify = !Options.KeepFractions();
+		bool gridLines = Options.IsOptionTwentyFour();
+		bool simplify = !Options.IsOptionTwentyFive();
 		string[] labels = new string[]
 		{
 			StringResolver.Resolve(-605697812)
@@ -670,16 +670,16 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		DoubleSortableList cutPositions = new DoubleSortableList();
 		DoubleSortableList cutAngles = new DoubleSortableList();
 		Table.GetCutPositions(bar, cutPositions, cutAngles);
-		int offset = (Summary.GetParameters().GetStartTrim() > 0.0) ? 1 : 0;
+		int offset = (Summary.GetConfig().GetMarginLeft() > 0.0) ? 1 : 0;
 		DoubleSortableList positions = new DoubleSortableList();
 		DoubleSortableList angles = new DoubleSortableList();
 		IndexCollection numbers = new IndexCollection();
 		numbers.SetCount(cutPositions.GetCount() + offset);
-		double halfKerf = Summary.GetParameters().GetKerf() * 0.5;
-		double shift = Options.IncludeKerfInPositions() ? halfKerf : 0.0;
-		if (Summary.GetParameters().GetStartTrim() > 0.0)
+		double halfKerf = Summary.GetConfig().GetOffset() * 0.5;
+		double shift = Options.IsOptionTwentyThree() ? halfKerf : 0.0;
+		if (Summary.GetConfig().GetMarginLeft() > 0.0)
 		{
-			positions.Add(Summary.GetParameters().GetStartTrim() - halfKerf - shift);
+			positions.Add(Summary.GetConfig().GetMarginLeft() - halfKerf - shift);
 			angles.Add(90.0);
 			numbers[0] = 1;
 		}
@@ -688,21 +688,21 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			positions.Add(cutPositions[i] - shift);
 			angles.Add(cutAngles[i]);
 			numbers[i + offset] = i + offset + 1;
-			if (Options.IncludeKerfInPositions())
+			if (Options.IsOptionTwentyThree())
 			{
-				shift = (double)(i + 1) * Summary.GetParameters().GetKerf() + halfKerf;
+				shift = (double)(i + 1) * Summary.GetConfig().GetOffset() + halfKerf;
 			}
 		}
-		if (Summary.GetParameters().GetEndTrim() > 0.0)
+		if (Summary.GetConfig().GetMarginRight() > 0.0)
 		{
 			double lastPosition = 0.0;
 			if (positions.GetCount() > 0)
 			{
 				lastPosition = positions[positions.GetCount() - 1];
 			}
-			shift = (Options.IncludeKerfInPositions() ? halfKerf : 0.0);
-			double endPosition = this.currentBarLength - Summary.GetParameters().GetEndTrim() + halfKerf - shift;
-			if (endPosition > lastPosition + Summary.GetParameters().GetKerf())
+			shift = (Options.IsOptionTwentyThree() ? halfKerf : 0.0);
+			double endPosition = this.currentBarLength - Summary.GetConfig().GetMarginRight() + halfKerf - shift;
+			if (endPosition > lastPosition + Summary.GetConfig().GetOffset())
 			{
 				positions.Add(endPosition);
 				angles.Add(90.0);
@@ -745,19 +745,19 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		int cutCount = cutPositions.GetCount();
 		double endPosition = 0.0;
 		double previous = 0.0;
-		double halfKerf = Summary.GetParameters().GetKerf() * 0.5;
-		double shift = Options.IncludeKerfInPositions() ? halfKerf : 0.0;
+		double halfKerf = Summary.GetConfig().GetOffset() * 0.5;
+		double shift = Options.IsOptionTwentyThree() ? halfKerf : 0.0;
 		positions = new DoubleSortableList();
 		angles = new DoubleSortableList();
-		if (Summary.GetParameters().GetStartTrim() > 0.0)
+		if (Summary.GetConfig().GetMarginLeft() > 0.0)
 		{
-			positions.Add(Summary.GetParameters().GetStartTrim() - halfKerf - shift);
+			positions.Add(Summary.GetConfig().GetMarginLeft() - halfKerf - shift);
 			angles.Add(90.0);
-			previous = Summary.GetParameters().GetStartTrim();
+			previous = Summary.GetConfig().GetMarginLeft();
 		}
-		if (Summary.GetParameters().GetEndTrim() > 0.0)
+		if (Summary.GetConfig().GetMarginRight() > 0.0)
 		{
-			endPosition = barLength - Summary.GetParameters().GetEndTrim() + halfKerf - shift;
+			endPosition = barLength - Summary.GetConfig().GetMarginRight() + halfKerf - shift;
 			double lastPosition = 0.0;
 			if (cutPositions.GetCount() > 0)
 			{
@@ -765,12 +765,12 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			}
 			if (lastPosition + halfKerf < endPosition)
 			{
-				positions.Add(endPosition - Summary.GetParameters().GetStartTrim());
+				positions.Add(endPosition - Summary.GetConfig().GetMarginLeft());
 				angles.Add(90.0);
 			}
 			else
 			{
-				positions.Add(lastPosition - Summary.GetParameters().GetStartTrim());
+				positions.Add(lastPosition - Summary.GetConfig().GetMarginLeft());
 				angles.Add(90.0);
 				cutCount--;
 			}
@@ -789,7 +789,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			{
 				row++;
 				range = this.RangeAddress(column, ExcelHelper.ColumnLetters(column, positions.GetCount()), row);
-				Host.WriteNumbers(range, angles, gridLines, !Options.KeepFractions());
+				Host.WriteNumbers(range, angles, gridLines, !Options.IsOptionTwentyFive());
 			}
 		}
 	}
@@ -801,8 +801,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		{
 			order[i] = i;
 		}
-		bool descending = Options.SortDescending();
-		switch (Options.GetSortColumn())
+		bool descending = Options.IsOptionSix();
+		switch (Options.PrecisionDigits())
 		{
 		case 0:
 			lengths.SortIndirectSwap(order, descending);
@@ -875,7 +875,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		Host.RightAlignRange(range);
 	}
 
-	protected override void BuildSettingsSheet()
+	protected override void BuildOverview()
 	{
 		if (Options.GetLeadingTrimText() == string.Empty && Options.GetTrailingTrimText() == string.Empty && Options.GetKerfText() == string.Empty && Options.GetMinRemnantText() == string.Empty)
 		{
@@ -896,7 +896,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		Host.AutoFitColumns(SheetName, StringResolver.Resolve(-605684275), StringResolver.Resolve(-605684000));
 	}
 
-	protected override void BuildResults()
+	protected override void BuildMain()
 	{
 		int row = 1;
 		string[] labels = new string[]
@@ -917,10 +917,10 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		Host.WriteValues(range, labels);
 		range = this.FormatPageTitle(row, labels.Length, StringResolver.Resolve(-605697820));
 		IndexCollection numbers = new IndexCollection();
-		numbers.Add(Table.UsedBarCount);
-		if (!Table.SkipExtraCount)
+		numbers.Add(Table.AccumulatedCount);
+		if (!Table.NothingToSpend)
 		{
-			numbers.Add(Table.BarStocks.GetCount() - Table.UsedBarCount);
+			numbers.Add(Table.SlotSources.GetCount() - Table.AccumulatedCount);
 		}
 		else
 		{
@@ -946,8 +946,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		Host.WriteValues(range, labels);
 		range = this.FormatPageTitle(row, labels.Length, StringResolver.Resolve(-605697820));
 		numbers.SetCount(0);
-		numbers.Add(Table.PlacedPieceCount);
-		numbers.Add(Table.PiecePartIndices.GetCount() - Table.PlacedPieceCount);
+		numbers.Add(Table.AccumulatedSteps);
+		numbers.Add(Table.SlotColumns.GetCount() - Table.AccumulatedSteps);
 		Host.WriteIntegers(range, numbers);
 		row += 4;
 		List<string> headers = new List<string>();
@@ -967,12 +967,12 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		headers.Add(StringResolver.Resolve(-605697665));
 		headers.Add(StringResolver.Resolve(-605697685));
 		headers.Add(StringResolver.Resolve(-605697786));
-		if (Options.UseExtraStock())
+		if (Options.IsOptionEighteen())
 		{
 			headers.Add(StringResolver.Resolve(-605697781));
 		}
-		bool gridLines = Options.UseGridLines();
-		bool simplify = !Options.KeepFractions();
+		bool gridLines = Options.IsOptionTwentyFour();
+		bool simplify = !Options.IsOptionTwentyFive();
 		range = this.RangeAddress(StringResolver.Resolve(-605699029), headers.Count, row);
 		Host.WriteValues(range, headers, gridLines);
 		Host.BoldRange(range);
@@ -995,8 +995,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		for (int i = 0; i < Table.BarGroups.Count; i++)
 		{
 			GridOffset group = Table.BarGroups[i];
-			int bar = group.First;
-			int lastBar = group.First + group.Count - 1;
+			int bar = group.Start;
+			int lastBar = group.Start + group.Count - 1;
 			int barCount;
 			string name;
 			double length;
@@ -1075,7 +1075,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		column++;
 		range = this.FormatPageTitle(row, rowCount, ExcelHelper.ColumnLetters(column));
 		Host.WriteNumbers(range, costs, Options.GetFormat(StringResolver.Resolve(-605698327)), gridLines, simplify);
-		if (Options.UseExtraStock())
+		if (Options.IsOptionEighteen())
 		{
 			column++;
 			range = this.FormatPageTitle(row, rowCount, ExcelHelper.ColumnLetters(column));
@@ -1117,28 +1117,28 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		this.lengthNames.Clear();
 		this.distinctLengths.Clear();
 		this.lengthTexts.Clear();
-		for (int i = 0; i < Table.PiecePartIndices.GetCount(); i++)
+		for (int i = 0; i < Table.SlotColumns.GetCount(); i++)
 		{
-			int part = Table.PiecePartIndices[i];
-			if (Table.PiecePlaced[i])
+			int part = Table.SlotColumns[i];
+			if (Table.SkippedMask[i])
 			{
-				string key = Table.PartNames[part] + StringResolver.Resolve(-605697312) + Table.PartLengths[part].ToString();
+				string key = Table.ColumnLabels[part] + StringResolver.Resolve(-605697312) + Table.ColumnValues[part].ToString();
 				if (!this.lengthKeys.ContainsKey(key))
 				{
 					this.lengthKeys[key] = this.lengthNames.Count;
-					this.lengthNames.Add(Table.PartNames[part]);
-					this.distinctLengths.Add(Table.PartLengths[part]);
-					this.lengthTexts.Add(Table.PartLengthTexts[part]);
+					this.lengthNames.Add(Table.ColumnLabels[part]);
+					this.distinctLengths.Add(Table.ColumnValues[part]);
+					this.lengthTexts.Add(Table.ColumnResults[part]);
 				}
 			}
 		}
 		this.barLengthCounts.Clear();
-		for (int i = 0; i < Table.PiecePartIndices.GetCount(); i++)
+		for (int i = 0; i < Table.SlotColumns.GetCount(); i++)
 		{
-			int part = Table.PiecePartIndices[i];
-			if (Table.PiecePlaced[i])
+			int part = Table.SlotColumns[i];
+			if (Table.SkippedMask[i])
 			{
-				int bar = Table.PieceBars[i];
+				int bar = Table.ColumnSlots[i];
 				IndexCollection counts;
 				if (!this.barLengthCounts.ContainsKey(bar))
 				{
@@ -1154,7 +1154,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 				{
 					counts = this.barLengthCounts[bar];
 				}
-				string key = Table.PartNames[part] + StringResolver.Resolve(-605697312) + Table.PartLengths[part].ToString();
+				string key = Table.ColumnLabels[part] + StringResolver.Resolve(-605697312) + Table.ColumnValues[part].ToString();
 				int index = this.lengthKeys[key];
 				counts[index] = counts[index] + 1;
 			}
@@ -1219,19 +1219,19 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			string.Empty
 		};
 		int column = 4;
-		if (Summary.GetParameters().GetStartTrim() > 0.0)
+		if (Summary.GetConfig().GetMarginLeft() > 0.0)
 		{
 			headers[column] = StringResolver.Resolve(-605697124);
 			column++;
 		}
-		if (Summary.GetParameters().GetEndTrim() > 0.0)
+		if (Summary.GetConfig().GetMarginRight() > 0.0)
 		{
 			headers[column] = StringResolver.Resolve(-605697140);
 			column++;
 		}
 		headers[column] = StringResolver.Resolve(-605697091);
-		bool gridLines = Options.UseGridLines();
-		bool simplify = !Options.KeepFractions();
+		bool gridLines = Options.IsOptionTwentyFour();
+		bool simplify = !Options.IsOptionTwentyFive();
 		range = this.RangeAddress(StringResolver.Resolve(-605699029), headers.Length, row);
 		Host.WriteValues(range, headers, gridLines);
 		Host.BoldRange(range);
@@ -1244,8 +1244,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		for (int i = 0; i < Table.BarGroups.Count; i++)
 		{
 			GridOffset group = Table.BarGroups[i];
-			int bar = group.First;
-			int lastBar = group.First + group.Count - 1;
+			int bar = group.Start;
+			int lastBar = group.Start + group.Count - 1;
 			int barCount;
 			string name;
 			double length;
@@ -1259,7 +1259,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 				lengths.Add(length);
 				barCounts.Add(barCount);
 				remnants.Add(remnant);
-				this.WriteChartRows(group.First, length, StringResolver.Resolve(-605684275), row + rowCount, remnant <= 0.0, gridLines, simplify);
+				this.WriteChartRows(group.Start, length, StringResolver.Resolve(-605684275), row + rowCount, remnant <= 0.0, gridLines, simplify);
 				rowCount++;
 				if (Table.HasAngles)
 				{
@@ -1461,13 +1461,13 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		}
 		headers.Add(StringResolver.Resolve(-605697032));
 		headers.Add(StringResolver.Resolve(-605697786));
-		if (Options.UseExtraStock())
+		if (Options.IsOptionEighteen())
 		{
 			headers.Add(StringResolver.Resolve(-605697781));
 		}
 		range = this.RangeAddress(StringResolver.Resolve(-605699029), headers.Count, row);
-		bool gridLines = Options.UseGridLines();
-		bool simplify = !Options.KeepFractions();
+		bool gridLines = Options.IsOptionTwentyFour();
+		bool simplify = !Options.IsOptionTwentyFive();
 		Host.WriteValues(range, headers, gridLines);
 		Host.BoldRange(range);
 		row++;
@@ -1484,8 +1484,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		for (int i = 0; i < Table.BarGroups.Count; i++)
 		{
 			GridOffset group = Table.BarGroups[i];
-			int bar = group.First;
-			int lastBar = group.First + group.Count - 1;
+			int bar = group.Start;
+			int lastBar = group.Start + group.Count - 1;
 			int barCount;
 			string name;
 			double length;
@@ -1558,7 +1558,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		column++;
 		range = this.FormatPageTitle(row, rowCount, ExcelHelper.ColumnLetters(column));
 		Host.WriteNumbers(range, costs, Options.GetFormat(StringResolver.Resolve(-605698327)), gridLines, simplify);
-		if (Options.UseExtraStock())
+		if (Options.IsOptionEighteen())
 		{
 			column++;
 			range = this.FormatPageTitle(row, rowCount, ExcelHelper.ColumnLetters(column));
@@ -1609,13 +1609,13 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			headers.Add(StringResolver.Resolve(-605697602));
 		}
 		headers.Add(StringResolver.Resolve(-605697032));
-		if (Options.UseExtraStock())
+		if (Options.IsOptionEighteen())
 		{
 			headers.Add(StringResolver.Resolve(-605697781));
 		}
 		labels = headers.ToArray();
-		bool gridLines = Options.UseGridLines();
-		bool simplify = !Options.KeepFractions();
+		bool gridLines = Options.IsOptionTwentyFour();
+		bool simplify = !Options.IsOptionTwentyFive();
 		range = this.RangeAddress(StringResolver.Resolve(-605699029), labels.Length, row);
 		Host.WriteValues(range, labels, gridLines);
 		Host.BoldRange(range);
@@ -1632,8 +1632,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		for (int i = 0; i < Table.BarGroups.Count; i++)
 		{
 			GridOffset group = Table.BarGroups[i];
-			int bar = group.First;
-			int lastBar = group.First + group.Count - 1;
+			int bar = group.Start;
+			int lastBar = group.Start + group.Count - 1;
 			int barCount;
 			string name;
 			double length;
@@ -1705,7 +1705,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		column++;
 		range = this.FormatPageTitle(row, rowCount, ExcelHelper.ColumnLetters(column));
 		Host.WriteIntegers(range, counts, false, gridLines);
-		if (Options.UseExtraStock())
+		if (Options.IsOptionEighteen())
 		{
 			column++;
 			range = this.FormatPageTitle(row, rowCount, ExcelHelper.ColumnLetters(column));
@@ -1719,7 +1719,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		int row = 1;
 		string[] labels;
 		string range;
-		if (Table.PiecePartIndices.GetCount() == Table.PlacedPieceCount)
+		if (Table.SlotColumns.GetCount() == Table.AccumulatedSteps)
 		{
 			labels = new string[]
 			{
@@ -1762,8 +1762,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		}
 		headers.Add(StringResolver.Resolve(-605697032));
 		labels = headers.ToArray();
-		bool gridLines = Options.UseGridLines();
-		bool simplify = !Options.KeepFractions();
+		bool gridLines = Options.IsOptionTwentyFour();
+		bool simplify = !Options.IsOptionTwentyFive();
 		range = this.RangeAddress(StringResolver.Resolve(-605699029), labels.Length, row);
 		Host.WriteValues(range, labels, gridLines);
 		Host.BoldRange(range);
@@ -1777,14 +1777,14 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		IndexCollection numbers = new IndexCollection();
 		DoubleSortableList startAngles = new DoubleSortableList();
 		DoubleSortableList endAngles = new DoubleSortableList();
-		for (int i = 0; i < Table.PieceBars.GetCount(); i++)
+		for (int i = 0; i < Table.ColumnSlots.GetCount(); i++)
 		{
-			if (Table.PieceBars[i] == -1)
+			if (Table.ColumnSlots[i] == -1)
 			{
-				int part = Table.PiecePartIndices[i];
+				int part = Table.SlotColumns[i];
 				if (Table.HasPartNames)
 				{
-					names.Add(Table.PartNames[part]);
+					names.Add(Table.ColumnLabels[part]);
 				}
 				else
 				{
@@ -1792,18 +1792,18 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 				}
 				if (Table.HasWidths)
 				{
-					widths.Add(Table.PartWidths[part]);
+					widths.Add(Table.ColumnTargets[part]);
 				}
 				if (Table.HasComments)
 				{
-					comments.Add(Table.PartComments[part]);
+					comments.Add(Table.ColumnNames[part]);
 				}
-				lengths.Add(Table.PartLengths[part]);
+				lengths.Add(Table.ColumnValues[part]);
 				counts.Add(1);
 				if (Table.HasAngles)
 				{
-					startAngles.Add(Table.PartStartAngles[part]);
-					endAngles.Add(Table.PartEndAngles[part]);
+					startAngles.Add(Table.ColumnLowerBounds[part]);
+					endAngles.Add(Table.ColumnUpperBounds[part]);
 				}
 				else
 				{
@@ -1893,8 +1893,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 			labels[column] = this.lengthNames[i];
 			column++;
 		}
-		bool gridLines = Options.UseGridLines();
-		bool simplify = !Options.KeepFractions();
+		bool gridLines = Options.IsOptionTwentyFour();
+		bool simplify = !Options.IsOptionTwentyFive();
 		range = this.RangeAddress(StringResolver.Resolve(-605699029), labels.Length, row);
 		Host.WriteValues(range, labels, gridLines);
 		range = this.RangeAddress(StringResolver.Resolve(-605684000), labels.Length, row);
@@ -1920,7 +1920,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		for (int i = 0; i < Table.BarGroups.Count; i++)
 		{
 			GridOffset group = Table.BarGroups[i];
-			this.GroupRows(group.First, group.Count, groupSizes, groupStarts);
+			this.GroupRows(group.Start, group.Count, groupSizes, groupStarts);
 			for (int j = 0; j < groupStarts.GetCount(); j++)
 			{
 				int barStart = groupStarts[j];
@@ -1987,8 +1987,8 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		Host.WriteValues(range, labels);
 		Host.BoldRange(range);
 		this.BuildLengthMatrix();
-		bool gridLines = Options.UseGridLines();
-		bool simplify = !Options.KeepFractions();
+		bool gridLines = Options.IsOptionTwentyFour();
+		bool simplify = !Options.IsOptionTwentyFive();
 		labels = new string[]
 		{
 			StringResolver.Resolve(-605696767),
@@ -2028,7 +2028,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 		for (int i = 0; i < Table.BarGroups.Count; i++)
 		{
 			GridOffset group = Table.BarGroups[i];
-			this.GroupRows(group.First, group.Count, groupSizes, groupStarts);
+			this.GroupRows(group.Start, group.Count, groupSizes, groupStarts);
 			for (int j = 0; j < groupStarts.GetCount(); j++)
 			{
 				int barStart = groupStarts[j];
@@ -2101,7 +2101,7 @@ public sealed class ExcelSheetExporter : SheetExporterBase
 	protected override void OnPageWritten(int bar)
 	{
 		Layer layer;
-		double barLength = Table.GetBarLength(bar);
+		double barLength = Table.GetSlotWeight(bar);
 		double ratio = barLength / Layout.GetReferenceLength();
 		double height = 60.0 * ratio;
 		Bounds2 bounds = new Bounds2(0.0, 0.0, barLength, height);

@@ -52,7 +52,7 @@ public sealed class LayoutSolver : ComponentTree
         {
             return true;
         }
-        return AllTerminal(chain.Node) && ChainAllTerminal(chain.GetFirst()) && ChainAllTerminal(chain.GetSecond());
+        return AllTerminal(chain.Root) && ChainAllTerminal(chain.GetNext()) && ChainAllTerminal(chain.GetBranch());
     }
 
     private NodeChain CopyNonTerminal(NodeChain chain)
@@ -62,13 +62,13 @@ public sealed class LayoutSolver : ComponentTree
             return null;
         }
         NodeChain copy = new NodeChain();
-        copy.Tag = chain.Tag;
-        copy.Width = chain.Width;
-        copy.Height = chain.Height;
-        copy.Quantity = chain.Quantity;
-        copy.SetFirst(CopyNonTerminal(chain.GetFirst()));
-        copy.SetSecond(CopyNonTerminal(chain.GetSecond()));
-        copy.Node = chain.Node.CloneNode();
+        copy.IsHorizontal = chain.IsHorizontal;
+        copy.FixedX = chain.FixedX;
+        copy.FixedY = chain.FixedY;
+        copy.RightFirst = chain.RightFirst;
+        copy.SetNext(CopyNonTerminal(chain.GetNext()));
+        copy.SetBranch(CopyNonTerminal(chain.GetBranch()));
+        copy.Root = chain.Root.CloneNode();
         return copy;
     }
 
@@ -109,11 +109,11 @@ public sealed class LayoutSolver : ComponentTree
         {
             return true;
         }
-        if (node.Owner.Node.IsTerminal())
+        if (node.Owner.Root.IsTerminal())
         {
             int overHeight = node.GetBottomEdge() - height;
             int overWidth = node.GetRightEdge() - width;
-            DualValueNode leaf = (DualValueNode)node.Owner.Node;
+            DualValueNode leaf = (DualValueNode)node.Owner.Root;
             if (overWidth > 0)
             {
                 if (!IsAllowedValue(leaf.GetValue2() - overWidth))
@@ -229,8 +229,8 @@ public sealed class LayoutSolver : ComponentTree
 
     public void Solve()
     {
-        Nodes = options.GetEvaluator().Nodes;
-        SetPrimaryIndex(options.GetEvaluator().PrimaryIndex);
+        Nodes = options.GetEvaluator().Items;
+        SetPrimaryIndex(options.GetEvaluator().SpanCount);
         layout.ContourProvider = new PartFilterHandler(GetChainTotal);
         layout.LayoutOptions = new ItemFilterHandler(GetNodeValue);
         PrepareCandidates();

@@ -79,19 +79,19 @@ public sealed class WorkerScheduler : TimedAlgorithm
         int start, key, batch;
         WorkerTask task;
         int missing, index;
-        key = Context.GetPendingSet().Min(out index);
+        key = Context.GetLookup().Min(out index);
         while (!SortedMultiSet<int>.IsSentinel(key))
         {
-            missing = Context.GetDemands()[index] - Context.GetSupplied()[index];
+            missing = Context.GetCounts2()[index] - Context.GetUsed()[index];
             if (missing > 0)
             {
-                task = new WorkerTask(Context.CreateTable(key, null), missing);
+                task = new WorkerTask(Context.Subset(key, null), missing);
                 if (task.item.GetFreeCount() > 0)
                 {
                     tasks.Add(task);
                 }
             }
-            key = Context.GetPendingSet().Floor(key - 1, out index);
+            key = Context.GetLookup().Floor(key - 1, out index);
         }
         start = 0;
         while (start < tasks.Count)
@@ -149,7 +149,7 @@ public sealed class WorkerScheduler : TimedAlgorithm
             }
             for (k = 0; k < tracker.values.GetCount(); k++)
             {
-                item = Context.FindPlacement(tracker.values[k], 0, 0);
+                item = Context.FindMatchIndex(tracker.values[k], 0, 0);
                 if (item == -1)
                 {
                     Context.RemoveLastSlots(1);

@@ -43,34 +43,34 @@ public sealed class NodeChainBuilder {
     NodeChain curr = lInfo[0].Node;
 
     curr.SetNext(null);
-    curr.SetPrevious(null);
+    curr.SetBranch(null);
 
-    if (curr.Descending != sortDescendingForAscending) {
-      curr.Items.Reverse();
+    if (curr.IsHorizontal != sortDescendingForAscending) {
+      curr.Rotate();
     }
-    curr.Descending = sortDescendingForAscending;
+    curr.IsHorizontal = sortDescendingForAscending;
 
     nE = lInfo[1].Node;
 
-    nE.SetPrevious(null);
+    nE.SetBranch(null);
     nE.SetNext(null);
 
     if (placedNext) {
       curr.SetNext(nE);
     } else {
-      curr.SetPrevious(nE);
+      curr.SetBranch(nE);
     }
 
     for (int i = 2; i < lInfo.Count; i++) {
       prev = lInfo[i].Node;
-      prev.SetPrevious(null);
+      prev.SetBranch(null);
       prev.SetNext(null);
 
-      if (prev.Descending != nE.Descending) {
-        prev.Reverse();
+      if (prev.IsHorizontal != nE.IsHorizontal) {
+        prev.Rotate();
       }
 
-      nE.SetPrevious(prev);
+      nE.SetBranch(prev);
       nE = prev;
     }
 
@@ -91,10 +91,10 @@ public sealed class NodeChainBuilder {
       return;
     }
 
-    bool descending = thisElem.Descending;
+    bool descending = thisElem.IsHorizontal;
     bool hasPlacedNext = thisElem.GetNext() != null;
     if (hasPlacedNext) {
-      thisElem.Reverse();
+      thisElem.Rotate();
     }
     columnInfo.Sort(ComparePriority);
     thisElem = BuildChain(columnInfo, hasPlacedNext, descending);

@@ -1,0 +1,7 @@
+// Which direction the layout constraints fill waste pieces in
+public enum ConstraintMode
+{
+	None,
+	Horizontal,
+	Vertical,
+}
