@@ -161,7 +161,7 @@ public sealed class UnitRegistry
 		this.RegisterTable(table);
 		table.SetCell(20480, StringResolver.Resolve(-605684739), StringResolver.Resolve(-605684764), 1.0);
 		table.SetItem(20481, new FahrenheitCelsiusConverter());
-		table.SetItem(20482, new KelvinCelsiusConverter());
+		table.SetItem(20482, new KelvinTransform());
 		table.SetItem(20483, new RankineCelsiusConverter());
 		table.SetItem(20484, new JustTuning());
 	}

@@ -18,7 +18,7 @@ public sealed class KelvinTransform : Transform
 
     public override double Inverse(double value)
     {
-        return value - 273.1499938964844;
+        return value + 273.1499938964844;
     }
 }
 

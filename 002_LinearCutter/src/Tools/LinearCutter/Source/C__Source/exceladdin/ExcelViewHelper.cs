@@ -789,7 +789,7 @@ public sealed class ExcelHelper {
   public int CountRangeValues() {
     string[] input = new string[0];
     string numberFormat = string.Empty;
-    if (GetRangeValues("A1", ref input, ref numberFormat)) {
+    if (GetRangeValues("$3", ref input, ref numberFormat)) {
       return input.Length;
     } else {
       return 256;
