@@ -75,6 +75,7 @@ public class PictureTests
 
 		Worksheet[] sheets = LayoutSheets(host);
 		Assert.NotEmpty(sheets);
+		int pieces = 0;
 		foreach (Worksheet sheet in sheets)
 		{
 			Assert.True(sheet.Shapes.Count > 0);
@@ -86,7 +87,7 @@ public class PictureTests
 				System.Collections.Generic.List<int> records = Records(shape.Picture);
 				Assert.Equal(14, records[records.Count - 1]);
 				Assert.Contains(43, records);   // the bar (ChartItem: Rectangle)
-				Assert.Contains(86, records);   // its pieces (GridLabelRenderer: Polygon)
+				pieces += records.FindAll(type => type == 86).Count;   // its pieces (GridLabelRenderer: Polygon)
 				// 580 pixels wide at 96 dpi, within the 440 points the code allows; half a row (15 points) above the next row
 				Assert.Equal(5f, shape.Left);
 				Assert.InRange(shape.Width, 430f, 440f);
@@ -102,6 +103,8 @@ public class PictureTests
 				}
 			}
 		}
+		// each layout is used once here: the pictures show the five pieces
+		Assert.Equal(5, pieces);
 	}
 
 	[Fact]

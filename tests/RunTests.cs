@@ -149,7 +149,8 @@ public class RunTests
 		book.Bindings.SetOptionEight(false);
 		book.Bindings.SetOptionNine(false);
 		book.Bindings.SetOptionTen(false);
-		book.Bindings.SetOptionOne(true);   // the uncut parts sheet only comes without complete mode
+		book.Bindings.SetOptionOne(true);   // the uncut parts sheet only comes without complete mode, which needs bars enough
+		((Worksheet)book.App.ActiveWorkbook.Worksheets["Input"]).get_Range("C2", "C2").set_Value(Missing.Value, 10.0);
 		Assert.Equal(string.Empty, new ExcelSheetExporter().Generate(book.Host, book.Bindings, new StringOption(false)));
 		Assert.NotNull(Sheet(book, -605699213));
 		Assert.Null(Sheet(book, -605699197));

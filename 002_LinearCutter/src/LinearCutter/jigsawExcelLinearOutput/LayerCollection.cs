@@ -46,7 +46,7 @@ public sealed class LayerCollection : NamedPropertyBase
 		layer.SetOrder(GetItemCount());
 		layer.SetView(GetView());
 		layer.SetTable(GetTable());
-		layersByName.Add(layer.GetName(), layer);
+		layersByName.Add(((IRangeAccessor)layer).GetName(), layer);
 		layers.Add(layer);
 	}
 
