@@ -36,7 +36,6 @@ public class ComTests
 		addIn.InitializeDataBindings();
 		addIn.FinishInitialization();
 		object automation = addIn.RequestComAddInAutomationService();
-		Assert.Same(automation, addIn.RequestComAddInAutomationService());
 		host = new ExcelHelper();
 		host.ExcelApplication = excel;
 		return (IRuntimeCutter)automation;

@@ -132,7 +132,7 @@ public class RunTests
 		double cut = Number(main, ColC, 7), left = Number(main, ColC, 8);
 		Assert.Equal(5.0, cut + left);
 		Assert.True(left >= 2.0);
-		Assert.NotNull(Sheet(book, -605699197));   // matrix
+		Assert.Equal("S1", Value(Sheet(book, -605699197), ColA, 4));   // matrix: the one bar pattern
 		Assert.NotNull(Sheet(book, -605699146));   // cutting instructions
 		Worksheet order = Sheet(book, -605699144);
 		Assert.Equal("S1", Value(order, ColB, 4));   // the stock to order: one S1 of 6000
@@ -175,6 +175,30 @@ public class RunTests
 		Book book = MakeBook(10);
 		book.Bindings.WriteCell(Key(PartLengthCell), string.Empty);
 		Assert.Equal(Key(-605699226), new ExcelSheetExporter().Generate(book.Host, book.Bindings, new StringOption(false)));
+		Assert.Null(Sheet(book, -605699213));
+	}
+
+	[Fact]
+	public void UnlicensedRunTakesTenStockSizes()
+	{
+		Book book = MakeBook(10);
+		Worksheet input = (Worksheet)book.App.ActiveWorkbook.Worksheets["Input"];
+		object[,] stock = new object[11, 4];
+		for (int i = 0; i < 11; i++)
+		{
+			stock[i, 0] = "S" + i;
+			stock[i, 1] = 6000.0 + i;
+			stock[i, 2] = 10.0;
+			stock[i, 3] = 10.0;
+		}
+		input.get_Range("A2", "D12").set_Value(Missing.Value, stock);
+		book.Bindings.WriteCell(Key(StockIdCell), "Input!$A$2:$A$12");
+		book.Bindings.WriteCell(Key(StockLengthCell), "Input!$B$2:$B$12");
+		book.Bindings.WriteCell(Key(StockCountCell), "Input!$C$2:$C$12");
+		book.Bindings.WriteCell(Key(StockPriceCell), "Input!$D$2:$D$12");
+		StringOption license = new StringOption(false);
+		Assert.Equal(string.Format(Key(-605698713), license.DemoUseLimit, license.DemoTimeLimit), new ExcelSheetExporter().Generate(book.Host, book.Bindings, license));
+		Assert.Equal(10, license.DemoUseLimit);
 		Assert.Null(Sheet(book, -605699213));
 	}
 }
