@@ -137,10 +137,11 @@ public class ComTests
 		Assert.Equal(XlSheetVisibility.xlSheetVeryHidden, sheet.Visible);
 		// the cells as the dialog's and the exporter's SheetBindings read them
 		SheetBindings read = new SheetBindings(host, sheet);
-		Assert.Equal("100", read.GetMinRemnantText());
-		Assert.Equal("3", read.GetKerfText());
-		Assert.Equal("5", read.GetLeadingTrimText());
-		Assert.Equal("7", read.GetTrailingTrimText());
+		// min waste, kerf, start and end trim: the cells DoPostChecks parses into the engine's ScaleFactor, offset, MarginLeft, MarginRight
+		Assert.Equal("100", read.ReadCell(Key(-605698508)));
+		Assert.Equal("3", read.ReadCell(Key(-605698547)));
+		Assert.Equal("5", read.ReadCell(Key(-605698501)));
+		Assert.Equal("7", read.ReadCell(Key(-605698526)));
 		Assert.Equal("Input!$G$2:$G$3", read.ReadCell(Key(-605698379)));
 		Assert.Equal("Input!$K$2:$K$4", read.ReadCell(Key(-605698773)));
 		Assert.Equal("Input!$J$2:$J$3", read.ReadCell(Key(-605698472)));

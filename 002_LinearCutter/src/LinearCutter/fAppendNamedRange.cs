@@ -31,10 +31,10 @@ namespace LinearCutter
         public static readonly String AnglCutEnd    = StringResolver.Resolve(-605698472);
 
         // Calculation settings
-        public static readonly String MinOffCut     = StringResolver.Resolve(-605698526);
-        public static readonly String KerfCut       = StringResolver.Resolve(-605698501);
-        public static readonly String TrimBeginning = StringResolver.Resolve(-605698547);
-        public static readonly String TrimEnd       = StringResolver.Resolve(-605698508);
+        public static readonly String MinOffCut     = StringResolver.Resolve(-605698508);
+        public static readonly String KerfCut       = StringResolver.Resolve(-605698547);
+        public static readonly String TrimBeginning = StringResolver.Resolve(-605698501);
+        public static readonly String TrimEnd       = StringResolver.Resolve(-605698526);
         public static readonly String AnglCrossSect = StringResolver.Resolve(-605698519);
         public static readonly String StockMaxLen   = StringResolver.Resolve(-605694199);
         public static readonly String NameCell13    = StringResolver.Resolve(-605693793);

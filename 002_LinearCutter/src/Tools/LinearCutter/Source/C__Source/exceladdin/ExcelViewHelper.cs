@@ -91,8 +91,8 @@ public sealed class ExcelHelper {
     object oMissing = System.Reflection.Missing.Value;
     try {
       if (ContainsNoDigits(firstCell) && ContainsNoDigits(lastCell)) {
-        firstCell = firstCell + ":$A$";
-        lastCell = lastCell + ":$A$";
+        firstCell = firstCell + "$3";
+        lastCell = lastCell + "$3";
         cellsRange = worksheet.get_Range(firstCell, lastCell);
         cellsRange = cellsRange.EntireColumn;
       } else if (ContainsOnlyDigits(firstCell) && ContainsOnlyDigits(lastCell)) {
