@@ -3,6 +3,7 @@
 // The trial lives in Mono's registry under HOME, shared by the whole test run: what a test changes there it puts back.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -247,5 +248,35 @@ public class DialogTests
 		Assert.True(register.Visible);
 		Assert.EndsWith(StringResolver.Resolve(-605700097), form.Text);
 		form.Close();
+	}
+
+	// J7: Help opens the page of the tab in front. Mono on Linux hands a URL to no browser: it runs the URL as a program,
+	// looked up from the current folder first, so a script standing at that path tells which page Help opened.
+	[Fact]
+	public void HelpOpensThePageOfTheTabInFront()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		string opened = Path.Combine(folder, "opened");
+		string page = Path.Combine(folder, StringResolver.Resolve(-605715519).Replace("//", "/"));   // the second tab's page
+		Directory.CreateDirectory(Path.GetDirectoryName(page));
+		File.WriteAllText(page, "#!/bin/sh\necho \"$0\" > '" + opened + "'\n");
+		System.Diagnostics.Process.Start("chmod", "+x '" + page + "'").WaitForExit();
+		string before = Environment.CurrentDirectory;
+		OptionsForm form = new OptionsForm();
+		try
+		{
+			Environment.CurrentDirectory = folder;
+			Get<TabControl>(form, "tabControl1").SelectedIndex = 1;
+			typeof(OptionsForm).GetMethod("helpButton_Click", Inside).Invoke(form, new object[] { null, EventArgs.Empty });
+			for (int i = 0; i < 50 && !File.Exists(opened); i++)
+				System.Threading.Thread.Sleep(100);
+			Assert.True(File.Exists(opened));
+		}
+		finally
+		{
+			Environment.CurrentDirectory = before;
+			form.Dispose();
+			Directory.Delete(folder, true);
+		}
 	}
 }
