@@ -145,7 +145,7 @@ public class DialogTests
 		Assert.False(Typed(kerf, "1 1/2", '/'));
 		Assert.False(Typed(kerf, "12", 'x'));
 		Assert.True(Typed(kerf, "12", '\b'));
-		// whole-number boxes: CharacterFilter
+		// whole-number boxes: CharacterFilter (KeyFilter2)
 		TextBox threshold = Get<TextBox>(form, "trackBarValueText");
 		Assert.True(Typed(threshold, "3", '5'));
 		Assert.False(Typed(threshold, "3", '.'));

@@ -291,15 +291,15 @@ public sealed class ProcessingPipeline: SearchBase {
 /// <summary>
 /// Checks characters entered by the user.
 /// </summary>
-public sealed class CharacterFilter {
+public sealed class KeyFilter2 {
   /// <summary>
   /// Initializes the <c>KeyFilter2</c> class.
   /// </summary>
-  public CharacterFilter() { }
+  public KeyFilter2() { }
   /// <summary>
   /// Determines whether the entered character is accepted.
   /// </summary>
-  public static bool IsAllowedChar(String S, char aChar) {
+  public static bool IsAcceptedKey(String S, char aChar) {
     if (aChar == 8)
       return true;
     aChar = Char.ToUpper(aChar, CultureInfo.InvariantCulture);

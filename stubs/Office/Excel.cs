@@ -14,7 +14,7 @@ using Microsoft.Office.Core;
 namespace Microsoft.Office.Interop.Excel
 {
 	public enum XlCellType { xlCellTypeVisible = 12 }
-	public enum XlSheetVisibility { xlSheetVisible = -1, xlSheetVeryHidden = 2 }
+	public enum XlSheetVisibility { xlSheetVeryHidden = 2 }
 	public enum XlReferenceStyle { xlA1 = 1 }
 	public enum XlSheetType { xlWorksheet = -4167 }
 	public enum XlLineStyle { xlContinuous = 1 }
@@ -34,22 +34,18 @@ namespace Microsoft.Office.Interop.Excel
 		public Workbook ActiveWorkbook { get; internal set; }
 		public object ActiveSheet => ActiveWorkbook?.ActiveSheet;
 		public bool DisplayAlerts { get; set; } = true;
-		public bool AutomationSecurity { get; set; }
+		/// <summary>There is no cell edit mode here, so setting it never fails.</summary>
 		public bool Interactive { get; set; } = true;
 		/// <summary>Stands in for the user answering InputBox type 8 (prompt, title, default address or null):
 		/// returns the Range chosen, or false for Cancel. Unset means Cancel.</summary>
 		public Func<string, string, string, object> InputBoxAnswer;
-		/// <summary>Keys sent with SendKeys, in order (there is no keyboard to send them to).</summary>
-		public string SentKeys = string.Empty;
 
+		/// <summary>Type 8 (a range) is the only one the code asks for.</summary>
 		public object InputBox(object Prompt, object Title, object Default, object Left, object Top, object HelpFile, object HelpContextID, object Type)
-		{
-			if (Convert.ToInt32(Type) != 8)
-				throw new NotSupportedException("only InputBox type 8 (a range) is modelled");
-			return InputBoxAnswer == null ? false : InputBoxAnswer(Prompt as string, Title as string, Default as string);
-		}
+			=> InputBoxAnswer == null ? false : InputBoxAnswer(Prompt as string, Title as string, Default as string);
 
-		public void SendKeys(object Keys, object Wait) { SentKeys += Keys; }
+		/// <summary>The code sends keys only when Excel is busy in edit mode, which it never is here.</summary>
+		public void SendKeys(object Keys, object Wait) { throw new NotSupportedException("there is no keyboard to send keys to"); }
 	}
 
 	public class Workbooks
@@ -77,9 +73,8 @@ namespace Microsoft.Office.Interop.Excel
 	{
 		internal Workbook(string name) { Name = name; Worksheets = new Sheets(this); }
 		public string Name { get; }
-		public string FullName => Name;
 		public Sheets Worksheets { get; }
-		public object ActiveSheet { get; internal set; }
+		internal object ActiveSheet { get; set; }
 	}
 
 	public class Sheets
@@ -100,19 +95,14 @@ namespace Microsoft.Office.Interop.Excel
 			}
 		}
 
-		/// <summary>Adds Count sheets after After, before Before, or else before the active sheet; the last one added becomes active.</summary>
+		/// <summary>Adds one sheet (the callers' Count) after After, or else before the active sheet; it becomes active.</summary>
 		public object Add(object Before, object After, object Count, object Type)
 		{
-			int at = After is Worksheet after ? list.IndexOf(after) + 1
-				: Math.Max(0, list.IndexOf((Before as Worksheet) ?? (Worksheet)book.ActiveSheet));
-			Worksheet sheet = null;
-			for (int n = Count is Missing ? 1 : Convert.ToInt32(Count); n > 0; n--)
-			{
-				string name;
-				do name = "Sheet" + ++made; while (list.Any(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase)));
-				sheet = new Worksheet(book, name);
-				list.Insert(at++, sheet);
-			}
+			int at = After is Worksheet after ? list.IndexOf(after) + 1 : Math.Max(0, list.IndexOf((Worksheet)book.ActiveSheet));
+			string name;
+			do name = "Sheet" + ++made; while (list.Any(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase)));
+			Worksheet sheet = new Worksheet(book, name);
+			list.Insert(at, sheet);
 			book.ActiveSheet = sheet;
 			return sheet;
 		}
@@ -121,7 +111,7 @@ namespace Microsoft.Office.Interop.Excel
 		internal void ActivateOtherThan(Worksheet sheet)
 		{
 			int at = list.IndexOf(sheet);
-			Worksheet next = list.Skip(at + 1).Concat(list.Take(at).Reverse()).FirstOrDefault(s => s.Visible == XlSheetVisibility.xlSheetVisible);
+			Worksheet next = list.Skip(at + 1).Concat(list.Take(at).Reverse()).FirstOrDefault(s => s.Visible != XlSheetVisibility.xlSheetVeryHidden);
 			if (next == null)
 				throw new COMException("A workbook must contain at least one visible worksheet.");
 			if (book.ActiveSheet == sheet)
@@ -129,30 +119,22 @@ namespace Microsoft.Office.Interop.Excel
 		}
 	}
 
-	public interface _Worksheet
-	{
-		void Select(object Replace);
-	}
-
-	public class Worksheet : _Worksheet
+	public class Worksheet
 	{
 		internal const int MaxRows = 1048576, MaxColumns = 16384;
 		internal readonly Dictionary<long, Cell> cells = new Dictionary<long, Cell>();
 		readonly Workbook book;
 		string name;
-		XlSheetVisibility visible = XlSheetVisibility.xlSheetVisible;
+		XlSheetVisibility visible = (XlSheetVisibility)(-1); // Excel's xlSheetVisible, which no caller names
 
 		internal Worksheet(Workbook book, string name)
 		{
 			this.book = book;
 			this.name = name;
-			Range = new WorksheetRange(this);
 		}
 
 		public object Parent => book;
 		public Shapes Shapes { get; } = new Shapes();
-		/// <summary>Indexed-property syntax of COM: sheet.Range[cell1, cell2].</summary>
-		public WorksheetRange Range { get; }
 		public Range Cells => new Range(this, 1, 1, MaxRows, MaxColumns);
 
 		public string Name
@@ -172,7 +154,7 @@ namespace Microsoft.Office.Interop.Excel
 			get { return visible; }
 			set
 			{
-				if (value != XlSheetVisibility.xlSheetVisible && visible == XlSheetVisibility.xlSheetVisible)
+				if (value == XlSheetVisibility.xlSheetVeryHidden && visible != XlSheetVisibility.xlSheetVeryHidden)
 					book.Worksheets.ActivateOtherThan(this);
 				visible = value;
 			}
@@ -204,7 +186,7 @@ namespace Microsoft.Office.Interop.Excel
 
 		public void Select(object Replace)
 		{
-			if (visible != XlSheetVisibility.xlSheetVisible)
+			if (visible == XlSheetVisibility.xlSheetVeryHidden)
 				throw new COMException("Select method of Worksheet class failed");
 			book.ActiveSheet = this;
 		}
@@ -251,13 +233,6 @@ namespace Microsoft.Office.Interop.Excel
 				s = (char)('A' + (col - 1) % 26) + s;
 			return s;
 		}
-	}
-
-	public sealed class WorksheetRange
-	{
-		readonly Worksheet sheet;
-		internal WorksheetRange(Worksheet sheet) { this.sheet = sheet; }
-		public Range this[object Cell1, object Cell2] => sheet.get_Range(Cell1, Cell2);
 	}
 
 	internal sealed class Cell
@@ -309,17 +284,7 @@ namespace Microsoft.Office.Interop.Excel
 		}
 
 		public Range get_Resize(object RowSize, object ColumnSize)
-		{
-			int rows = RowSize is Missing ? RowCount : Convert.ToInt32(RowSize), cols = ColumnSize is Missing ? ColumnCount : Convert.ToInt32(ColumnSize);
-			return new Range(sheet, r1, c1, r1 + rows - 1, c1 + cols - 1);
-		}
-
-		/// <summary>An address taken relative to this range's top-left cell.</summary>
-		public Range get_Range(object Cell1, object Cell2)
-		{
-			Range r = sheet.get_Range(Cell1, Cell2);
-			return new Range(sheet, r.r1 + r1 - 1, r.c1 + c1 - 1, r.r2 + r1 - 1, r.c2 + c1 - 1);
-		}
+			=> new Range(sheet, r1, c1, r1 + Convert.ToInt32(RowSize) - 1, c1 + Convert.ToInt32(ColumnSize) - 1);
 
 		/// <summary>No row or column is hidden in the stand-in, so every cell is visible.</summary>
 		public Range SpecialCells(XlCellType Type, object Value) => this;
@@ -340,8 +305,6 @@ namespace Microsoft.Office.Interop.Excel
 		public void set_Value(object RangeValueDataType, object value)
 		{
 			Array array = value as Array;
-			if (array != null && array.Rank != 2)
-				throw new COMException("only 2-D arrays are modelled");
 			for (int r = r1; r <= r2; r++)
 				for (int c = c1; c <= c2; c++)
 				{
@@ -436,9 +399,6 @@ namespace Microsoft.Office.Interop.Excel
 			return r1 == r2 && c1 == c2 ? first : first + ":" + colMark + Worksheet.ColumnName(c2) + rowMark + r2;
 		}
 
-		public string get_AddressLocal(object RowAbsolute, object ColumnAbsolute, XlReferenceStyle ReferenceStyle, object External, object RelativeTo)
-			=> get_Address(RowAbsolute, ColumnAbsolute, ReferenceStyle, External, RelativeTo);
-
 		Cell Peek(int r, int c)
 		{
 			Cell cell;
@@ -508,7 +468,6 @@ namespace Microsoft.Office.Interop.Excel
 		public float Left { get; internal set; }
 		public float Top { get; internal set; }
 		public float Width { get; internal set; }
-		public float Height { get; internal set; }
 		public string SourceFile { get; internal set; }
 		public byte[] Picture { get; internal set; }
 	}
@@ -520,7 +479,7 @@ namespace Microsoft.Office.Interop.Excel
 
 		public Shape AddPicture(string Filename, MsoTriState LinkToFile, MsoTriState SaveWithDocument, float Left, float Top, float Width, float Height)
 		{
-			Shape shape = new Shape { Name = "Picture " + (list.Count + 1), Left = Left, Top = Top, Width = Width, Height = Height,
+			Shape shape = new Shape { Name = "Picture " + (list.Count + 1), Left = Left, Top = Top, Width = Width,
 				SourceFile = Filename, Picture = File.ReadAllBytes(Filename) };
 			list.Add(shape);
 			return shape;

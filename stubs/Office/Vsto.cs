@@ -3,7 +3,6 @@
 // and shows and presses its ribbon buttons. Only the members ThisAddIn, its ribbon and the host call.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Office.Core;
@@ -46,7 +45,7 @@ namespace Microsoft.VisualStudio.Tools.Applications.Runtime
 
 namespace Microsoft.Office.Tools
 {
-	public class AddInBase : IEntryPoint, ISupportInitialize
+	public class AddInBase : IEntryPoint
 	{
 		readonly ApplicationFactory factory;
 
@@ -88,7 +87,7 @@ namespace Microsoft.Office.Tools
 	}
 
 	/// <summary>Holds the add-in's task panes; the add-in adds none.</summary>
-	public sealed class CustomTaskPaneCollection : ISupportInitialize, IDisposable
+	public sealed class CustomTaskPaneCollection : IDisposable
 	{
 		internal CustomTaskPaneCollection() { }
 		public void BeginInit() { }
@@ -97,7 +96,7 @@ namespace Microsoft.Office.Tools
 	}
 
 	/// <summary>Holds the add-in's smart tags; the add-in adds none.</summary>
-	public sealed class SmartTagCollection : ISupportInitialize, IDisposable
+	public sealed class SmartTagCollection : IDisposable
 	{
 		internal SmartTagCollection() { }
 		public void BeginInit() { }

@@ -1,11 +1,12 @@
 /*
  * Stand-in for the parts of Windows GDI (gdi32), user32 and kernel32 that LinearCutter calls through P/Invoke
- * (mod0/NativeGdi.cs, mod0/NativeGdiTypes.cs, lib_functions/TextMeasure.cs, FontFactory and FocusApi in
- * LinearCutter/LinearCutter_inner.cs, NativeMemory in LinearCut/CalcEngine.cs). Mono finds none of them on
- * Linux; LinearCutter.dll.config maps those DLL names to this library.
+ * when it draws the layout pictures (mod0/NativeGdi.cs, mod0/NativeGdiTypes.cs, lib_functions/TextMeasure.cs,
+ * FontFactory in LinearCutter/LinearCutter_inner.cs, NativeMemory in LinearCut/CalcEngine.cs). Mono finds none
+ * of them on Linux; LinearCutter.dll.config maps those DLL names to this library. The functions that are
+ * declared there but never reached (drawing into a window, lines, ellipses, hatched brushes) are left out.
  *
- * - Pens, brushes, fonts, bitmaps and the device contexts made here get valid, distinct handles.
- * - Text is measured from the height of the selected font: no glyphs are rasterised.
+ * - Pens, brushes, fonts and the device contexts made here get valid, distinct handles.
+ * - Text is measured from the height of the selected font (DrawText only measures): no glyphs are rasterised.
  * - Nothing reaches a screen. What is drawn on a device context that GDI+ hands out (Graphics.GetHdc) is
  *   recorded as Enhanced Metafile records, as Windows records on the device context of a metafile.
  *   GetEnhMetaFileBits gives that recording as the bytes of an .emf file: a metafile handle it does not know
@@ -21,7 +22,6 @@
 
 typedef intptr_t HANDLE;
 typedef struct { int32_t left, top, right, bottom; } RECT;
-typedef struct { int32_t x, y; } POINT;
 
 /* LOGFONTA as FontFactory.LogFont marshals it, followed by the face name */
 typedef struct {
@@ -30,35 +30,26 @@ typedef struct {
 	char face[32];
 } LOGFONTA;
 
-/* TEXTMETRICA as FontFactory.TextMetric marshals it */
-typedef struct {
-	int32_t height, ascent, descent, internalleading, externalleading, avecharwidth, maxcharwidth, weight, overhang,
-		digitizedaspectx, digitizedaspecty;
-	uint8_t firstchar, lastchar, defaultchar, breakchar, italic, underlined, struckout, pitchfamily, charset;
-} TEXTMETRICA;
-
-enum { K_FREE, K_PEN, K_BRUSH, K_FONT, K_BITMAP, K_DC };
+enum { K_FREE, K_PEN, K_BRUSH, K_FONT, K_DC };
 
 /* stock objects of GDI, by their index */
-enum { WHITE_BRUSH = 0, BLACK_PEN = 7, NULL_PEN = 8, SYSTEM_FONT = 13 };
+enum { WHITE_BRUSH = 0, BLACK_PEN = 7, SYSTEM_FONT = 13 };
 
 typedef struct {
 	int kind;
 	int stock;              /* stock index, -1 for objects made by the program */
-	int style, width;       /* pen style and width; brush style (0 solid, 2 hatched) and hatch */
+	int style, width;       /* pen style and width */
 	uint32_t color;
 	LOGFONTA font;
-	int foreign;            /* K_DC: handed out by GDI+, drawing on it is recorded */
-	HANDLE sel[4];          /* K_DC: selected pen, brush, font, bitmap */
+	HANDLE sel[3];          /* K_DC: selected pen, brush, font */
 	uint32_t textcolor;
-	int bkmode, x, y;
+	int bkmode;
 } Obj;
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static Obj *objs;
 static int nobjs, capobjs;
-static HANDLE stockwhite, stockblack, stocknull, stockfont, stockbitmap;
-static HANDLE focus;
+static HANDLE stockwhite, stockblack, stockfont;
 
 #define HBASE 0x10000
 static HANDLE handle_of(int i) { return HBASE + (HANDLE)i * 4; }
@@ -96,10 +87,8 @@ static void init(void)
 		return;
 	stockwhite = make(K_BRUSH); get(stockwhite)->stock = WHITE_BRUSH; get(stockwhite)->color = 0xFFFFFF;
 	stockblack = make(K_PEN); get(stockblack)->stock = BLACK_PEN; get(stockblack)->width = 1;
-	stocknull = make(K_PEN); get(stocknull)->stock = NULL_PEN; get(stocknull)->style = 5;
 	stockfont = make(K_FONT); get(stockfont)->stock = SYSTEM_FONT; get(stockfont)->font.height = 16;
 	get(stockfont)->font.weight = 700; strcpy(get(stockfont)->font.face, "System");
-	stockbitmap = make(K_BITMAP); get(stockbitmap)->style = 1; get(stockbitmap)->width = 1;
 }
 
 static void dc_defaults(Obj *dc)
@@ -107,7 +96,6 @@ static void dc_defaults(Obj *dc)
 	dc->sel[0] = stockblack;
 	dc->sel[1] = stockwhite;
 	dc->sel[2] = stockfont;
-	dc->sel[3] = stockbitmap;
 	dc->bkmode = 2;
 }
 
@@ -188,7 +176,6 @@ static Obj *dc_of(HANDLE h, int record)
 	recdc = h;
 	memset(&recstate, 0, sizeof(Obj));
 	recstate.kind = K_DC;
-	recstate.foreign = 1;
 	dc_defaults(&recstate);
 	rec_reset();
 	return &recstate;
@@ -216,8 +203,8 @@ static uint32_t rec_object(HANDLE h)
 		int32_t w[5] = { i, o->style, o->width, 0, (int32_t)o->color };
 		rec_words(38, 5, w);                                    /* EMR_CREATEPEN */
 	} else if (o->kind == K_BRUSH) {
-		int32_t w[4] = { i, o->style, (int32_t)o->color, o->width };
-		rec_words(39, 4, w);                                    /* EMR_CREATEBRUSHINDIRECT */
+		int32_t w[4] = { i, 0, (int32_t)o->color, 0 };
+		rec_words(39, 4, w);                                    /* EMR_CREATEBRUSHINDIRECT, BS_SOLID */
 	} else {
 		uint8_t *p = rec_add(82, 12 + 320);                     /* EMR_EXTCREATEFONTINDIRECTW, LogFontPanose */
 		int k;
@@ -244,29 +231,27 @@ static int fits16(const int32_t *pts, int n)
 	return 1;
 }
 
-static void rec_poly(uint32_t type16, uint32_t type32, const int32_t *pts, int n)
+/* EMR_POLYGON16, or EMR_POLYGON when a point does not fit in 16 bits */
+static void rec_polygon(const int32_t *pts, int n)
 {
 	int32_t l = pts[0], t = pts[1], r = pts[0], b = pts[1];
-	int i, half = 0;
-	Obj *pen = get(recstate.sel[0]);
+	int i;
 	for (i = 1; i < n; i++) {
 		if (pts[2 * i] < l) l = pts[2 * i];
 		if (pts[2 * i] > r) r = pts[2 * i];
 		if (pts[2 * i + 1] < t) t = pts[2 * i + 1];
 		if (pts[2 * i + 1] > b) b = pts[2 * i + 1];
 	}
-	if (pen && pen->width > 1)
-		half = pen->width / 2;
-	bound(l - half, t - half, r + half, b + half);
+	bound(l, t, r, b);                                              /* the code's pens are 1 pixel wide */
 	if (fits16(pts, n)) {
-		uint8_t *p = rec_add(type16, 28 + ((4 * n + 3) & ~3));
+		uint8_t *p = rec_add(86, 28 + ((4 * n + 3) & ~3));
 		put(p, 8, l); put(p, 12, t); put(p, 16, r); put(p, 20, b); put(p, 24, n);
 		for (i = 0; i < 2 * n; i++) {
 			int16_t v = (int16_t)pts[i];
 			memcpy(p + 28 + 2 * i, &v, 2);
 		}
 	} else {
-		uint8_t *p = rec_add(type32, 28 + 8 * n);
+		uint8_t *p = rec_add(3, 28 + 8 * n);
 		put(p, 8, l); put(p, 12, t); put(p, 16, r); put(p, 20, b); put(p, 24, n);
 		memcpy(p + 28, pts, 8 * n);
 	}
@@ -347,7 +332,7 @@ static int measure(Obj *dc, const uint16_t *u, int n, int32_t *dx)
 	return w;
 }
 
-static void rec_text(int32_t x, int32_t y, uint32_t options, const RECT *clip, const uint16_t *u, int n)
+static void rec_text(int32_t x, int32_t y, const uint16_t *u, int n)
 {
 	int32_t *dx = malloc(sizeof(int32_t) * (n + 1));
 	int w = measure(&recstate, u, n, dx);
@@ -365,12 +350,8 @@ static void rec_text(int32_t x, int32_t y, uint32_t options, const RECT *clip, c
 	put(p, 24, 1);                                                   /* GM_COMPATIBLE */
 	memcpy(p + 28, &scale, 4);
 	memcpy(p + 32, &scale, 4);
-	put(p, 36, x); put(p, 40, y); put(p, 44, n); put(p, 48, 76); put(p, 52, (int32_t)options);
-	if (clip) {
-		put(p, 56, clip->left); put(p, 60, clip->top); put(p, 64, clip->right); put(p, 68, clip->bottom);
-	} else {
-		put(p, 56, 0); put(p, 60, 0); put(p, 64, -1); put(p, 68, -1);
-	}
+	put(p, 36, x); put(p, 40, y); put(p, 44, n); put(p, 48, 76);     /* no options */
+	put(p, 56, 0); put(p, 60, 0); put(p, 64, -1); put(p, 68, -1);   /* no clipping */
 	put(p, 72, 76 + strsize);
 	memcpy(p + 76, u, 2 * n);
 	memcpy(p + 76 + strsize, dx, 4 * n);
@@ -436,13 +417,6 @@ LOCKED(HANDLE, {
 	get(result)->color = (uint32_t)color;
 })
 
-EXPORT HANDLE CreateHatchBrush(int hatch, int color)
-LOCKED(HANDLE, {
-	result = make(K_BRUSH);
-	Obj *o = get(result);
-	o->style = 2; o->width = hatch; o->color = (uint32_t)color;
-})
-
 EXPORT HANDLE CreateFontIndirectA(const LOGFONTA *font)
 LOCKED(HANDLE, {
 	result = 0;
@@ -451,12 +425,6 @@ LOCKED(HANDLE, {
 		get(result)->font = *font;
 		get(result)->font.face[31] = 0;
 	}
-})
-
-EXPORT HANDLE CreateCompatibleBitmap(HANDLE dc, int width, int height)
-LOCKED(HANDLE, {
-	result = make(K_BITMAP);
-	get(result)->width = width; get(result)->style = height;
 })
 
 EXPORT HANDLE CreateCompatibleDC(HANDLE dc)
@@ -471,7 +439,7 @@ static int delete_object(HANDLE h)
 	int i;
 	if (!o)
 		return 0;
-	if (o->stock >= 0 || o == get(stockbitmap))
+	if (o->stock >= 0)
 		return 1;
 	for (i = 1; recdc && i < nslots; i++)
 		if (slots[i] == h) {
@@ -491,12 +459,12 @@ EXPORT HANDLE SelectObject(HANDLE hdc, HANDLE h)
 LOCKED(HANDLE, {
 	Obj *o = get(h);
 	Obj *dc = dc_of(hdc, 1);
-	int slot = !o ? -1 : o->kind == K_PEN ? 0 : o->kind == K_BRUSH ? 1 : o->kind == K_FONT ? 2 : o->kind == K_BITMAP ? 3 : -1;
+	int slot = !o ? -1 : o->kind == K_PEN ? 0 : o->kind == K_BRUSH ? 1 : o->kind == K_FONT ? 2 : -1;
 	result = 0;
 	if (dc && slot >= 0) {
 		result = dc->sel[slot];
 		dc->sel[slot] = h;
-		if (dc == &recstate && slot < 3)
+		if (dc == &recstate)
 			rec_select(h);
 	}
 })
@@ -529,75 +497,8 @@ LOCKED(int, {
 	}
 })
 
-EXPORT int GetDeviceCaps(HANDLE hdc, int index)
-LOCKED(int, {
-	switch (index) {
-	case 4: result = 508; break;                            /* HORZSIZE */
-	case 6: result = 381; break;                            /* VERTSIZE */
-	case 8: result = 1920; break;                           /* HORZRES */
-	case 10: result = 1440; break;                          /* VERTRES */
-	case 12: result = 32; break;                            /* BITSPIXEL */
-	case 14: result = 1; break;                             /* PLANES */
-	case 88: case 90: result = 96; break;                   /* LOGPIXELSX, LOGPIXELSY */
-	default: result = 0;
-	}
-})
-
-EXPORT int GetTextMetrics(HANDLE hdc, TEXTMETRICA *tm)
-LOCKED(int, {
-	Obj *dc = dc_of(hdc, 0);
-	Obj *f = get(dc ? dc->sel[2] : stockfont);
-	int em;
-	result = 0;
-	if (tm) {
-		if (!f)
-			f = get(stockfont);
-		em = font_em(f);
-		memset(tm, 0, sizeof(TEXTMETRICA));
-		tm->ascent = (em * 905 + 500) / 1000;
-		tm->descent = (em * 212 + 500) / 1000;
-		tm->height = tm->ascent + tm->descent;
-		tm->internalleading = tm->height - em;
-		tm->avecharwidth = (em * 556 + 500) / 1000;
-		tm->maxcharwidth = em;
-		tm->weight = f->font.weight ? f->font.weight : 400;
-		tm->digitizedaspectx = tm->digitizedaspecty = 96;
-		tm->firstchar = 32; tm->lastchar = 255; tm->defaultchar = '?'; tm->breakchar = ' ';
-		tm->italic = f->font.italic; tm->underlined = f->font.underline; tm->struckout = f->font.strikeout;
-		tm->charset = f->font.charset;
-		result = 1;
-	}
-})
-
-EXPORT int MoveToEx(HANDLE hdc, int x, int y, POINT *previous)
-LOCKED(int, {
-	Obj *dc = dc_of(hdc, 1);
-	result = dc != NULL;
-	if (dc) {
-		if (previous) {
-			previous->x = dc->x; previous->y = dc->y;
-		}
-		dc->x = x; dc->y = y;
-		if (dc == &recstate) {
-			int32_t w[2] = { x, y };
-			rec_words(27, 2, w);                            /* EMR_MOVETOEX */
-		}
-	}
-})
-
-EXPORT int LineTo(HANDLE hdc, int x, int y)
-LOCKED(int, {
-	Obj *dc = dc_of(hdc, 1);
-	result = dc != NULL;
-	if (dc) {
-		if (dc == &recstate) {
-			int32_t w[2] = { x, y };
-			bound(dc->x < x ? dc->x : x, dc->y < y ? dc->y : y, dc->x > x ? dc->x : x, dc->y > y ? dc->y : y);
-			rec_words(54, 2, w);                            /* EMR_LINETO */
-		}
-		dc->x = x; dc->y = y;
-	}
-})
+/* LOGPIXELSX, LOGPIXELSY: a 96 dpi device, the reference device of the metafile */
+EXPORT int GetDeviceCaps(HANDLE hdc, int index) { return index == 88 || index == 90 ? 96 : 0; }
 
 static int box(HANDLE hdc, uint32_t type, int l, int t, int r, int b)
 {
@@ -612,27 +513,15 @@ static int box(HANDLE hdc, uint32_t type, int l, int t, int r, int b)
 
 EXPORT int Rectangle(HANDLE hdc, int l, int t, int r, int b) LOCKED(int, result = box(hdc, 43, l, t, r, b))
 
-EXPORT int Ellipse(HANDLE hdc, int l, int t, int r, int b) LOCKED(int, result = box(hdc, 42, l, t, r, b))
-
-EXPORT int Polyline(HANDLE hdc, const int32_t *points, int count)
-LOCKED(int, {
-	Obj *dc = dc_of(hdc, 1);
-	result = dc != NULL && points && count >= 2;
-	if (result && dc == &recstate)
-		rec_poly(87, 4, points, count);                         /* EMR_POLYLINE16 / EMR_POLYLINE */
-})
-
 EXPORT int Polygon(HANDLE hdc, const int32_t *points, int count)
 LOCKED(int, {
 	Obj *dc = dc_of(hdc, 1);
 	result = dc != NULL && points && count >= 2;
 	if (result && dc == &recstate)
-		rec_poly(86, 3, points, count);                         /* EMR_POLYGON16 / EMR_POLYGON */
+		rec_polygon(points, count);
 })
 
-EXPORT int BitBlt(HANDLE hdc, int x, int y, int w, int h, HANDLE src, int sx, int sy, uint32_t rop)
-LOCKED(int, result = dc_of(hdc, 0) != NULL || get(src) != NULL)
-
+/* with no options, no clipping rectangle and no spacing, as the code calls it */
 EXPORT int ExtTextOut(HANDLE hdc, int x, int y, int options, const RECT *clip, const char *text, int length, const int32_t *dx)
 LOCKED(int, {
 	Obj *dc = dc_of(hdc, 1);
@@ -640,7 +529,7 @@ LOCKED(int, {
 	if (result && dc == &recstate && length > 0) {
 		uint16_t *u = malloc(sizeof(uint16_t) * (length + 1));
 		int n = to_utf16(text, length, u);
-		rec_text(x, y, (uint32_t)options, clip, u, n);
+		rec_text(x, y, u, n);
 		free(u);
 	}
 })
@@ -672,39 +561,10 @@ LOCKED(int, {
 
 /* ---- user32 ---- */
 
-EXPORT HANDLE GetDC(HANDLE window)
-LOCKED(HANDLE, {
-	result = make(K_DC);
-	dc_defaults(get(result));
-})
-
-EXPORT int ReleaseDC(HANDLE window, HANDLE hdc) LOCKED(int, result = get(hdc) && get(hdc)->kind == K_DC ? delete_object(hdc) : 0)
-
-EXPORT int IsWindow(HANDLE window) LOCKED(int, result = window != 0)
-
-EXPORT HANDLE GetFocus(void) LOCKED(HANDLE, result = focus)
-
-EXPORT HANDLE SetFocus(HANDLE window) LOCKED(HANDLE, { result = focus; focus = window; })
-
-EXPORT int FillRect(HANDLE hdc, const RECT *rect, HANDLE brush)
-LOCKED(int, {
-	Obj *dc = dc_of(hdc, 1);
-	result = dc != NULL && rect && get(brush) && get(brush)->kind == K_BRUSH;
-	if (result && dc == &recstate) {
-		int32_t w[4] = { rect->left, rect->top, rect->right + 1, rect->bottom + 1 };
-		rec_select(brush);
-		rec_select(stocknull);
-		bound(rect->left, rect->top, rect->right - 1, rect->bottom - 1);
-		rec_words(43, 4, w);                                    /* EMR_RECTANGLE */
-		rec_select(dc->sel[0]);
-		rec_select(dc->sel[1]);
-	}
-})
-
-/* DT_CALCRECT only measures; otherwise the line is placed in the rectangle (DT_CENTER, DT_RIGHT, DT_VCENTER, DT_BOTTOM) */
+/* DT_CALCRECT, the only use the code makes of it: the size of the line in the selected font, from the rectangle's left and top */
 EXPORT int DrawText(HANDLE hdc, const char *text, int length, RECT *rect, uint32_t format)
 LOCKED(int, {
-	Obj *dc = dc_of(hdc, (format & 0x400) == 0);
+	Obj *dc = dc_of(hdc, 0);
 	Obj state;
 	result = 0;
 	if (!dc) {
@@ -712,31 +572,15 @@ LOCKED(int, {
 		dc_defaults(&state);
 		dc = &state;
 	}
-	if (text && rect) {
+	if (text && rect && (format & 0x400)) {
 		int max = length < 0 ? (int)strlen(text) : length;
 		uint16_t *u = malloc(sizeof(uint16_t) * (max + 1));
 		int n = to_utf16(text, max, u);
-		int w = measure(dc, u, n, NULL);
 		Obj *f = get(dc->sel[2]);
-		int h = text_height(f ? f : get(stockfont));
-		int x = rect->left, y = rect->top;
-		if (format & 0x400) {
-			rect->right = rect->left + w;
-			rect->bottom = rect->top + h;
-		} else {
-			if (format & 1)
-				x = rect->left + (rect->right - rect->left - w) / 2;
-			else if (format & 2)
-				x = rect->right - w;
-			if (format & 4)
-				y = rect->top + (rect->bottom - rect->top - h) / 2;
-			else if (format & 8)
-				y = rect->bottom - h;
-			if (dc == &recstate)
-				rec_text(x, y, 0, NULL, u, n);
-		}
+		rect->right = rect->left + measure(dc, u, n, NULL);
+		result = text_height(f ? f : get(stockfont));
+		rect->bottom = rect->top + result;
 		free(u);
-		result = h;
 	}
 })
 

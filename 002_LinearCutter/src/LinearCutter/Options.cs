@@ -26,6 +26,6 @@ public sealed class Options
 	/// </summary>
 	public bool IsDue(long now)
 	{
-		return now - LastTick >= Interval || now < LastTick;
+		return now - LastTick >= Interval;
 	}
 }

@@ -5,10 +5,6 @@ namespace LinearCutter
   /// </summary>
   internal sealed partial class Globals
   {
-    private Globals()
-    {
-    }
-
     internal static ThisAddIn ThisAddIn { get; set; }
 
     internal static Microsoft.Office.Tools.Excel.ApplicationFactory Factory { get; set; }

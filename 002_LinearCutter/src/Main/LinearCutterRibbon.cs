@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Office.Tools.Ribbon;
 
 namespace LinearCutter

@@ -8,10 +8,9 @@ public sealed partial class NativeGdi
 		Transparent = 1
 	}
 
-	// values of CreatePen (PS_SOLID)
+	// styles of CreatePen (the default 0 is PS_SOLID)
 	public enum PenStyle
 	{
-		Solid = 0
 	}
 
 	[DllImport("gdi32.dll", EntryPoint = "DeleteDC")]

@@ -306,13 +306,13 @@ public abstract class CPaintJob
         Book = new LayerCollection();
         new ChartLayerBuilder(Book, Table.FirstAdjacency, Table.SecondAdjacency, Table.Statistics, 8, 8);
 
-        GridLabelRenderer labels = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699900));
+        GridLabelRenderer labels = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699900));
         if (labels != null)
         {
             labels.SetShowTopLabels(false);
             labels.SetShowSelectionBadge(false);
         }
-        labels = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699863));
+        labels = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699863));
         if (labels != null)
         {
             labels.SetShowTopLabels(false);
@@ -334,17 +334,17 @@ public abstract class CPaintJob
 
     private void SelectPage(int page)
     {
-        GridLabelRenderer labels = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699900));
+        GridLabelRenderer labels = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699900));
         if (labels != null)
         {
             labels.SetSelectedIndex(page);
         }
-        labels = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699863));
+        labels = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699863));
         if (labels != null)
         {
             labels.SetSelectedIndex(page);
         }
-        ChartItem item = (ChartItem)Book.GetLayer(StringResolver.Resolve(-605699841));
+        ChartItem item = (ChartItem)Book.Find(StringResolver.Resolve(-605699841));
         if (item != null)
         {
             item.SetSelectedIndex(page);

@@ -516,7 +516,7 @@ public sealed class CodeEntryDialog : Form
   {
     var tb = (TextBox)sender;
     char t = e.KeyChar;
-    var isNumber = CharacterFilter.IsAllowedChar(tb.Text, t);
+    var isNumber = KeyFilter2.IsAcceptedKey(tb.Text, t);
     e.Handled = !isNumber;
     base.OnKeyPress(e);
     if (isNumber && tb.Text.Length == 3)

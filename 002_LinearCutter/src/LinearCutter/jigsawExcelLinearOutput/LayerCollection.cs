@@ -36,7 +36,7 @@ public sealed class LayerCollection : NamedPropertyBase
 		layers.Sort(comparer);
 	}
 
-	public Layer GetLayer(string name)
+	public Layer Find(string name)
 	{
 		return (Layer)layersByName[name];
 	}
@@ -52,7 +52,7 @@ public sealed class LayerCollection : NamedPropertyBase
 
 	public bool Remove(string name)
 	{
-		Layer layer = this.GetLayer(name);
+		Layer layer = this.Find(name);
 		if (layer == null)
 		{
 			return false;
@@ -75,7 +75,7 @@ public sealed class LayerCollection : NamedPropertyBase
 
 	public bool Move(string name, int delta)
 	{
-		Layer layer = this.GetLayer(name);
+		Layer layer = this.Find(name);
 		if (layer == null)
 		{
 			return false;

@@ -2107,12 +2107,12 @@ public sealed class ExcelSheetExporter : CPaintJob
 		Bounds2 bounds = new Bounds2(0.0, 0.0, barLength, height);
 		Book.SetBounds(bounds);
 		Book.SetFitToView(true);
-		layer = Book.GetLayer(StringResolver.Resolve(-605699841));
+		layer = Book.Find(StringResolver.Resolve(-605699841));
 		foreach (LayoutItem item in layer.GetItems().Values)
 		{
 			item.SetHeight(height);
 		}
-		layer = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699900));
+		layer = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699900));
 		if (layer != null)
 		{
 			foreach (LayoutItem item in layer.GetItems().Values)
@@ -2120,7 +2120,7 @@ public sealed class ExcelSheetExporter : CPaintJob
 				item.SetHeight(height);
 			}
 		}
-		layer = (GridLabelRenderer)Book.GetLayer(StringResolver.Resolve(-605699863));
+		layer = (GridLabelRenderer)Book.Find(StringResolver.Resolve(-605699863));
 		if (layer != null)
 		{
 			foreach (LabeledArc arc in layer.GetItems().Values)

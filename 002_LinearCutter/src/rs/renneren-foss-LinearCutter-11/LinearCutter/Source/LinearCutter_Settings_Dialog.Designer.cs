@@ -2018,7 +2018,7 @@ public sealed class OptionsForm : System.Windows.Forms.Form
     {
         System.Windows.Forms.TextBox textBox = (System.Windows.Forms.TextBox)sender;
         char keyChar = e.KeyChar;
-        e.Handled = !CharacterFilter.IsAllowedChar(textBox.Text, keyChar);
+        e.Handled = !KeyFilter2.IsAcceptedKey(textBox.Text, keyChar);
         base.OnKeyPress(e);
     }
 
