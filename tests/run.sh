@@ -4,7 +4,8 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build LinearCutter.sln -nologo -v q
-runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+packages="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')"
+runner="${packages%/}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 home="$(mktemp -d)"
 set +e
 HOME="$home" xvfb-run -a mono "$runner" tests/bin/Debug/net48/LinearCutter.Tests.dll -noshadow -parallel none "$@" | tee /tmp/lc-tests.log
