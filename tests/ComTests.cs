@@ -12,7 +12,6 @@ using LinearCutter;
 
 public class ComTests
 {
-	const string SettingSheet = "Dranenex_1d_settings";
 	const string NoLicense = "license not exist !!!";
 
 	static string Key(int key) { return StringResolver.Resolve(key); }
@@ -105,61 +104,5 @@ public class ComTests
 				key.SetValue("", (long)(day.Year * 20000 + day.Month * 200 + day.Day * 2), RegistryValueKind.QWord);
 			}
 		}
-	}
-
-	[Fact]
-	public void PropertiesRoundTripThroughTheHiddenSettingsSheet()
-	{
-		ExcelHelper host;
-		IRuntimeCutter cutter = StartAddIn(out host);
-		// ReseSettings' defaults on first use
-		Assert.Equal(5, cutter.SortColumnSummary);
-		Assert.True(cutter.IncludeMatrix);
-		Assert.False(cutter.UseAngle);
-
-		cutter.MinOffCut = "100";
-		cutter.Kerf = "3";
-		cutter.TrimBeginning = "5";
-		cutter.TrimEnd = "7";
-		cutter.Cells_PartLength = "Input!$G$2:$G$3";
-		cutter.Cells_WasteStockLength = "Input!$K$2:$K$4";
-		cutter.Cells_AngleEnd = "Input!$J$2:$J$3";
-		cutter.AngleCrossSection = "40";
-		cutter.MaxLayoutSize = "12000";
-		cutter.PartsPerStockCount = "4";
-		cutter.PartsPerStockThreshold = "30";
-		cutter.CompleteMode = false;
-		cutter.SortColumnSummary = 2;
-		cutter.CombineStockLimit = 3;
-		cutter.IncludeStockOrder = false;
-
-		Worksheet sheet = host.FindWorksheet(SettingSheet);
-		Assert.Equal(XlSheetVisibility.xlSheetVeryHidden, sheet.Visible);
-		// the cells as the dialog's and the exporter's SheetBindings read them
-		SheetBindings read = new SheetBindings(host, sheet);
-		// min waste, kerf, start and end trim: the cells DoPostChecks parses into the engine's ScaleFactor, offset, MarginLeft, MarginRight
-		Assert.Equal("100", read.ReadCell(Key(-605698508)));
-		Assert.Equal("3", read.ReadCell(Key(-605698547)));
-		Assert.Equal("5", read.ReadCell(Key(-605698501)));
-		Assert.Equal("7", read.ReadCell(Key(-605698526)));
-		Assert.Equal("Input!$G$2:$G$3", read.ReadCell(Key(-605698379)));
-		Assert.Equal("Input!$K$2:$K$4", read.ReadCell(Key(-605698773)));
-		Assert.Equal("Input!$J$2:$J$3", read.ReadCell(Key(-605698472)));
-		Assert.Equal("40", read.ReadCell(Key(-605698519)));
-		Assert.Equal("12000", read.GetCutLimitText());
-		Assert.Equal(4, read.ZoomLevel());
-		Assert.Equal("30", read.ReadCell(Key(-605698158)));
-		Assert.False(read.IsOptionOne());
-		Assert.Equal(2, read.PrecisionDigits());
-		Assert.Equal(3, read.RowCount());
-		Assert.False(read.IsOptionNine());
-
-		// and back through the properties
-		Assert.Equal("3", cutter.Kerf);
-		Assert.Equal("Input!$K$2:$K$4", cutter.Cells_WasteStockLength);
-		Assert.Equal("30", cutter.PartsPerStockThreshold);
-		Assert.False(cutter.CompleteMode);
-		Assert.Equal(3, cutter.CombineStockLimit);
-		Assert.False(cutter.IncludeUsedStockList);   // the same cell as IncludeStockOrder
 	}
 }

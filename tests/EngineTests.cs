@@ -171,24 +171,6 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void DemoLimitRefusesOneLengthTooMany()
-	{
-		// without a licence key: 10 stock lengths and 20 part lengths
-		ScheduleSolver engine = NewEngine(0.0, 0.0, 0.0, true);
-		for (int i = 0; i < 10; i++)
-		{
-			Assert.True(engine.TryAddCount(1000.0 + i, 1, 1, i.ToString(), 0));
-		}
-		Assert.True(engine.TryAddCount(1000.0, 1, 1, "again", 0));
-		Assert.False(engine.TryAddCount(1010.0, 1, 1, "10", 0));
-		for (int i = 0; i < 20; i++)
-		{
-			Assert.True(engine.TryAddSingle(100.0 + i, 1, 0, 0, "P" + i, string.Empty, string.Empty));
-		}
-		Assert.False(engine.TryAddSingle(120.0, 1, 0, 0, "P20", string.Empty, string.Empty));
-	}
-
-	[Fact]
 	public void CancelStopsTheRun()
 	{
 		// OptimizationRun hands its ReportCalcState to the engine; the export dialog's cancel sets the flag it reports

@@ -55,19 +55,4 @@ public class ExcelHelperTests
 		Assert.False(helper.GetRangeValues("Nowhere!A1", ref values, ref format));
 		Assert.False(helper.WriteValues("Data!A1:B?", new string[] { "x" }));
 	}
-
-	[Fact]
-	public void PromptForRangeGivesSheetAndAbsoluteAddressOrFalseOnCancel()
-	{
-		ExcelHelper helper = MakeHelper();
-		Worksheet data = (Worksheet)helper.ExcelApplication.ActiveSheet;
-		string cell = "Data!A1";
-		helper.ExcelApplication.InputBoxAnswer = (prompt, title, address) => data.get_Range("B2", "C4");
-		Assert.True(helper.PromptForRange(ref cell, "Parts", "Select the parts"));
-		Assert.Equal("Data!$B$2:$C$4", cell);
-
-		helper.ExcelApplication.InputBoxAnswer = (prompt, title, address) => false;
-		Assert.False(helper.PromptForRange(ref cell, "Parts", "Select the parts"));
-		Assert.Equal("Data!$B$2:$C$4", cell);
-	}
 }

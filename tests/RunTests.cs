@@ -179,26 +179,43 @@ public class RunTests
 	}
 
 	[Fact]
-	public void UnlicensedRunTakesTenStockSizes()
+	public void UnlicensedRunTakesTenStockSizesAndTwentyPartSizes()
 	{
 		Book book = MakeBook(10);
 		Worksheet input = (Worksheet)book.App.ActiveWorkbook.Worksheets["Input"];
 		object[,] stock = new object[11, 4];
-		for (int i = 0; i < 11; i++)
+		object[,] parts = new object[21, 3];
+		for (int i = 0; i < 21; i++)
 		{
-			stock[i, 0] = "S" + i;
-			stock[i, 1] = 6000.0 + i;
-			stock[i, 2] = 10.0;
-			stock[i, 3] = 10.0;
+			if (i < 11)
+			{
+				stock[i, 0] = "S" + i;
+				stock[i, 1] = 6000.0 + i;
+				stock[i, 2] = 10.0;
+				stock[i, 3] = 10.0;
+			}
+			parts[i, 0] = "P" + i;
+			parts[i, 1] = 100.0 + i;
+			parts[i, 2] = 1.0;
 		}
 		input.get_Range("A2", "D12").set_Value(Missing.Value, stock);
-		book.Bindings.WriteCell(Key(StockIdCell), "Input!$A$2:$A$12");
-		book.Bindings.WriteCell(Key(StockLengthCell), "Input!$B$2:$B$12");
-		book.Bindings.WriteCell(Key(StockCountCell), "Input!$C$2:$C$12");
-		book.Bindings.WriteCell(Key(StockPriceCell), "Input!$D$2:$D$12");
+		input.get_Range("F2", "H22").set_Value(Missing.Value, parts);
 		StringOption license = new StringOption(false);
-		Assert.Equal(string.Format(Key(-605698713), license.DemoUseLimit, license.DemoTimeLimit), new ExcelSheetExporter().Generate(book.Host, book.Bindings, license));
-		Assert.Equal(10, license.DemoUseLimit);
-		Assert.Null(Sheet(book, -605699213));
+		string refused = string.Format(Key(-605698713), license.DemoUseLimit, license.DemoTimeLimit);
+		// (stock rows, part rows): one size too many of either is refused, ten and twenty run
+		foreach (int[] sizes in new int[][] { new int[] { 11, 20 }, new int[] { 10, 21 }, new int[] { 10, 20 } })
+		{
+			string last = (1 + sizes[0]).ToString(), lastPart = (1 + sizes[1]).ToString();
+			book.Bindings.WriteCell(Key(StockIdCell), "Input!$A$2:$A$" + last);
+			book.Bindings.WriteCell(Key(StockLengthCell), "Input!$B$2:$B$" + last);
+			book.Bindings.WriteCell(Key(StockCountCell), "Input!$C$2:$C$" + last);
+			book.Bindings.WriteCell(Key(StockPriceCell), "Input!$D$2:$D$" + last);
+			book.Bindings.WriteCell(Key(PartIdCell), "Input!$F$2:$F$" + lastPart);
+			book.Bindings.WriteCell(Key(PartLengthCell), "Input!$G$2:$G$" + lastPart);
+			book.Bindings.WriteCell(Key(PartCountCell), "Input!$H$2:$H$" + lastPart);
+			bool runs = sizes[0] == 10 && sizes[1] == 20;
+			Assert.Equal(runs ? string.Empty : refused, new ExcelSheetExporter().Generate(book.Host, book.Bindings, license));
+			Assert.Equal(runs, Sheet(book, -605699213) != null);
+		}
 	}
 }

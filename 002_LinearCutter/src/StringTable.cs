@@ -777,7 +777,7 @@ static partial class StringResolver
 		{ -605697312, "_" },
 		{ -605697304, "Cutting instructions for each stock pattern" },
 		{ -605697370, "Each length is measured from the previous cut, not from the start." },
-		{ -605697427, "To check with a measuring tape, add the saw kerf to each length and sum the lengths from the start of the bar." },
+		{ -605697427, "To check with a tape measure, add half the saw kerf to each length after the first and sum from the bar start." },
 		{ -605697032, "Quantity" },
 		{ -605697047, "Offcut" },
 		{ -605697124, "Start cut" },
