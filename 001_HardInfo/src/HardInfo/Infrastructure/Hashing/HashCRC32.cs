@@ -55,7 +55,7 @@ namespace MathService
             uint num = 4294967295;
             for (int i = 0; i < Data.Length; i++)
             {
-                byte index = Convert.ToByte(Data[i]);
+                byte index = unchecked((byte)Data[i]);
                 num = ((num >> 8) & 0xffffff) ^ this.CRC32Table[((num ^ index) & 0xff)];
             }
             return num;
