@@ -135,17 +135,18 @@ namespace Vectors
                 int pivot = (L + R) >> 1;
                 do
                 {
-                    while (CompareItems(ExtIndices.Data[i], ExtIndices.Data[pivot]) * FAscending < 0)
+                    while (CompareItems(i, pivot) * FAscending < 0)
                     {
                         i++;
                     }
-                    while (CompareItems(ExtIndices.Data[j], ExtIndices.Data[pivot]) * FAscending > 0)
+                    while (CompareItems(j, pivot) * FAscending > 0)
                     {
                         j--;
                     }
                     if (i <= j)
                     {
                         ExchangeItems(i, j);
+                        ExtIndices.ExchangeItems(i, j);
                         if (pivot == i)
                         {
                             pivot = j;
