@@ -147,6 +147,7 @@ public sealed class PartitionedSolver : ConstrainedSearchBase
             this.ExtractPartition(true, indices, allWeights, allValues, graph);
             this.SolveCurrent();
             int firstWeight = this.selectedWeight;
+            int firstBound = this.resultBound;
             for (int i = 0; i < indices.GetCount(); i++)
             {
                 combinedSelection[indices[i]] = this.selection[i];
@@ -159,6 +160,7 @@ public sealed class PartitionedSolver : ConstrainedSearchBase
                 combinedSelection[indices[i]] = this.selection[i];
             }
             this.selectedWeight += firstWeight;
+            this.resultBound += firstBound;
             this.SetCapacity(savedCapacity);
             this.weights = allWeights;
             this.values = allValues;
