@@ -444,6 +444,8 @@ public sealed class AngleFormatter
 
 		if (numerator != 0 && denominator != 0)
 		{
+			if (whole != 0)
+				builder.Append(' ');
 			builder.Append(numerator);
 			builder.Append('/');
 			builder.Append(denominator);
