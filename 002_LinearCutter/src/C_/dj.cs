@@ -880,6 +880,11 @@ public class SortedMultiSet<T> where T : IComparable<T>
     {
         int tmp = NoIndex;
 
+        if (this.rootNode == null)
+        {
+            return tmp;
+        }
+
         if (this.rootNode.IsLeaf())
         {
             if (this.rootNode.Key.Equals(e))
@@ -957,13 +962,17 @@ public class SortedMultiSet<T> where T : IComparable<T>
         }
         else
         {
-            items.Add(node.Key);
+            node.AddKeysTo(items);
         }
     }
 
     public void CopyItems(List<T> items, bool low)
     {
         items.Clear();
+        if (this.rootNode == null)
+        {
+            return;
+        }
         if (low)
         {
             FlattenLowToHigh(this.rootNode, items);
