@@ -51,7 +51,7 @@ public sealed class MatrixOrdering
 			for(i=0;i<graph.GetNodeCount();i++) {
 				if(types[i]==type) {
 					int target = graph.GetFirstTarget(i);
-					if(target != -1 && target > i) {
+					if(target != -1 && target > i && types[target]==type) {
 						solver.Listener.AddUndirectedEdge(positions[i], positions[target]);
 					}
 				}
