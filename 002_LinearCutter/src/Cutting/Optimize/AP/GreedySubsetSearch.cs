@@ -198,6 +198,7 @@ public sealed class GreedySubsetSearch : SearchSolverBase
             if (BestValue > maxCount)
             {
                 maxCount = BestValue;
+                BestDepth = chosen.GetCount();
                 this.SaveSelection();
             }
             else if ((BestValue == Capacity) && ( chosen.GetCount() < BestDepth ))
