@@ -83,6 +83,7 @@ public sealed class Fraction2 : IComparable
         else
         {
             accuracy_of_decimal = 0;
+            denom = 1;
             if (lastSpacePos == 0)
             {
                 try
@@ -99,7 +100,7 @@ public sealed class Fraction2 : IComparable
         {
             MathTools.ToFraction(((double)nemer / denom), round_last_decimal, accuracy_of_decimal, out nemer, out denom);
         }
-        this.nemer = whole_no * denom + nemer;
+        this.nemer = (whole_no < 0) ? whole_no * denom - nemer : whole_no * denom + nemer;
         this.denom = denom;
     }
 
@@ -288,7 +289,7 @@ public sealed class Fraction2 : IComparable
         }
         Fraction2 objAsPart = (Fraction2)obj;
 
-        if (this == objAsPart)
+        if ((this.nemer * objAsPart.denom) == (objAsPart.nemer * this.denom))
         {
             return 0;
         }
