@@ -47,7 +47,7 @@ public sealed class MathTools
         base10 = e / pow10;
         for (rIndex = base10s.Length - 1; rIndex > 0; rIndex--)
         {
-            if (base10s[rIndex] < base10)
+            if (base10s[rIndex] <= base10)
                 break;
         }
         for (lIndex = 1; lIndex < base10s.Length; lIndex++)
@@ -55,7 +55,7 @@ public sealed class MathTools
             if (base10s[lIndex] > base10)
                 break;
         }
-        if (base10s[rIndex] - base10 > base10 - base10s[lIndex])
+        if (base10 - base10s[rIndex] > base10s[lIndex] - base10)
             base10 = base10s[lIndex];
         else
             base10 = base10s[rIndex];
@@ -139,7 +139,7 @@ public sealed class MathTools
             else
                 vf = 0.0;
         }
-        v = vi + vf / 10.0;
+        v = vi - vf / 10.0;
         return d * v;
     }
 
@@ -414,7 +414,7 @@ public sealed class MathTools
         if (signBit)
         {
             nVal = nVal << 1;
-            nVal = nVal >> 1;
+            nVal = (long)((ulong)nVal >> 1);
         }
         int bitOfByte = 0x40 - bit;
         nVal = nVal >> bitOfByte;
