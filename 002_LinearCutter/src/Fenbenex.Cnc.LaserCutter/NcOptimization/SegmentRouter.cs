@@ -672,6 +672,8 @@ public sealed class SegmentRouter : ThrottledUpdater
     public LayoutNode Route(LayoutNode root, int width, int height, int tolerance, bool saveImages)
     {
         mCheckCount = 0;
+        mMaxRight = 0;
+        mMaxBottom = 0;
         mWidth = width;
         mHeight = height;
         mTolerance = tolerance;
