@@ -24,6 +24,7 @@ public sealed class CsvParser : TextFileProcessor
     {
         int i, j, idx, len;
         bool str = false;
+        System.Text.StringBuilder field = new System.Text.StringBuilder();
 
         idx = 0;
         j = 0;
@@ -36,6 +37,13 @@ public sealed class CsvParser : TextFileProcessor
         {
             if (currentLine[i] == fieldSeparatorEscapeCharacter)
             {
+                if (str && i + 1 < currentLine.Length && currentLine[i + 1] == fieldSeparatorEscapeCharacter)
+                {
+                    field.Append(fieldSeparatorEscapeCharacter);
+                    len++;
+                    i++;
+                    continue;
+                }
                 if (!str)
                     j = i + 1;
 
@@ -45,20 +53,22 @@ public sealed class CsvParser : TextFileProcessor
             {
                 if (idx < lines.Length)
                 {
-                    lines[idx] = currentLine.ToString(j, len);
+                    lines[idx] = field.ToString();
                     idx++;
                 }
                 j = i + 1;
                 len = 0;
+                field.Length = 0;
             }
             else
             {
+                field.Append(currentLine[i]);
                 len++;
             }
         }
 
         if (len > 0 && idx < lines.Length)
-            lines[idx] = currentLine.ToString(j, len);
+            lines[idx] = field.ToString();
 
         if (output != null)
             output(lines);
