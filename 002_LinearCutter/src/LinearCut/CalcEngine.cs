@@ -321,6 +321,7 @@ public sealed class ScheduleSolver
    return (string.Empty);
   }
   {
+   GetConfig().ShiftLeft();
    GetEntries().ClearItems();
    return (solver.GetErrorMessage());
   }
