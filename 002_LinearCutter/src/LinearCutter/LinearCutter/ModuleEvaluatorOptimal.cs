@@ -46,7 +46,7 @@ public sealed class BinPackingBound : SearchBase2
   {
     int itemsSmall = itemsInDriveMax;
     int itemsLarge = Host.FindNextFree(itemsInDriveMax);
-    while (itemsSmall != -1 && itemsLarge <= cuttersUsedMax)
+    while (itemsSmall != -1 && itemsLarge != -1 && itemsLarge <= cuttersUsedMax)
     {
       if (Host.GetWeights()[itemsSmall] + Host.GetWeights()[itemsLarge] <= Host.GetCapacity())
       {
