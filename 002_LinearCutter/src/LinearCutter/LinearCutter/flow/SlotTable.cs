@@ -468,9 +468,9 @@ public class SlotTable
             swapped = this.swappedFlags[slot];
             total += this.weights[slot] - this.OverlapLength(previousEnd, this.GetLowerValue(slot), false, ref mirrored);
             previousEnd = this.GetUpperValue(slot);
-            if (slot > 0)
+            if (index > 0)
             {
-                total += this.JoinPenalty(slot - 1, slot, swapped);
+                total += this.JoinPenalty(this.buffer[index - 1], slot, swapped);
             }
         }
         this.counts[owner] = total;
@@ -661,7 +661,7 @@ public class SlotTable
         this.remainingIndex.Clear();
         for (int owner = 0; owner < this.counts.GetCount(); ++owner)
         {
-            this.remainingIndex.Add(this.GetCapacity() - this.counts[owner], owner);
+            this.remainingIndex.Add(this.capacities[owner] - this.counts[owner], owner);
         }
         int slot;
         IndexCollection newPositions = new IndexCollection();
@@ -674,7 +674,7 @@ public class SlotTable
         while (slot < this.owners.GetCount())
         {
             int oldOwner = this.owners[slot];
-            if (oldOwner != -1)
+            if (oldOwner >= 0)
             {
                 int newOwner = newPositions[oldOwner];
                 this.owners[slot] = newOwner;
@@ -721,11 +721,23 @@ public class SlotTable
             if (this.counts[owner] == 0)
             {
                 removed = true;
+                IndexCollection order = new IndexCollection();
+                order.ResetToIdentity(this.counts.GetCount());
+                order.RemoveAt(owner);
+                order.Add(owner);
+                this.links.PermuteOwners(order);
+                this.links.RemoveLastOwner();
                 this.counts.RemoveAt(owner);
                 int length = this.capacities[owner];
                 this.remainingIndex.Remove(length, owner);
                 this.capacities.RemoveAt(owner);
                 this.entryVersions.RemoveAt(owner);
+                for (int later = owner; later < this.counts.GetCount(); ++later)
+                {
+                    int laterRemaining = this.capacities[later] - this.counts[later];
+                    this.remainingIndex.Remove(laterRemaining, later + 1);
+                    this.remainingIndex.Add(laterRemaining, later);
+                }
                 for (int slot = 0; slot < this.owners.GetCount(); ++slot)
                 {
                     int current = this.owners[slot];
@@ -1212,6 +1224,7 @@ public class SlotTable
             IndexCollection candidates = this.remainingIndex.GetValues(remaining);
             int bestSlack = -1;
             bool bestMirrored = false;
+            bool bestSwapped = false;
             for (int index = 0; index < candidates.GetCount(); ++index)
             {
                 owner = candidates[index];
@@ -1221,9 +1234,11 @@ public class SlotTable
                     best = owner;
                     bestSlack = slack;
                     bestMirrored = mirrored;
+                    bestSwapped = swapped;
                 }
             }
             mirrored = bestMirrored;
+            swapped = bestSwapped;
         }
         return best;
     }
