@@ -211,7 +211,7 @@ namespace LinearCutter
       for (i = 0; i < fStorageItems.Count; i++)
       {
         iResult = fStorageItems[i];
-        if (iResult.EditButton.Equals(lButton))
+        if (iResult.EditButton == lButton)
         {
           lFound = iResult;
           break;
@@ -288,7 +288,8 @@ namespace LinearCutter
       for (i = 0; i < fStorageItems.Count; i++)
       {
         lRef = fStorageItems[i];
-        lRef.EditBox.Text = GetRange(lRef.StorageID);
+        if (lRef.EditBox != null)
+          lRef.EditBox.Text = GetRange(lRef.StorageID);
       }
     }
 
@@ -300,7 +301,8 @@ namespace LinearCutter
       for (i = 0; i < fStorageItems.Count; i++)
       {
         lRef = fStorageItems[i];
-        SetRange(lRef.StorageID, lRef.EditBox.Text);
+        if (lRef.EditBox != null)
+          SetRange(lRef.StorageID, lRef.EditBox.Text);
       }
     }
 
