@@ -105,10 +105,18 @@ public abstract class Layer : NamedPropertyBase
 		{
 			if (current.GetX() < this.extent.X)
 			{
+				if (this.extent.X < 10000000000.0)
+				{
+					this.extent.Width += this.extent.X - current.GetX();
+				}
 				this.extent.X = current.GetX();
 			}
 			if (current.GetY() < this.extent.Y)
 			{
+				if (this.extent.Y < 10000000000.0)
+				{
+					this.extent.Height += this.extent.Y - current.GetY();
+				}
 				this.extent.Y = current.GetY();
 			}
 			if (current.GetRight() > this.extent.GetRight())
