@@ -190,10 +190,18 @@ public sealed class LayerCollection : NamedPropertyBase
 				Bounds2 bounds = layer.GetExtent();
 				if (bounds.X < this.extent.X)
 				{
+					if (this.extent.X < 10000000000.0)
+					{
+						this.extent.Width += this.extent.X - bounds.X;
+					}
 					this.extent.X = bounds.X;
 				}
 				if (bounds.Y < this.extent.Y)
 				{
+					if (this.extent.Y < 10000000000.0)
+					{
+						this.extent.Height += this.extent.Y - bounds.Y;
+					}
 					this.extent.Y = bounds.Y;
 				}
 				if (bounds.GetRight() > this.extent.GetRight())
