@@ -66,6 +66,14 @@ public sealed class SheetBindings
 	
 	public bool WriteCell(string address, string text)
 	{
+		if(sheet == null) {
+			ControlBinding controlItem = FindBinding(address);
+			if(controlItem != null) {
+				controlItem.CurrentValue = text;
+				return true;
+			}
+			return false;
+		}
 		Microsoft.Office.Interop.Excel.Range range = sheet.get_Range(address, address);
 		Object m_objOpt = System.Reflection.Missing.Value;
 		if (range!=null) {
@@ -144,13 +152,13 @@ public sealed class SheetBindings
 	
 	public void LoadFromSheet() {
 		foreach(var item in this.controlItems) {
-			item.Control.Text = ReadCell(item.Key);
+			if(item.Control != null) item.Control.Text = ReadCell(item.Key);
 		}
 	}
 	
 	public void SaveToSheet() {
 		foreach(var item in this.controlItems) {
-			WriteCell(item.Key, item.Control.Text);
+			if(item.Control != null) WriteCell(item.Key, item.Control.Text);
 		}
 	}
 	
