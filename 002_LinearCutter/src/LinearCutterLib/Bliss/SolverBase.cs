@@ -1006,7 +1006,7 @@ public abstract class SolverBase : ThrottledUpdater
 
     private bool IsPinned(int index)
     {
-        return (PinnedFlags != null && PinnedFlags[index]);
+        return (PinnedFlags != null && PinnedFlags[ToItemIndex(ItemCodes[index])]);
     }
 
     private void SelectWithPartition(IndexCollection items, int capacity, bool horizontal, BitArray selected)
@@ -1829,6 +1829,10 @@ public abstract class SolverBase : ThrottledUpdater
     {
         InitializeItems();
         CompactItems();
+        for (int k = 0; k < ItemCodes.GetCount(); k++)
+        {
+            if (ItemCodes[k] >= 0) ItemIndex[ItemCodes[k]] = k;
+        }
         FillBuckets(RowIndex, WidthValues);
         FillBuckets(ColumnIndex, HeightValues);
         CollectKeys(RowIndex, RowOrder);
