@@ -258,7 +258,7 @@ public sealed class LayoutNode
       int limit = Math.Max(edge, this.GetMaxRight());
       return this.HasRightGapConflict(this, limit, 0, gap);
     }
-    return true;
+    return false;
   }
 
   public bool HasBottomGapConflict(LayoutNode node, int edge, int offset, int gap)
@@ -281,7 +281,7 @@ public sealed class LayoutNode
       int limit = Math.Max(edge, this.GetMaxBottom());
       return this.HasBottomGapConflict(this, limit, 0, gap);
     }
-    return true;
+    return false;
   }
 
   private int CollectBottomExtent(int range, bool wholeChain, IndexCollection extents)
