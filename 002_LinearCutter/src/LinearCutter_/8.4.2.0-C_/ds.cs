@@ -385,7 +385,7 @@ public abstract class SolverBase2 : ThrottledUpdater
           this.blocks.Add(new GridOffset(start, index - start));
         start = -1;
       }
-      else if (container.GetLabel() != label || index - start == maxLength)
+      else if (start == -1 || container.GetLabel() != label || index - start == maxLength)
       {
         label = container.GetLabel();
         if (start != -1)
