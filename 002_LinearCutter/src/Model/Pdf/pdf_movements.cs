@@ -788,7 +788,7 @@ public abstract class SolverBase3 : SolverBase
     /// <summary>
     /// Merge waste segments and rebuild the layout while it is not valid
     /// </summary>
-    private void Optimize(LayoutNode root, int width, int height, bool debug)
+    private LayoutNode Optimize(LayoutNode root, int width, int height, bool debug)
     {
         if (debug)
         {
@@ -836,6 +836,7 @@ public abstract class SolverBase3 : SolverBase
                 }
             }
         }
+        return root;
     }
 
     private bool Validate(LayoutNode root, bool debug)
@@ -1215,7 +1216,7 @@ public abstract class SolverBase3 : SolverBase
             FillAllGaps(root, debug);
             if (!constraints.SnapEnabled && !IsAligned)
             {
-                Optimize(root, width, height, debug);
+                root = Optimize(root, width, height, debug);
             }
             if (!Validate(root, debug))
             {
