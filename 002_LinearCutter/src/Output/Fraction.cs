@@ -354,6 +354,10 @@ public sealed class Fraction : IComparable
                     r = string.Format(r, i);
                 }
             }
+            else if (j != 0)
+            {
+                r = ToFractionString();
+            }
             else
             {
                 r = string.Empty;
@@ -382,7 +386,7 @@ public sealed class Fraction : IComparable
             throw new ArgumentException(StringResolver.Resolve(-605688102));
         }
         Fraction d = (Fraction)obj;
-        if (this == d)
+        if (!(this > d) && !(this < d))
         {
             return 0;
         }
