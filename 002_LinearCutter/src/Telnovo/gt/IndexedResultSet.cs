@@ -175,6 +175,7 @@ public sealed class IndexedResultSet
 		int count = lines.Count;
 		for (int i = count - 1; i >= newLinesCounter; i--)
 		{
+			usedCount -= lineCounts[i];
 			lines.RemoveAt(i);
 		}
 
