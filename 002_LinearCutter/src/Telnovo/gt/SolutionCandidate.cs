@@ -104,7 +104,7 @@ public sealed class SolutionCandidate
 			num2 = 1;
 		}
 
-		for (int i = 0; i < num2 - 1; i++)
+		for (int i = 0; i < num2 && i < Trail.GetWeights().GetCount(); i++)
 		{
 			num += Trail.GetWeights()[i];
 		}
