@@ -570,12 +570,12 @@ public sealed class ExcelHelper {
     if (rows * colanz < totalcellanz) {
       rows++;
     }
+    cells = cells.get_Resize(rows, colanz);
     if (format_as_date) {
       cells.NumberFormat = "hh:mm:ss";
     } else {
       cells.NumberFormat = "0";
     }
-    cells = cells.get_Resize(rows, colanz);
     int[,] tmp = new int[rows, colanz];
 
 
@@ -725,7 +725,7 @@ public sealed class ExcelHelper {
 
   public void AutoFitColumns(string sheetName, string fromCell, string toCell) {
     // adjust column width
-    string refAA = string.Format("'{0}'!{1}:{2}", sheetName, fromCell, toCell);
+    string refAA = string.Format("{0}!{1}:{2}", sheetName, fromCell, toCell);
     Range colsA = GetRange(refAA, false);
     if (colsA != null) {
       colsA.AutoFit();
