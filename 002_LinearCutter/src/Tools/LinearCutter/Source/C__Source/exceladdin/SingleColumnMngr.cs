@@ -14,7 +14,7 @@ public sealed class FixedWidthReader : TextFileProcessor {
     int len;
     for (int i = 0; i < fieldWidths.GetCount(); i++) {
       len = fieldWidths.Indices[i];
-      if (start + len < currentLine.Length) {
+      if (start + len <= currentLine.Length) {
         lines[i] = currentLine.ToString(start, len);
         start += len;
       } else {
