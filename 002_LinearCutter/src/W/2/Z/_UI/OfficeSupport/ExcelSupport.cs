@@ -642,7 +642,7 @@ namespace MsOfficeSupport {
                         Workbook workbook = ((Workbook)(range.Worksheet.Parent));
                         if ((workbook != this.AppObject.ActiveWorkbook)) {
                             aAddress = ("[" 
-                                        + (workbook.FullName + "]"));
+                                        + (workbook.Name + "]"));
                             aAddress = (aAddress + (range.Worksheet.Name + "!"));
                         }
                     }
@@ -671,7 +671,7 @@ namespace MsOfficeSupport {
                     catch {
                         return null;
                     }
-                    openBracket = aSheetName.IndexOf('\'');
+                    openBracket = aSheetName.IndexOf('\'', (closeBracket + 1));
                     if ((openBracket != -1)) {
                         aSheetName = aSheetName.Substring((closeBracket + 1), ((openBracket - closeBracket) 
                                         - 1));
