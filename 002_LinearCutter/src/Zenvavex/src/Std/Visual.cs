@@ -65,7 +65,7 @@ public abstract class ControlOverlayPainter
 		{
 			NativeGdi.SelectObject(memoryDc, previousBitmap);
 			NativeGdi.DeleteObject(bitmap);
-			NativeGdi.DeleteObject(memoryDc);
+			NativeGdi.DeleteDC(memoryDc);
 			NativeGdi.ReleaseDC(handle, screenDc);
 		}
 	}
@@ -94,6 +94,7 @@ public abstract class ControlOverlayPainter
 		if (target != control)
 		{
 			target = control;
+			handle = IntPtr.Zero;
 			if (target != null)
 			{
 				target.Paint += new PaintEventHandler(OnPaint);
