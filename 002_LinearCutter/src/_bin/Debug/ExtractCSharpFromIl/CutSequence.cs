@@ -99,7 +99,10 @@ public sealed class CutSequence
 			for (int i = 0; i < other.GetCount(); i++)
 			{
 				AddItem(clone ? other[i].Clone() : other[i]);
-				weights.Add(other.GetWeights()[i]);
+				if (other.GetWeights().GetCount() > i)
+				{
+					weights.Add(other.GetWeights()[i]);
+				}
 			}
 		}
 	}
