@@ -175,10 +175,7 @@ public sealed class PlotController
     {
         if (this.IsFixedSize() == false)
         {
-            IntPtr hwnd = FocusApi.GetFocus();
-            this.GetPanel().Focus();
-            this.bmp = FocusApi.GetFocus();
-            FocusApi.SetFocus(hwnd);
+            this.bmp = this.GetPanel().Handle;
         }
         else
         {
@@ -221,7 +218,7 @@ public sealed class PlotController
         {
             NativeGdi.SelectObject(mem, oldBmp);
             NativeGdi.DeleteObject(memBmp);
-            NativeGdi.DeleteObject(mem);
+            NativeGdi.DeleteDC(mem);
             NativeGdi.ReleaseDC(bmp, ps);
         }
     }
