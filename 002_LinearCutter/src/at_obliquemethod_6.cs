@@ -68,8 +68,9 @@ public sealed class ReductionScanner : ConstrainedSearchBase
 				this.chosen[num] = true;
 			}
 		}
+		int weightBefore = this.selectedWeight;
 		this.SelectItems(this.picked);
-		return i_expected - this.selectedWeight;
+		return i_expected - (this.selectedWeight - weightBefore);
 	}
 
 	protected override void RunSearch()
