@@ -330,7 +330,7 @@ public sealed class PackingLayout : ThrottledUpdater
 
     public void Run(CutSolverBase cutSolver, bool enabled, int newBlockSize, bool ignoreDepthLevels)
     {
-        if (!enabled || blockSize == 0)
+        if (!enabled || newBlockSize == 0)
         {
             return;
         }
