@@ -36,8 +36,9 @@ public sealed class NumericEditingControl :
   /// Overridden to avoid entering invalid characters into a grid.
   /// </summary>
   protected override void OnKeyPress(KeyPressEventArgs e) {
-    if (!IsGridValue(e.KeyChar))
+    if (!IsGridValue(e.KeyChar) && e.KeyChar != '\b')
       e.Handled = true;
+    base.OnKeyPress(e);
     }
   }
 /// <summary>
@@ -1166,7 +1167,7 @@ public sealed class ItemPreviewRenderer {
     finally {
       NativeGdi.SelectObject(MemDC, SaveBitmap);
       NativeGdi.DeleteObject(Bitmap);
-      NativeGdi.DeleteObject(MemDC);
+      NativeGdi.DeleteDC(MemDC);
       NativeGdi.ReleaseDC(FWindow, WndDC);
       }
     }
