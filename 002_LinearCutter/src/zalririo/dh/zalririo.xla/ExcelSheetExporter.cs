@@ -1009,11 +1009,11 @@ public sealed class ExcelSheetExporter : CPaintJob
 				names.Add(name);
 				if (Table.HasWidths)
 				{
-					widths.Add(Table.GetBarWidth(lastBar));
+					widths.Add(Table.GetBarWidth(bar - barCount));
 				}
 				if (Table.HasComments)
 				{
-					comments.Add(Table.GetBarComment(lastBar));
+					comments.Add(Table.GetBarComment(bar - barCount));
 				}
 				lengths.Add(length);
 				barCounts.Add(barCount);
@@ -1497,11 +1497,11 @@ public sealed class ExcelSheetExporter : CPaintJob
 			{
 				if (Table.HasWidths)
 				{
-					widths.Add(Table.GetBarWidth(lastBar));
+					widths.Add(Table.GetBarWidth(bar - barCount));
 				}
 				if (Table.HasComments)
 				{
-					comments.Add(Table.GetBarComment(lastBar));
+					comments.Add(Table.GetBarComment(bar - barCount));
 				}
 				lengths.Add(length);
 				counts.Add(barCount);
@@ -1655,11 +1655,11 @@ public sealed class ExcelSheetExporter : CPaintJob
 					}
 					if (Table.HasWidths)
 					{
-						widths.Add(Table.GetBarWidth(lastBar));
+						widths.Add(Table.GetBarWidth(bar - barCount));
 					}
 					if (Table.HasComments)
 					{
-						comments.Add(Table.GetBarComment(lastBar));
+						comments.Add(Table.GetBarComment(bar - barCount));
 					}
 					remnants.Add(remnant);
 					counts.Add(barCount);
