@@ -122,17 +122,18 @@ public abstract class SortableArrayBase
 			int pivot = (left + right) / 2;
 			do
 			{
-				while (this.CompareItems(this.permutation.Indices[i], this.permutation.Indices[pivot]) * this.direction < 0)
+				while (this.CompareItems(i, pivot) * this.direction < 0)
 				{
 					i++;
 				}
-				while (this.CompareItems(this.permutation.Indices[j], this.permutation.Indices[pivot]) * this.direction > 0)
+				while (this.CompareItems(j, pivot) * this.direction > 0)
 				{
 					j--;
 				}
 				if (i <= j)
 				{
 					this.Swap(i, j);
+					this.permutation.Swap(i, j);
 					if (pivot == i)
 					{
 						pivot = j;
