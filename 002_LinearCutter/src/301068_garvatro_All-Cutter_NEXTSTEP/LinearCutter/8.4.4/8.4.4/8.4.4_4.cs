@@ -121,7 +121,7 @@ public sealed class PartitionedSolver : ConstrainedSearchBase
                 if (this.partitionMask[i] == side)
                 {
                     int target = graph.GetFirstTarget(i);
-                    if (target != -1 && target > i)
+                    if (target != -1 && target > i && this.partitionMask[target] == side)
                     {
                         this.Listener.AddUndirectedEdge(positions[i], positions[target]);
                     }
