@@ -1090,10 +1090,7 @@ public sealed class ItemPreviewRenderer {
   /// </summary>
   public void AttachToPanel(Panel aPanel) {
     if (aPanel != null) {
-      IntPtr Save = FocusApi.GetFocus();
-      aPanel.Focus();
-      FWindow = FocusApi.GetFocus();
-      FocusApi.SetFocus(Save);
+      FWindow = aPanel.Handle;
       FWidth = aPanel.Width;
       FHeight = aPanel.Height;
       }

@@ -32,10 +32,7 @@ public abstract class ControlOverlayPainter
 		{
 			if (handle == IntPtr.Zero || !NativeGdi.IsWindow(handle))
 			{
-				IntPtr previousFocus = FocusApi.GetFocus();
-				GetTarget().Focus();
-				handle = FocusApi.GetFocus();
-				FocusApi.SetFocus(previousFocus);
+				handle = GetTarget().Handle;
 			}
 		}
 	}
