@@ -567,13 +567,13 @@ namespace MsOfficeSupport {
                         < valueCount)) {
                 rowCount = (rowCount + 1);
             }
+            range = range.get_Resize(rowCount, columnCount);
             if (aHideZero) {
                 range.NumberFormat = "#;(#);#";
             }
             else {
                 range.NumberFormat = "0";
             }
-            range = range.get_Resize(rowCount, columnCount);
             int[,] values = new int[rowCount, columnCount];
             object missing = Missing.Value;
             for (int row = 0; (row < rowCount); row = (row + 1)) {
