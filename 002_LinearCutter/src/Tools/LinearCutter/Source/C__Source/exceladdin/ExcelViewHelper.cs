@@ -677,7 +677,7 @@ public sealed class ExcelHelper {
         } catch {
           return null;
         }
-        pos1 = srcSheetname.IndexOf('\'');
+        pos1 = srcSheetname.IndexOf('\'', pos2 + 1);
         if (pos1 != -1) {
           srcSheetname = srcSheetname.Substring(pos2 + 1, pos1 - pos2 - 1);
         } else {
