@@ -47,6 +47,21 @@ public class ExcelHelperTests
 	}
 
 	[Fact]
+	public void ReadsASheetOfAnotherWorkbookAlsoWhenQuoted()
+	{
+		// Excel writes a reference into another workbook as [Book]Sheet!A1, or quoted as '[Book]Sheet'!A1
+		ExcelHelper helper = MakeHelper();
+		Assert.True(helper.WriteValues("Data!B2", new string[] { "S1" }));
+		helper.ExcelApplication.Workbooks.Add(Missing.Value);
+		string[] values = new string[0];
+		string format = string.Empty;
+		Assert.True(helper.GetRangeValues("[Book1]Data!B2", ref values, ref format));
+		Assert.Equal(new string[] { "S1" }, values);
+		Assert.True(helper.GetRangeValues("'[Book1]Data'!B2", ref values, ref format));
+		Assert.Equal(new string[] { "S1" }, values);
+	}
+
+	[Fact]
 	public void UnknownSheetOrMalformedAddressGivesFalse()
 	{
 		ExcelHelper helper = MakeHelper();

@@ -13,6 +13,8 @@ public class RunTests
 	const int PartIdCell = -605698418, PartLengthCell = -605698379, PartCountCell = -605698372;
 	// the first value DoPostChecks parses: the saw kerf (the twin ExcelGNCutter_1D reads GetSawKerf here)
 	const int KerfCell = -605698547;
+	// the minimum waste (offcut) length a remnant must have to count as usable stock
+	const int MinWasteCell = -605698508;
 	// column letters and sheet names of the result sheets
 	static readonly string ColA = Key(-605699029), ColB = Key(-605698274), ColC = Key(-605697820);
 
@@ -158,6 +160,24 @@ public class RunTests
 		Assert.Null(Sheet(book, -605699144));
 		Assert.Null(Sheet(book, -605699242));
 		Assert.Null(Sheet(book, -605699259));
+	}
+
+	[Fact]
+	public void MinimumWasteLengthStillGivesAPlan()
+	{
+		// with a minimum waste length the engine drops bars it emptied while it packs (SlotTable.RemoveEmptyEntries);
+		// the later bars kept their old numbers and the run ended in "No valid pattern was found"
+		Book book = MakeBook(22);
+		Worksheet input = (Worksheet)book.App.ActiveWorkbook.Worksheets["Input"];
+		input.get_Range("B2", "B2").set_Value(Missing.Value, 5500.0);
+		input.get_Range("F2", "H5").set_Value(Missing.Value, new object[,] { { "P1", 2812.0, 6.0 }, { "P2", 393.0, 1.0 }, { "P3", 2009.0, 2.0 }, { "P4", 1205.0, 3.0 } });
+		book.Bindings.WriteCell(Key(PartIdCell), "Input!$F$2:$F$5");
+		book.Bindings.WriteCell(Key(PartLengthCell), "Input!$G$2:$G$5");
+		book.Bindings.WriteCell(Key(PartCountCell), "Input!$H$2:$H$5");
+		book.Bindings.WriteCell(Key(KerfCell), "1");
+		book.Bindings.WriteCell(Key(MinWasteCell), "300");
+		Assert.Equal(string.Empty, new ExcelSheetExporter().Generate(book.Host, book.Bindings, new StringOption(false)));
+		Assert.Equal(12.0, Number(Sheet(book, -605699213), ColC, 7));   // pieces cut
 	}
 
 	[Fact]
