@@ -1,4 +1,4 @@
-// J4: COM automation. The add-in hands its RuntimeCutter to the host through RequestComAddInAutomationService (what
+// COM automation. The add-in hands its RuntimeCutter to the host through RequestComAddInAutomationService (what
 // Application.COMAddIns(...).Object gives a VBA macro); the macro sets its properties and calls Execute() on a workbook
 // in the Excel stand-in (stubs/Office). The trial lives in Mono's registry under HOME: what a test changes there it puts back.
 using System;

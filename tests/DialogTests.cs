@@ -1,4 +1,4 @@
-// J2, J5, J6: the settings dialog (OptionsForm) on the Excel stand-in (stubs/Office), its key filters, the trial that
+// The settings dialog (OptionsForm) on the Excel stand-in (stubs/Office), its key filters, the trial that
 // gates Run and the licence key entered through CodeEntryDialog (refused keys open InfoDialog).
 // The trial lives in Mono's registry under HOME, shared by the whole test run: what a test changes there it puts back.
 using System;
@@ -250,7 +250,7 @@ public class DialogTests
 		form.Close();
 	}
 
-	// J7: Help opens the page of the tab in front. Mono on Linux hands a URL to no browser: it runs the URL as a program,
+	// Help opens the page of the tab in front. Mono on Linux hands a URL to no browser: it runs the URL as a program,
 	// looked up from the current folder first, so a script standing at that path tells which page Help opened.
 	[Fact]
 	public void HelpOpensThePageOfTheTabInFront()

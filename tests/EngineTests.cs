@@ -1,4 +1,4 @@
-// J3: the optimisation engine (ScheduleSolver -> Builder -> GroupwiseCutter -> SolverBase2.Solve ...) driven the way
+// The optimisation engine (ScheduleSolver -> Builder -> GroupwiseCutter -> SolverBase2.Solve ...) driven the way
 // CPaintJob.Run and OptimizationRun.Solve drive it: the licence's demo limits, the chart document's settings,
 // the stock through TryAddCount, the parts through TryAddSingle, then Execute and the plan read back.
 using System.Collections.Generic;

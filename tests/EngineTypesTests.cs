@@ -1,6 +1,6 @@
 using Xunit;
 
-// The collections the optimisation engine (J3) keeps its patterns and lookups in:
+// The collections the optimisation engine keeps its patterns and lookups in:
 // NodeChain links in a CutSequence, the BucketIndex lookups, and the slot links of a SlotTable.
 public class EngineTypesTests
 {

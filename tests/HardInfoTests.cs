@@ -9,7 +9,7 @@ using Vectors;
 using Win32;
 using Xunit;
 
-// The HardInfo library (J8) as a caller uses it. Runs under Mono: the registry is Mono's folder registry
+// The HardInfo library as a caller uses it. Runs under Mono: the registry is Mono's folder registry
 // (CurrentUser under HOME/.mono/registry, LocalMachine under MONO_REGISTRY_PATH or /etc/mono/registry).
 public class HardInfoTests
 {

@@ -1,4 +1,4 @@
-// J3: the layout pictures of the result sheets. With layout sheets (IsOptionThree) and pictures (IsOptionTwo) on,
+// The layout pictures of the result sheets. With layout sheets (IsOptionThree) and pictures (IsOptionTwo) on,
 // CPaintJob.WritePage draws each layout through the layers (ChartLayerBuilder, PlotController) into a metafile,
 // saves it (NativeGdi.SaveEnhancedMetafile) and puts it on the sheet (Shapes.AddPicture of the Excel stand-in).
 // The GDI calls of the layers go to the GDI stand-in (stubs/gdi), which records them as the metafile's records.

@@ -1,4 +1,4 @@
-// J3/J4: the Run job from the input cells to the result sheets, through ExcelSheetExporter (CPaintJob),
+// The Run job from the input cells to the result sheets, through ExcelSheetExporter (CPaintJob),
 // in the Excel stand-in (stubs/Office).
 using System;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// J1: ThisAddIn started as the VSTO runtime starts it, in the Excel stand-in (stubs/Office); its ribbon button opens
+// ThisAddIn started as the VSTO runtime starts it, in the Excel stand-in (stubs/Office); its ribbon button opens
 // the settings dialog, which keeps its settings on a very hidden sheet of the workbook.
 using System.Linq;
 using System.Reflection;
