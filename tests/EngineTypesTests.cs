@@ -97,11 +97,10 @@ public class EngineTypesTests
         Assert.Equal(9, index.Ceiling(6));
         Assert.True(SortedMultiSet<int>.IsSentinel(index.Ceiling(10)));
         Assert.True(SortedMultiSet<int>.IsSentinel(index.Floor(2)));
-        // Max gives the first key and Min the last: the walks go Max() .. Ceiling(key + 1)
-        // and Min() .. Floor(key - 1)
-        Assert.Equal(3, index.Max(out item));
+        // the walks go Min() .. Ceiling(key + 1) and Max() .. Floor(key - 1)
+        Assert.Equal(3, index.Min(out item));
         Assert.Equal(0, item);
-        Assert.Equal(9, index.Min());
+        Assert.Equal(9, index.Max());
 
         IndexCollection items = index.GetValues(5);
         Assert.Equal(2, items.GetCount());

@@ -708,7 +708,7 @@ public class SortedMultiSet<T> where T : IComparable<T>
             return Middle.Ceiling(key, out index);
         }
 
-        public T Min(out int index)
+        public T Max(out int index)
         {
             if (IsLeaf())
             {
@@ -724,18 +724,18 @@ public class SortedMultiSet<T> where T : IComparable<T>
             }
             if (Right != null)
             {
-                return Right.Min(out index);
+                return Right.Max(out index);
             }
-            return Middle.Min(out index);
+            return Middle.Max(out index);
         }
 
-        public T Min()
+        public T Max()
         {
             int index;
-            return Min(out index);
+            return Max(out index);
         }
 
-        public T Max(out int index)
+        public T Min(out int index)
         {
             if (IsLeaf())
             {
@@ -749,13 +749,13 @@ public class SortedMultiSet<T> where T : IComparable<T>
                 }
                 return Key;
             }
-            return Left.Max(out index);
+            return Left.Min(out index);
         }
 
-        public T Max()
+        public T Min()
         {
             int index;
-            return Max(out index);
+            return Min(out index);
         }
 
         /// <summary>
@@ -1063,22 +1063,6 @@ public class SortedMultiSet<T> where T : IComparable<T>
         return null;
     }
 
-    public T Min(out int index)
-    {
-        if (this.rootNode != null)
-        {
-            return this.rootNode.Min(out index);
-        }
-        index = NoIndex;
-        return SortedMultiSet<T>.GetUndefinedValue();
-    }
-
-    public T Min()
-    {
-        int a;
-        return Min(out a);
-    }
-
     public T Max(out int index)
     {
         if (this.rootNode != null)
@@ -1093,6 +1077,22 @@ public class SortedMultiSet<T> where T : IComparable<T>
     {
         int a;
         return Max(out a);
+    }
+
+    public T Min(out int index)
+    {
+        if (this.rootNode != null)
+        {
+            return this.rootNode.Min(out index);
+        }
+        index = NoIndex;
+        return SortedMultiSet<T>.GetUndefinedValue();
+    }
+
+    public T Min()
+    {
+        int a;
+        return Min(out a);
     }
 
     private Node CopyHelper(Node node)

@@ -576,7 +576,7 @@ public sealed class LayoutConstraintSolver
 	private void MergeSegments(BucketIndex index, List<SpanRange> segments)
 	{
 		int i;
-		int key = index.Max();
+		int key = index.Min();
 		for (; !SortedMultiSet<int>.IsSentinel(key); key = index.Ceiling(key + 1))
 		{
 			IndexCollection bucket = index.GetValues(key);
@@ -621,7 +621,7 @@ public sealed class LayoutConstraintSolver
 
 	private void SortBuckets(BucketIndex index, List<SpanRange> segments)
 	{
-		int key = index.Max();
+		int key = index.Min();
 		sortSegments = segments;
 		for (; !SortedMultiSet<int>.IsSentinel(key); key = index.Ceiling(key + 1))
 		{

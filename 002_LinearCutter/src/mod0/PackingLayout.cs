@@ -166,7 +166,7 @@ public sealed class PackingLayout : ThrottledUpdater
 
     private void TrimLengths(BucketIndex buckets)
     {
-        int largest = buckets.Max();
+        int largest = buckets.Min();
         for (int i = lengths.GetCount() - 1; i >= 0; i--)
         {
             if (lengths[i] > largest)
@@ -183,7 +183,7 @@ public sealed class PackingLayout : ThrottledUpdater
         table.SetMaxGap(minimumSize);
         table.SetBlockSize(blockSize < 0 ? 0 : blockSize);
         table.SetThreshold(0d);
-        for (int bucket = buckets.Min(); !SortedMultiSet<int>.IsSentinel(bucket); bucket = buckets.Floor(bucket - 1))
+        for (int bucket = buckets.Max(); !SortedMultiSet<int>.IsSentinel(bucket); bucket = buckets.Floor(bucket - 1))
         {
             IndexCollection indices = buckets.GetValues(bucket);
             for (int n = Math.Min(indices.GetCount(), length / bucket + 1); n > 0; n--)

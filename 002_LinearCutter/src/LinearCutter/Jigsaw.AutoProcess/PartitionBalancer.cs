@@ -136,7 +136,7 @@ public sealed class PartitionBalancer : Optimizer
 	{
 		double num = 0.0;
 		int position;
-		int key = this.buckets.Min(out position);
+		int key = this.buckets.Max(out position);
 		while (!SortedMultiSet<int>.IsSentinel(key) && key >= parts)
 		{
 			IndexCollection groups = this.buckets.GetValues(key);
@@ -151,7 +151,7 @@ public sealed class PartitionBalancer : Optimizer
 
 	private void ChooseDivisor()
 	{
-		int num = this.buckets.Min();
+		int num = this.buckets.Max();
 		this.divisor = 1;
 		if (this.Budget > 0)
 		{

@@ -107,7 +107,7 @@ public sealed class KnapsackSearch : ConstrainedSearchBase
 
     // Multi fire solvers
     int optimalIndex;
-    int optimalSize = optimalSizeIndexes.Min(out optimalIndex);
+    int optimalSize = optimalSizeIndexes.Max(out optimalIndex);
     while (!SortedMultiSet<int>.IsSentinel(optimalSize))
     {
       TestSizeIndex(optimalSize);

@@ -218,7 +218,7 @@ public sealed class SegmentLayout : ComponentTree
     {
         int index;
         List<Segment> bucket = new List<Segment>();
-        for (int key = bucketIndex.Max(); !SortedMultiSet<int>.IsSentinel(key); key = bucketIndex.Ceiling(key + 1))
+        for (int key = bucketIndex.Min(); !SortedMultiSet<int>.IsSentinel(key); key = bucketIndex.Ceiling(key + 1))
         {
             IndexCollection indices = bucketIndex.GetValues(key);
             bucket.Clear();

@@ -512,7 +512,7 @@ public abstract class SolverBase : ThrottledUpdater
         IndexCollection values;
         IndexCollection sizes = new IndexCollection();
         IndexCollection order = new IndexCollection();
-        int key = buckets.Max();
+        int key = buckets.Min();
         keys.SetCount(0);
         while (!SortedMultiSet<int>.IsSentinel(key))
         {
@@ -1353,7 +1353,7 @@ public abstract class SolverBase : ThrottledUpdater
         IndexCollection bucket;
         int unused;
 
-        key = candidateBuckets.Max(out unused);
+        key = candidateBuckets.Min(out unused);
         strips = new CutSequence();
         CandidateItems.SetCount(0);
 

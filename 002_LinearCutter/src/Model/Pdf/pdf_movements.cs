@@ -698,7 +698,7 @@ public abstract class SolverBase3 : SolverBase
 
     private void SortBuckets(BucketIndex index)
     {
-        for (int key = index.Max(); !SortedMultiSet<int>.IsSentinel(key); key = index.Ceiling(key + 1))
+        for (int key = index.Min(); !SortedMultiSet<int>.IsSentinel(key); key = index.Ceiling(key + 1))
         {
             currentIndices = index.GetValues(key);
             currentIndices.SortWith(new IntCompareHandler(CompareGaps));
@@ -746,7 +746,7 @@ public abstract class SolverBase3 : SolverBase
 
     private void MergeBuckets(BucketIndex index)
     {
-        for (int key = index.Max(); !SortedMultiSet<int>.IsSentinel(key); key = index.Ceiling(key + 1))
+        for (int key = index.Min(); !SortedMultiSet<int>.IsSentinel(key); key = index.Ceiling(key + 1))
         {
             IndexCollection indices = index.GetValues(key);
             if (indices.GetCount() > 1)

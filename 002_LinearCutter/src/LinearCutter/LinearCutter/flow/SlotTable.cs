@@ -1194,7 +1194,7 @@ public class SlotTable
     public int FindLastBefore(int minimum)
     {
         int owner;
-        int remaining = this.remainingIndex.Min(out owner);
+        int remaining = this.remainingIndex.Max(out owner);
         if (!SortedMultiSet<int>.IsSentinel(owner))
         {
             if (remaining < 0 || remaining >= minimum)
@@ -1218,7 +1218,7 @@ public class SlotTable
         int slack;
         int owner;
         int best = -1;
-        int remaining = this.remainingIndex.Min(out owner);
+        int remaining = this.remainingIndex.Max(out owner);
         if (!SortedMultiSet<int>.IsSentinel(remaining))
         {
             IndexCollection candidates = this.remainingIndex.GetValues(remaining);
@@ -1246,7 +1246,7 @@ public class SlotTable
     public int FindFirst()
     {
         int owner;
-        this.remainingIndex.Max(out owner);
+        this.remainingIndex.Min(out owner);
         if (!SortedMultiSet<int>.IsSentinel(owner))
         {
             return owner;

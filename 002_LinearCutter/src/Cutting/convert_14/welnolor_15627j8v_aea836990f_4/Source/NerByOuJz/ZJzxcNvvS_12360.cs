@@ -79,7 +79,7 @@ public sealed class WorkerScheduler : TimedAlgorithm
         int start, key, batch;
         WorkerTask task;
         int missing, index;
-        key = Context.GetLookup().Min(out index);
+        key = Context.GetLookup().Max(out index);
         while (!SortedMultiSet<int>.IsSentinel(key))
         {
             missing = Context.GetCounts2()[index] - Context.GetUsed()[index];
