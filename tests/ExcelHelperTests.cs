@@ -1,4 +1,4 @@
-// ExcelHelper (Tools/.../exceladdin/ExcelViewHelper.cs), which every job reads and writes cells through,
+// ExcelHelper (ExcelHelper.cs), which every job reads and writes cells through,
 // on the Excel stand-in (stubs/Office).
 using System.Reflection;
 using Microsoft.Office.Interop.Excel;
