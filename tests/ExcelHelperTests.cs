@@ -1,4 +1,4 @@
-// ExcelHelper (ExcelHelper.cs), which every job reads and writes cells through,
+// ExcelHelper, which every job reads and writes cells through,
 // on the Excel stand-in (stubs/Office).
 using System.Reflection;
 using Microsoft.Office.Interop.Excel;

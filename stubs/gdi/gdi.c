@@ -1,7 +1,7 @@
 /*
  * Stand-in for the parts of Windows GDI (gdi32), user32 and kernel32 that LinearCutter calls through P/Invoke
- * when it draws the layout pictures (mod0/NativeGdi.cs, mod0/NativeGdiTypes.cs, lib_functions/TextMeasure.cs,
- * FontFactory in LinearCutter/LinearCutter_inner.cs, NativeMemory in LinearCut/CalcEngine.cs). Mono finds none
+ * when it draws the layout pictures (NativeGdi.cs, NativeGdiTypes.cs, TextMeasure.cs,
+ * FontFactory in LinearCutter_inner.cs, NativeMemory in CalcEngine.cs). Mono finds none
  * of them on Linux; LinearCutter.dll.config maps those DLL names to this library. The functions that are
  * declared there but never reached (drawing into a window, lines, ellipses, hatched brushes) are left out.
  *
