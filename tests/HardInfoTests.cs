@@ -112,6 +112,11 @@ public class HardInfoTests
         points.RoundMode = PointDRoundMode.by_Y;
         points.Sort();
         Assert.Equal(new[] { 2.0, 3.0, 1.0 }, new[] { points[0].X, points[1].X, points[2].X });
+        // by distance from the origin: (2,2) 2.8, (0,3) 3, (3,2) 3.6, (1,5) 5.1
+        points.Add(new PointD(0, 3));
+        points.RoundMode = PointDRoundMode.by_Distance;
+        points.Sort();
+        Assert.Equal(new[] { 2.0, 0.0, 3.0, 1.0 }, new[] { points[0].X, points[1].X, points[2].X, points[3].X });
     }
 
     [Fact]

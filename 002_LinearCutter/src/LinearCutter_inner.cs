@@ -303,7 +303,7 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
         {
             result = Math.Sign(a.X * a.Y - b.X * b.Y);
         }
-        else if (this.GetMode() == CollectionMode.by_XY)
+        else if (this.GetMode() == CollectionMode.by_Distance)
         {
             result = Math.Sign(this.GetValue(a) - this.GetValue(b));
         }
@@ -422,7 +422,7 @@ internal sealed class IntSequenceEnumerator : ITypedEnumerable<int>, IEnumerable
 		{
             return point.X * point.Y;
 		}
-		if (GetMode() == CollectionMode.by_XY)
+		if (GetMode() == CollectionMode.by_Distance)
 		{
             return Math.Sqrt(point.X * point.X + point.Y * point.Y);
 		}

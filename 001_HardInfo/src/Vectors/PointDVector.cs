@@ -66,7 +66,7 @@ namespace Vectors
             {
                 return Math.Sign((double) ((gd.X * gd.Y) - (gd2.X * gd2.Y)));
             }
-            if (this.RoundMode == PointDRoundMode.by_XY)
+            if (this.RoundMode == PointDRoundMode.by_Distance)
             {
                 return Math.Sign(this.PointDToDouble(gd) - this.PointDToDouble(gd2));
             }
@@ -241,7 +241,7 @@ namespace Vectors
             {
                 return (aPoint.X * aPoint.Y);
             }
-            if (this.RoundMode == PointDRoundMode.by_XY)
+            if (this.RoundMode == PointDRoundMode.by_Distance)
             {
                 return Math.Sqrt((double) ((aPoint.X * aPoint.X) + (aPoint.Y * aPoint.Y)));
             }

@@ -8,6 +8,7 @@ namespace Vectors
     {
         by_X,
         by_Y,
-        by_XY
+        by_XY,
+        by_Distance
     }
 }
