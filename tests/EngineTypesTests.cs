@@ -106,6 +106,8 @@ public class EngineTypesTests
         Assert.Equal(2, items.GetCount());
         Assert.Equal(1, items[0]);
         Assert.Equal(2, items[1]);
+        Assert.Equal(1, items.IndexOfMax());
+        Assert.Equal(0, items.IndexOfMin());
 
         Assert.Equal(1, index.Remove(5, 1));
         index.Floor(5, out item);

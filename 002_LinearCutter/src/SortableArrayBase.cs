@@ -463,7 +463,7 @@ public abstract class SortableArrayBase
 		int num = 0;
 		for (int i = 1; i < this.GetCount(); i++)
 		{
-			if (this.CompareItems(num, i) > 0)
+			if (this.CompareItems(num, i) < 0)
 			{
 				num = i;
 			}
@@ -476,7 +476,7 @@ public abstract class SortableArrayBase
 		int num = 0;
 		for (int i = 1; i < this.GetCount(); i++)
 		{
-			if (this.CompareItems(num, i) < 0)
+			if (this.CompareItems(num, i) > 0)
 			{
 				num = i;
 			}
