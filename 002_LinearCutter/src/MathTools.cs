@@ -115,8 +115,10 @@ public sealed class MathTools
         double vf = (v - vi) * 10.0;
         if (vf != 0.0)
         {
-            if (vf > 5.0)
+            if (vf > 7.5)
                 vf = 10.0;
+            else if (vf < 2.5)
+                vf = 0.0;
             else
                 vf = 5.0;
         }
